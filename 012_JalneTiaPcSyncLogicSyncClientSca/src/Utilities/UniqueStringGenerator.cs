@@ -1,0 +1,16 @@
+using System;
+
+namespace JalneTia.PcSync.Logic.Sync.ClientScan.Utilities
+{
+    /// <summary>
+    /// Returns a new GUID string on each call.
+    /// </summary>
+    public class UniqueStringGenerator : IUniqueStringGenerator
+    {
+        public string GetNext()
+        {
+            var uuid = Guid.NewGuid().ToString();
+            return uuid;
+        }
+    }
+}

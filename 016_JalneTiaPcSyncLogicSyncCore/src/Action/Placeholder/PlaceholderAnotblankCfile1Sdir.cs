@@ -1,0 +1,39 @@
+using NLog;
+using JalneTia.PcSync.Logic.Sync.Core.Contracts.Action;
+using JalneTia.PcSync.Logic.Sync.Core.Contracts.Archive;
+using JalneTia.PcSync.Logic.Sync.Core.Contracts.Node;
+using JalneTia.PcSync.Logic.Sync.ClientScan.Contracts.Node;
+using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Node;
+
+namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
+{
+
+    /// <summary>
+    /// Action for an item with an archive entry, a file on the local side and a folder on the
+    /// remote side. Sync changes nothing on disk or remotely.
+    /// </summary>
+    public class PlaceholderAnotblankCfile1Sdir : AbstractSyncAction
+    {
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+
+        public PlaceholderAnotblankCfile1Sdir(IArchiveData oldArchiveData, IClientScanNode oldClientScanNode, IServerScanNode oldServerScanNode, bool hasNestedAdditionsOrModifications)
+            : base(oldArchiveData, oldClientScanNode, oldServerScanNode, hasNestedAdditionsOrModifications)
+        {
+            Logger.Debug("+++");
+        }
+
+        public override SyncPhase SyncPhase
+        {
+            get { return SyncPhase.FilePropagation; }
+        }
+
+        public override SyncActionResult Sync(SyncActionParams syncActionParams)
+        {
+            Logger.Debug("+++");
+            // A null archive entry is returned, so the archived state for this item is dropped,
+            // not updated.
+            return new SyncActionResult(null, WorkflowState.ItemizedDone);
+        }
+    }
+
+}

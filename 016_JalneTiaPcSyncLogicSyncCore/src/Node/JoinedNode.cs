@@ -1,0 +1,37 @@
+namespace JalneTia.PcSync.Logic.Sync.Core.Node
+{
+    using System;
+    using System.Collections.Generic;
+    using PcSync.Logic.Sync.Common.Contracts.Immutable.Node;
+    using PcSync.Logic.Sync.Common.Immutable.Node;
+    using PcSync.Logic.Sync.Core.Contracts.Node;
+
+    /// <summary>
+    /// Tree node whose digest is rebuilt from the data and child digests whenever the node or a
+    /// child changes.
+    /// </summary>
+    public class JoinedNode : AbstractDataDigestNode<JoinedNode, IJoinedNode, IJoinedData, IJoinedDigest>, IJoinedNode
+    {
+        public JoinedNode(IJoinedData data) : base(data)
+        {
+        }
+
+        protected override IJoinedDigest CreateDigest(IJoinedData data)
+        {
+            // JoinedData is always a container, so this overload must never be reached.
+            throw new InvalidOperationException("a non-container joined node must never exist (so we can not create digest for it)");
+        }
+
+        protected override IJoinedDigest CreateDigest(IJoinedData data, IJoinedDigest digestOverChildNodes)
+        {
+            var result = new JoinedDigest(data, digestOverChildNodes);
+            return result;
+        }
+
+        protected override IJoinedDigest CreateDigest(IEnumerable<IJoinedDigest> childNodeTotalDigestValues)
+        {
+            var result = new JoinedDigest(childNodeTotalDigestValues);
+            return result;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using JalneTia.PcSync.Logic.Sync.Common.Contracts.Immutable.Update;
+using JalneTia.PcSync.Logic.Sync.Core.Contracts.Node;
+
+namespace JalneTia.PcSync.Logic.Sync.Core.Contracts.Update.PathUpdater
+{
+    public interface IJoinedNodeUnverifiedPathUpdaterFactory
+    {
+        /// <summary>
+        /// Takes the old nodes along a path so that they can be replaced with updated versions.
+        /// </summary>
+        IPathUpdater<IJoinedNode> Create(IEnumerable<IJoinedNode> oldNodes);
+    }
+}
