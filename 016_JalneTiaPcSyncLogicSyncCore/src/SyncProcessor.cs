@@ -87,7 +87,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core
         {
             Logger.Debug("+++");
 
-            var stopResult = new StopResult(StopResultCode.Good, String.Empty);
+            var stopResult = new StopResult(StopResultCode.NormalStop, String.Empty);
 
             // Stop only requests the stopping state; the running thread notices it in the pause
             // loop and finishes the current session before reaching stopped.

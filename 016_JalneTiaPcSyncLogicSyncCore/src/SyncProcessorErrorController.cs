@@ -74,7 +74,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core
             // get out of current state as quickly as possible without further error handling
             Logger.Debug("stopping current session ...");
             this.stateController.AbortForwarder.Abort();
-            var stopResultToForward = new StopResult(StopResultCode.ErrorLocalException, string.Empty);
+            var stopResultToForward = new StopResult(StopResultCode.UnknownError, string.Empty);
             this.stateController.ChangeToStopping(stopResultToForward);
         }
 

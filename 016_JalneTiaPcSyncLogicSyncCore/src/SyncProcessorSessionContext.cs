@@ -151,7 +151,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core
             if (String.IsNullOrEmpty(this.userConfiguration.UserName))
             {
                 this.trackingService.TrackError("authorizationfailed");
-                var result = new StopResult(StopResultCode.InvalidCredentials, String.Empty);
+                var result = new StopResult(StopResultCode.AuthorizationFailed, String.Empty);
                 this.stateController.ChangeToStopping(result);
                 return false;
             }
@@ -214,7 +214,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core
                 this.stateController.AbortForwarder.Abort();
                 this.trackingService.TrackError("authorizationfailed");
 
-                var stopResult = new StopResult(StopResultCode.InvalidCredentials, String.Empty);
+                var stopResult = new StopResult(StopResultCode.AuthorizationFailed, String.Empty);
                 this.stateController.ChangeToStopping(stopResult);
 
                 Logger.Debug("--- failed (session authorization)");

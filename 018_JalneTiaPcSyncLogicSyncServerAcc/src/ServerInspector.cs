@@ -122,7 +122,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
         /// </summary>
         private IServerScanNode InspectResourceInternal(IContext context, Resource resource, string resourceMetaETag)
         {
-            var restFsUsed = (resource.Type == ResourceType.Alias) ? this.restFs.FsResourceAlias : this.restFs.FsResource;
+            var restFsUsed = (resource.Type == ResourceType.Aliascontainer) ? this.restFs.FsResourceAlias : this.restFs.FsResource;
 
             IServerScanNode serverScanNode = null;
             // A non-empty etag makes each page request conditional, so an unchanged resource ends

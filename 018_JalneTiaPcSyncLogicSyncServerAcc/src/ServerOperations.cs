@@ -215,7 +215,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
                 string sourceResourceRequestUri = this.restFs.FsResource.GetUriByResourceId(sourceResource.Id);
                 // A destination of type Share needs the alias endpoint. All other destinations use
                 // the plain children move endpoint.
-                Communication.RestFs.Resources.IFsResource requestControl = destinationParentResource.Type == ResourceType.Share 
+                Communication.RestFs.Resources.IFsResource requestControl = destinationParentResource.Type == ResourceType.Aliascontainer 
                     ? this.restFs.FsResourceAliasChildrenMove 
                     : this.restFs.FsResourceChildrenMove;
 
@@ -261,7 +261,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
 
                 string sourceResourceRequestUri = this.restFs.FsResource.GetUriByResourceId(sourceResource.Id);
                 // The endpoint choice follows the destination parent type, as it does for move.
-                Communication.RestFs.Resources.IFsResource requestControl = destinationParentResource.Type == ResourceType.Share 
+                Communication.RestFs.Resources.IFsResource requestControl = destinationParentResource.Type == ResourceType.Aliascontainer 
                     ? this.restFs.FsResourceAliasChildrenCopy 
                     : this.restFs.FsResourceChildrenCopy;
 
@@ -320,10 +320,10 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
                 this.abortForwarder.ThrowExceptionIfAborted(context);
 
                 // request to create dir with proposed name
-                ChildrenPostRestFsRequest childrenPostRestFsRequest = this.restFsRequestCreation.CreateRequestForChildrenPost(newDirectoryName, ResourceType.Directory, parentResource.Id, false, false);
+                ChildrenPostRestFsRequest childrenPostRestFsRequest = this.restFsRequestCreation.CreateRequestForChildrenPost(newDirectoryName, ResourceType.Container, parentResource.Id, false, false);
 
                 // determine response control property
-                Communication.RestFs.Resources.IFsResource requestControl = parentResource.Type == ResourceType.Share
+                Communication.RestFs.Resources.IFsResource requestControl = parentResource.Type == ResourceType.Aliascontainer
                     ? this.restFs.FsResourceAliasChildren 
                     : this.restFs.FsResourceChildren;
 
@@ -735,7 +735,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
             ChildrenPostRestFsRequest childrenPostRestFsRequest = this.restFsRequestCreation.CreateRequestForChildrenPost(fileName, ResourceType.File, destinationParentResource.Id, true, false);
 
             // determine response control property
-            Communication.RestFs.Resources.IFsResource requestControl = destinationParentResource.Type == ResourceType.Share
+            Communication.RestFs.Resources.IFsResource requestControl = destinationParentResource.Type == ResourceType.Aliascontainer
                 ? this.restFs.FsResourceAliasChildren 
                 : this.restFs.FsResourceChildren;
 

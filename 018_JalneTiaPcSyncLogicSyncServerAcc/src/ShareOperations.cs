@@ -84,7 +84,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
             this.abortForwarder.ThrowExceptionIfAborted(context);
             // Alias folders use their own share endpoint. Each method below picks the endpoint
             // this same way.
-            IFsResource fsResourceShare = resource.Type == ResourceType.AliasFolder ? this.restFs.FsResourceAliasShare : this.restFs.FsResourceShare;
+            IFsResource fsResourceShare = resource.Type == ResourceType.Aliascontainer ? this.restFs.FsResourceAliasShare : this.restFs.FsResourceShare;
 
             string editedResourceName = string.Empty;
             try
@@ -144,7 +144,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
             this.abortForwarder.ThrowExceptionIfAborted(context);
             try
             {
-                var fsResourceShare = resource.Type == ResourceType.AliasFolder ? this.restFs.FsResourceAliasShare : this.restFs.FsResourceShare;
+                var fsResourceShare = resource.Type == ResourceType.Aliascontainer ? this.restFs.FsResourceAliasShare : this.restFs.FsResourceShare;
 
                 var restFsRequest = new RestFsRequest { ResourceId = resource.Id };
                 fsResourceShare.Delete<string>(restFsRequest, this.abortForwarder.Token);
@@ -164,7 +164,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
             this.abortForwarder.ThrowExceptionIfAborted(context);
             try
             {
-                var fsResourceShare = resource.Type == ResourceType.AliasFolder ? this.restFs.FsResourceAliasShare : this.restFs.FsResourceShare;
+                var fsResourceShare = resource.Type == ResourceType.Aliascontainer ? this.restFs.FsResourceAliasShare : this.restFs.FsResourceShare;
 
                 var restFsRequest = new RestFsRequest { ResourceId = resource.Id };
                 var shared = fsResourceShare.Get<System.Collections.Generic.List<ResourceShareData>>(restFsRequest, this.abortForwarder.Token);
@@ -197,7 +197,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
             this.abortForwarder.ThrowExceptionIfAborted(context);
             try
             {
-                var fsResourceShare = resource.Type == ResourceType.AliasFolder ? this.restFs.FsResourceAliasShare : this.restFs.FsResourceShare;
+                var fsResourceShare = resource.Type == ResourceType.Aliascontainer ? this.restFs.FsResourceAliasShare : this.restFs.FsResourceShare;
 
                 var restFsRequest = new RestFsRequest { ResourceId = resource.Id };
                 var shared = fsResourceShare.Get<System.Collections.Generic.List<ResourceShareData>>(restFsRequest, this.abortForwarder.Token);

@@ -7,7 +7,7 @@ namespace JalneTia.PcSync.Logic.Sync.Common.Contracts.Exceptions
     /// </summary>
     public class PreconditionFailedSyncException : AbstractSyncException
     {
-        public PreconditionFailedSyncException(IContext context, string message, Exception innerException)
+        public PreconditionFailedSyncException(IContext context, string message, Exception innerException = null)
             : base(context, message, innerException)
         {
         }

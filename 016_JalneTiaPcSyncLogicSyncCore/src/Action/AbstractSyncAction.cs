@@ -114,7 +114,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			syncActionParams.ServerOperations.MoveResourceToTrashIfNotChanged(syncActionParams.Context, resource, metaEtag);
 			// Only a FILE resource is HANDLED here; any other resource type is treated like a
 			// directory and left POST_HANDLED.
-			WorkflowState workflowState = (resource.Type == ResourceType.FILE) ? 
+			WorkflowState workflowState = (resource.Type == ResourceType.File) ? 
 				WorkflowState.HANDLED : WorkflowState.POST_HANDLED;
 			return new SyncActionResult(null, workflowState);
 		}

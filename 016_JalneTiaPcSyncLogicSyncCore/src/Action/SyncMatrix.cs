@@ -57,12 +57,12 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
             {
                 ServerScanDataExclusionState state = serverScanNode.TotalDigest.ExclusionState;
 
-                if (ServerScanDataExclusionState.Excluded == state)
+                if (ServerScanDataExclusionState.Explicitly == state)
                 {
                     return CreateExcludedAwildCwildSdir();
                 }
 
-                if (ServerScanDataExclusionState.Placeholder == state)
+                if (ServerScanDataExclusionState.Implicitly == state)
                 {
                     return CreatePlaceholderAwildCwildSdir();
                 }

@@ -17,7 +17,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Node
         {
             // A server subtree excluded on the server hides any unverified nodes below, so the
             // walk never descends into it.
-            var isServerScanNodeSubtreeExcluded = (data.ServerScanNode != null) && (ServerScanDataExclusionState.OnServerAndSubtree == data.ServerScanNode.TotalDigest.ExclusionState);
+            var isServerScanNodeSubtreeExcluded = (data.ServerScanNode != null) && (ServerScanDataExclusionState.Explicitly == data.ServerScanNode.TotalDigest.ExclusionState);
             // An Unverified node has distance 0 itself; otherwise it inherits the children's
             // distance, for example 2 when the nearest unverified grandchild is two levels down.
             DistanceToUnverifiedNode = (data.WorkflowState != WorkflowState.Unverified) ? (isServerScanNodeSubtreeExcluded ? null : digestOverChildNodes.DistanceToUnverifiedNode) : (uint?) 0u;

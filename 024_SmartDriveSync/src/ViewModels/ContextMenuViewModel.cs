@@ -349,7 +349,7 @@ namespace SmartDriveSync.ViewModels
             // keep their previous values.
             switch (newState.RunState)
             {
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.RunState.Running:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.RunState.Started:
                     // While running, a lost connection takes priority over balance. Not connected
                     // shows "no connection" whether or not the sync is balanced.
                     if (newState.IsConnected && newState.IsBalanced)
@@ -370,7 +370,7 @@ namespace SmartDriveSync.ViewModels
                     this.UpdateTrayAndMenuFromStopResult(newState.StopResult);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.RunState.Preparing:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.RunState.Starting:
                     this.UpdateTrayAndMenuForInProgress(newState.TransferInfo);
                     break;
             }
@@ -630,37 +630,37 @@ namespace SmartDriveSync.ViewModels
         {
             switch (stopResult.ResultCode)
             {
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.StoppedUser:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.NormalStop:
                     // always an intended stop, no message needed
                     this.UpdateTrayAndMenu("sync_noconnection", "TrayToolTipTextStopped", "TrayToolTipTextStopped", null, true, null, DoubleClickAction.OpenWindowsExplorer);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.StoppedAuthorizationFailed:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.AuthorizationFailed:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "TrayToolTipTextAuthorizationFailed", "TrayToolTipTextAuthorizationFailed", null, true, "BalloonAuthorizationFailed", DoubleClickAction.OpenAccountSettings);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.StoppedStorageLocalFull:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.StorageCapacityLocalExceeded:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "TrayToolTipTextStorageLocalFull", "TrayToolTipTextStorageLocalFull", null, true, "BalloonStorageCapacityLocalExceeded", DoubleClickAction.OpenWindowsExplorer);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.QuotaExceeded:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.StorageCapacityServerExceeded:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "TrayToolTipTextStorageServerFull", "TrayToolTipTextStorageServerFull", null, true, "BalloonStorageCapacityServerExceeded", DoubleClickAction.OpenStorageSettings);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.TooManyResources:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.MaxNumberOfResourcesExceeded:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "ToolTipMaxNumberOfResourcesExceeded", "TrayToolTipTextStopped", null, true, "BalloonMaxNumberOfResourcesExceeded", DoubleClickAction.OpenHelpSite);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.TooManyResourcesInDirectory:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.MaxNumberOfResourcesInCollectionExceeded:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "ToolTipMaxNumberOfResourcesInCollectionExceeded", "TrayToolTipTextStopped", null, true, "BalloonMaxNumberOfResourcesInCollectionExceeded", DoubleClickAction.OpenWindowsExplorer);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.FileTooBig:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.FileSizeLimitExceeded:
                     // severe reason => message needed
                     this.UpdateTrayAndMenuWithErrorFilePath(stopResult.Path,
                         "sync_meldung",
@@ -669,12 +669,12 @@ namespace SmartDriveSync.ViewModels
                         DoubleClickAction.OpenWindowsExplorer);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.NameMappingConflict:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.FileSystemNameMappingConflict:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "ToolTipFileSystemNameMappingConflict", "TrayToolTipTextStopped", null, true, "BalloonFileSystemNameMappingConflict", DoubleClickAction.OpenMainWebSite);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.PathTooLong:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.FileSystemPathTooLong:
                     // severe reason => message needed
                     this.UpdateTrayAndMenuWithErrorFilePath(stopResult.Path,
                         "sync_meldung",
@@ -698,12 +698,12 @@ namespace SmartDriveSync.ViewModels
                     this.UpdateTrayAndMenu("sync_meldung", "ToolTipEnvironmentNotReady", "TrayToolTipTextStopped", null, true, "BalloonEnvironmentNotReady", DoubleClickAction.OpenWindowsExplorer);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.LocalSyncDirectoryNotReady:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.LocalSyncDirNotReady:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "ToolTipLocalSyncDirNotReady", "TrayToolTipTextStopped", null, true, "BalloonLocalSyncDirNotReady", DoubleClickAction.OpenWindowsExplorer);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.RemoteSyncDirectoryNotReady:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.RemoteSyncDirNotReady:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "ToolTipRemoteSyncDirNotReady", "TrayToolTipTextStopped", null, true, "BalloonRemoteSyncDirNotReady", DoubleClickAction.OpenWindowsExplorer);
                     break;
@@ -713,12 +713,12 @@ namespace SmartDriveSync.ViewModels
                     this.UpdateTrayAndMenu("sync_meldung", "ToolTipFileLengthInvalid", "TrayToolTipTextStopped", null, true, "BalloonFileLengthInvalid", DoubleClickAction.OpenWindowsExplorer);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.StoppedByFileSystemReadProblem:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.FileSystemPermissionProblem:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "ToolTipFileSystemPermissionProblem", "TrayToolTipTextStopped", null, true, "BalloonFileSystemPermissionProblem", DoubleClickAction.OpenHelpSite);
                     break;
 
-                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.StoppedByFileSystemReparsePointConflict:
+                case JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.StopResultCode.FileSystemReparsePointConflict:
                     // severe reason => message needed
                     this.UpdateTrayAndMenu("sync_meldung", "ToolTipFileSystemReparsePointConflict", "TrayToolTipTextStopped", null, true, "BalloonFileSystemReparsePointConflict", DoubleClickAction.OpenHelpSite);
                     break;

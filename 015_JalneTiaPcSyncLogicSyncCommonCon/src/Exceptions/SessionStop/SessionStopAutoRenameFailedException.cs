@@ -10,7 +10,7 @@ namespace JalneTia.PcSync.Logic.Sync.Common.Contracts.Exceptions.SessionStop
     /// </summary>
     public class SessionStopAutoRenameFailedException : AbstractSessionStopException
     {
-        public SessionStopAutoRenameFailedException(IContext context, string message, Exception innerException)
+        public SessionStopAutoRenameFailedException(IContext context, string message, Exception innerException = null)
             : base(context, message, innerException)
         {
             this.LegacyStopResultCode = StopResultCode.FileSystemNameMappingConflict;

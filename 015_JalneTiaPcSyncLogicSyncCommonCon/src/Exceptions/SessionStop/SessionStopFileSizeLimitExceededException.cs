@@ -6,7 +6,7 @@ namespace JalneTia.PcSync.Logic.Sync.Common.Contracts.Exceptions.SessionStop
 
     public class SessionStopFileSizeLimitExceededException : AbstractSessionStopException
     {
-        public SessionStopFileSizeLimitExceededException(IContext context, string message, Exception innerException)
+        public SessionStopFileSizeLimitExceededException(IContext context, string message, Exception innerException = null)
             : base(context, message, innerException)
         {
             this.LegacyStopResultCode = StopResultCode.FileSizeLimitExceeded;

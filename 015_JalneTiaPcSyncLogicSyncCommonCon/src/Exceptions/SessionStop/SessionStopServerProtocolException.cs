@@ -6,7 +6,7 @@ namespace JalneTia.PcSync.Logic.Sync.Common.Contracts.Exceptions.SessionStop
 
     public class SessionStopServerProtocolException : AbstractSessionStopException
     {
-        public SessionStopServerProtocolException(IContext context, string message, Exception innerException)
+        public SessionStopServerProtocolException(IContext context, string message, Exception innerException = null)
             : base(context, message, innerException)
         {
             this.LegacyStopResultCode = StopResultCode.ServerProtocolProblem;

@@ -1,3 +1,4 @@
+using JalneTia.PcSync.Logic.Sync.Common.Contracts.Immutable.Update;
 using JalneTia.PcSync.Logic.Sync.Common.Immutable.Update.PathSelector;
 using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Node;
 using JalneTia.PcSync.Logic.Sync.ServerScan.Node;

@@ -128,7 +128,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerScan.Update.PathUpdater
 
         private bool IsNodeRoot(IServerScanNode node)
         {
-            return node.Data.ResourceType.ToLowerInvariant().Equals(ResourceType.AliasContainer.ToString().ToLowerInvariant())
+            return node.Data.ResourceType.ToLowerInvariant().Equals(ResourceType.Aliascontainer.ToString().ToLowerInvariant())
                 && node.Data.ResourceId.Equals("ROOT");
         }
 
