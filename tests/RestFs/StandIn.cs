@@ -1,0 +1,160 @@
+namespace Tests.RestFs
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Security.Cryptography;
+    using System.Threading;
+    using CloudServer;
+    using JalneTia.Communication.RestFs;
+    using JalneTia.Communication.RestFs.HttpClient;
+    using JalneTia.Communication.RestFs.Representations;
+    using JalneTia.Communication.RestFs.Request;
+    using JalneTia.Communication.RestFs.Session;
+    using JalneTia.Communication.RestFs.TrafficControl;
+    using JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts;
+    using JalneTia.PcSync.Logic.Utilities.Contracts.FileSystem;
+    using JalneTia.PcSync.Logic.Utilities.Contracts.Json;
+    using Newtonsoft.Json;
+    using SharedCode.Interfaces;
+
+    /// <summary>
+    /// The stand-in cloud server on 127.0.0.1 and a free port, with one account, and the RestFs
+    /// client built in front of it as the program builds it.
+    /// </summary>
+    internal sealed class StandIn : IDisposable
+    {
+        internal const string UserName = "alice@web.de";
+        internal const string Password = "pw&1 +ä";
+        internal const ulong Quota = 1000000;
+
+        internal StandIn()
+        {
+            this.Folder = Path.Combine(Path.GetTempPath(), "restfs-" + Guid.NewGuid().ToString("N"));
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            this.Server = new StandInServer(port, Path.Combine(this.Folder, "server"));
+            this.Server.AddAccount(UserName, Password, Quota);
+            this.Server.Start();
+        }
+
+        internal StandInServer Server { get; }
+
+        /// <summary>
+        /// A temp folder for the test; the server's data is in its subfolder "server".
+        /// </summary>
+        internal string Folder { get; }
+
+        internal string UasUrl => this.Server.BaseUri + "/uas";
+
+        internal IRestFsContext SignIn()
+        {
+            string sessionId = new SessionManager(this.UasUrl, "sync").GetNewSessionId(UserName, Password);
+            return this.Context(this.Server.BaseUri, sessionId);
+        }
+
+        internal IRestFsContext Context(string apiUri, string sessionId)
+        {
+            return new RestFsContext(apiUri, "api-key", "Agent/1.0", "App/1.0", UserName, sessionId);
+        }
+
+        internal IRestFs Connect(IRestFsContext context, ITrackingService tracking = null)
+        {
+            var trafficController = new TrafficController(new TrafficInterval(200, 8), tracking ?? new RecordingTracking());
+            return RestFsConfigurator.Configure(context, new RestFsResponseParser(new TestJsonService()), trafficController);
+        }
+
+        /// <summary>
+        /// Signs in and creates the account's storage, as the quota provider does on a 404.
+        /// </summary>
+        internal IRestFs ConnectWithStorage()
+        {
+            IRestFs restFs = this.Connect(this.SignIn());
+            restFs.FsUserInfo.Post<UserInfoWrapper>(new RestFsRequest { Body = "{}" }, CancellationToken.None);
+            return restFs;
+        }
+
+        internal static UploadResponseEntry CreateChild(IRestFs restFs, string parentId, string name, string type)
+        {
+            var request = new ChildrenPostRestFsRequest { ResourceId = parentId };
+            request.ResourceList.Add(new ResourceDataForPost { Path = name, ResourceType = type, ForceOverwrite = type == "file" });
+            request.Body = JsonConvert.SerializeObject(request.ResourceList);
+            var children = parentId == "ROOT" ? restFs.FsResourceAliasChildren : restFs.FsResourceChildren;
+            return children.Post<Dictionary<string, UploadResponseEntry>>(request, CancellationToken.None).ContentData[name];
+        }
+
+        internal static ResourceDataWrapper Get(IRestFs restFs, string id, string ifNoneMatch, params string[] query)
+        {
+            var request = new RestFsRequest { ResourceId = id, QueryParameters = query, IfNoneMatchHeader = ifNoneMatch == null ? null : "\"" + ifNoneMatch + "\"" };
+            return (id == "ROOT" ? restFs.FsResourceAlias : restFs.FsResource).Get<ResourceDataWrapper>(request, CancellationToken.None).ContentData;
+        }
+
+        public void Dispose()
+        {
+            this.Server.Dispose();
+            Directory.Delete(this.Folder, true);
+        }
+    }
+
+    /// <summary>
+    /// JSON parsing on Newtonsoft.Json, standing in for the utilities' JsonService, which is not in
+    /// the build yet.
+    /// </summary>
+    internal sealed class TestJsonService : IJsonService
+    {
+        public T ParseJson<T>(string json) where T : class => JsonConvert.DeserializeObject<T>(json);
+
+        public bool CreateJsonFile<T>(string fileFullPath, T objectToSerialize) => throw new NotSupportedException();
+
+        public T ParseJsonFile<T>(string fileFullPath) where T : class => throw new NotSupportedException();
+
+        public string CreateJson<T>(T objectToSerialize) => throw new NotSupportedException();
+
+        public string CreateJson<T>(T objectToSerialize, bool indent, bool ignoreNullValue) => throw new NotSupportedException();
+    }
+
+    /// <summary>
+    /// SHA-256 of the file, standing in for the utilities' FileCdashComputer, which is not in the
+    /// build yet.
+    /// </summary>
+    internal sealed class TestCdashComputer : IFileCdashComputer
+    {
+        public Cdash ComputeCdash(string localFilePath, CancellationToken cancellationToken)
+        {
+            using (var sha256 = SHA256.Create())
+            {
+                return new Cdash(sha256.ComputeHash(File.ReadAllBytes(localFilePath)));
+            }
+        }
+    }
+
+    internal sealed class RecordingTracking : ITrackingService
+    {
+        internal List<string> Events { get; } = new List<string>();
+
+        public bool TrackEvent(string section, string bereichslabels)
+        {
+            this.Events.Add(section + "?" + bereichslabels);
+            return true;
+        }
+
+        public void TrackError(string errorEventName) => this.Events.Add(errorEventName);
+
+        public bool TrackEventForUser(string section, string bereichslabels, string email, string hid) => this.TrackEvent(section, bereichslabels);
+
+        public void Exit()
+        {
+        }
+    }
+
+    internal sealed class RecordingListener : IFileHttpClientListener
+    {
+        internal List<FileHttpClientProgress> Progress { get; } = new List<FileHttpClientProgress>();
+
+        public void FileHttpClientProgressChanged(FileHttpClientProgress newProgress) => this.Progress.Add(newProgress);
+    }
+}
