@@ -76,11 +76,11 @@ namespace ExtraComponentsSetup
             {
                 case "install":
                     extraSetupMode = ExtraSetupMode.Install;
-                    loggingMode = LoggingMode.MsiInstallation;
+                    loggingMode = LoggingMode.Install;
                     break;
                 case "uninstall":
                     extraSetupMode = ExtraSetupMode.Uninstall;
-                    loggingMode = LoggingMode.MsiUninstallation;
+                    loggingMode = LoggingMode.Uninstall;
                     break;
                 default:
                     throw new ArgumentException("invalid param; mode: " + mode);

@@ -54,7 +54,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
 
             // The body is serialized from ResourceList after the item is added, so the JSON is a
             // one-element list rather than a bare object.
-            request.Body = jsonService.CreateJson(request.ResourceList, omitNullValues: false, useCamelCase: true);
+            request.Body = jsonService.CreateJson(request.ResourceList, indent: false, ignoreNullValue: false);
 
             return request;
         }
@@ -81,7 +81,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
                 request.IfMatchHeader = string.Format("\"{0}\"", sourceResourceMetaEtag);
             }
 
-            request.Body = jsonService.CreateJson(request.ResourceList, omitNullValues: false, useCamelCase: true);
+            request.Body = jsonService.CreateJson(request.ResourceList, indent: false, ignoreNullValue: false);
 
             return request;
         }
@@ -269,7 +269,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
             
             request.ResourceList.Add(serverData);
 
-            request.Body = this.jsonService.CreateJson(request.ResourceList, omitNullValues: false, useCamelCase: true);
+            request.Body = this.jsonService.CreateJson(request.ResourceList, indent: false, ignoreNullValue: false);
 
             return request;
         }

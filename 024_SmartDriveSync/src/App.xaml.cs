@@ -866,7 +866,7 @@ namespace SmartDriveSync
 
             installationState = InstallationState.IsInstalled;
             // the default is to use memory as logging target
-            loggingMode = LoggingMode.InMemory;
+            loggingMode = LoggingMode.Program;
 
             foreach (var argument in args)
             {
@@ -875,17 +875,17 @@ namespace SmartDriveSync
                 if (argument.Equals("/install", StringComparison.OrdinalIgnoreCase))
                 {
                     installationState = InstallationState.IsInstalling;
-                    loggingMode = LoggingMode.ToFile;
+                    loggingMode = LoggingMode.Install;
                 }
                 else if (argument.Equals("/update", StringComparison.OrdinalIgnoreCase))
                 {
                     installationState = InstallationState.IsUpdating;
-                    loggingMode = LoggingMode.ToFile;
+                    loggingMode = LoggingMode.Install;
                 }
                 else if (argument.Equals("/uninstall", StringComparison.OrdinalIgnoreCase))
                 {
                     installationState = InstallationState.IsUninstalling;
-                    loggingMode = LoggingMode.ToConsole;
+                    loggingMode = LoggingMode.Uninstall;
                 }
 
                 // this parameter is used by shellex and installer to start the app programmatically 
@@ -893,7 +893,7 @@ namespace SmartDriveSync
                 else if (argument.Equals("/autostart", StringComparison.OrdinalIgnoreCase))
                 {
                     installationState = InstallationState.IsAutoStart;
-                    loggingMode = LoggingMode.InMemory;
+                    loggingMode = LoggingMode.Program;
                 }
 
                 // this parameter is used by shellex to start the app after first installation
@@ -901,7 +901,7 @@ namespace SmartDriveSync
                 else if (argument.Equals("/firstrun", StringComparison.OrdinalIgnoreCase))
                 {
                     installationState = InstallationState.IsFirstRun;
-                    loggingMode = LoggingMode.InMemory;
+                    loggingMode = LoggingMode.Program;
                 }
             }
         }

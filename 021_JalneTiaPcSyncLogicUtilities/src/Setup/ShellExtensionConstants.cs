@@ -1,5 +1,7 @@
 namespace JalneTia.PcSync.Logic.Utilities.Setup
 {
+    using System.Collections.Generic;
+
     public static class ShellExtensionConstants
     {
         public const string ShellExtensionSubdir = "ShellExtension";
@@ -30,6 +32,17 @@ namespace JalneTia.PcSync.Logic.Utilities.Setup
         public const string DisplayNameIconOverlayHandlerSyncing = DisplayNamePrefix + "2";
         public const string DisplayNameIconOverlayHandlerError = DisplayNamePrefix + "3";
         public const string DisplayNameIconOverlayHandlerInfo = DisplayNamePrefix + "4";
+
+        /// <summary>
+        /// The four overlay handlers: COM class id and display name.
+        /// </summary>
+        public static readonly IDictionary<string, string> IconOverlayHandlers = new Dictionary<string, string>
+        {
+            { GuidIconOverlayHandlerInsync, DisplayNameIconOverlayHandlerInsync },
+            { GuidIconOverlayHandlerSyncing, DisplayNameIconOverlayHandlerSyncing },
+            { GuidIconOverlayHandlerError, DisplayNameIconOverlayHandlerError },
+            { GuidIconOverlayHandlerInfo, DisplayNameIconOverlayHandlerInfo }
+        };
 
         public const string BaseKeySoftware = @"HKEY_LOCAL_MACHINE\SOFTWARE";
         /// <summary>

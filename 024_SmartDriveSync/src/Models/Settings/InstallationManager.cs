@@ -268,7 +268,7 @@ namespace SmartDriveSync.Models.Settings
 
         public void AddRefCountingForExtendedFeatures()
         {
-            extraSetupRunner.Run(ExtraSetupMode.RefCounterOnly);
+            extraSetupRunner.Run(ExtraSetupMode.Program);
         }
 
         public bool IsExtendedFeaturesInstallationRequired()
