@@ -213,8 +213,8 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
                 this.abortForwarder.ThrowExceptionIfAborted(context);
 
                 string sourceResourceRequestUri = this.restFs.FsResource.GetUriByResourceId(sourceResource.Id);
-                // A destination of type Share needs the alias endpoint. All other destinations use
-                // the plain children move endpoint.
+                // A destination that is an alias container needs the alias endpoint. All other
+                // destinations use the plain children move endpoint.
                 Communication.RestFs.Resources.IFsResource requestControl = destinationParentResource.Type == ResourceType.Aliascontainer 
                     ? this.restFs.FsResourceAliasChildrenMove 
                     : this.restFs.FsResourceChildrenMove;

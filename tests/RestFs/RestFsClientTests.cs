@@ -14,6 +14,8 @@ namespace Tests.RestFs
     using JalneTia.Communication.RestFs.Session;
     using JalneTia.PcSync.Logic.Sync.Common.Contracts.Exceptions;
     using JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts;
+    using JalneTia.PcSync.Logic.Utilities.FileSystem;
+    using JalneTia.PcSync.Logic.Utilities.Json;
     using Newtonsoft.Json.Linq;
     using Xunit;
 
@@ -92,7 +94,7 @@ namespace Tests.RestFs
             {
                 IRestFs restFs = standIn.ConnectWithStorage();
                 var listener = new RecordingListener();
-                var files = new FileHttpClient(restFs.Context, new TestCdashComputer(), new RestFsResponseParser(new TestJsonService()), listener);
+                var files = new FileHttpClient(restFs.Context, new FileCdashComputer(), new RestFsResponseParser(new JsonService()), listener);
                 string localPath = Path.Combine(standIn.Folder, "local.bin");
                 byte[] content = Enumerable.Range(0, 200000).Select(i => (byte)(i * 7)).ToArray();
                 File.WriteAllBytes(localPath, content);

@@ -5,7 +5,6 @@ namespace Tests.RestFs
     using System.IO;
     using System.Net;
     using System.Net.Sockets;
-    using System.Security.Cryptography;
     using System.Threading;
     using CloudServer;
     using JalneTia.Communication.RestFs;
@@ -15,8 +14,7 @@ namespace Tests.RestFs
     using JalneTia.Communication.RestFs.Session;
     using JalneTia.Communication.RestFs.TrafficControl;
     using JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts;
-    using JalneTia.PcSync.Logic.Utilities.Contracts.FileSystem;
-    using JalneTia.PcSync.Logic.Utilities.Contracts.Json;
+    using JalneTia.PcSync.Logic.Utilities.Json;
     using Newtonsoft.Json;
     using SharedCode.Interfaces;
 
@@ -65,7 +63,7 @@ namespace Tests.RestFs
         internal IRestFs Connect(IRestFsContext context, ITrackingService tracking = null)
         {
             var trafficController = new TrafficController(new TrafficInterval(200, 8), tracking ?? new RecordingTracking());
-            return RestFsConfigurator.Configure(context, new RestFsResponseParser(new TestJsonService()), trafficController);
+            return RestFsConfigurator.Configure(context, new RestFsResponseParser(new JsonService()), trafficController);
         }
 
         /// <summary>
@@ -97,38 +95,6 @@ namespace Tests.RestFs
         {
             this.Server.Dispose();
             Directory.Delete(this.Folder, true);
-        }
-    }
-
-    /// <summary>
-    /// JSON parsing on Newtonsoft.Json, standing in for the utilities' JsonService, which is not in
-    /// the build yet.
-    /// </summary>
-    internal sealed class TestJsonService : IJsonService
-    {
-        public T ParseJson<T>(string json) where T : class => JsonConvert.DeserializeObject<T>(json);
-
-        public bool CreateJsonFile<T>(string fileFullPath, T objectToSerialize) => throw new NotSupportedException();
-
-        public T ParseJsonFile<T>(string fileFullPath) where T : class => throw new NotSupportedException();
-
-        public string CreateJson<T>(T objectToSerialize) => throw new NotSupportedException();
-
-        public string CreateJson<T>(T objectToSerialize, bool indent, bool ignoreNullValue) => throw new NotSupportedException();
-    }
-
-    /// <summary>
-    /// SHA-256 of the file, standing in for the utilities' FileCdashComputer, which is not in the
-    /// build yet.
-    /// </summary>
-    internal sealed class TestCdashComputer : IFileCdashComputer
-    {
-        public Cdash ComputeCdash(string localFilePath, CancellationToken cancellationToken)
-        {
-            using (var sha256 = SHA256.Create())
-            {
-                return new Cdash(sha256.ComputeHash(File.ReadAllBytes(localFilePath)));
-            }
         }
     }
 

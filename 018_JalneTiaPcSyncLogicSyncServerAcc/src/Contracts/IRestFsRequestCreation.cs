@@ -6,6 +6,8 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts
     using JalneTia.Communication.RestFs.Request;
     using JalneTia.PcSync.Logic.Sync.Common.Contracts;
 
+    using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
+
     /// <summary>
     /// Builds the RestFs requests used for server access. Every method is marked Pure, which
     /// declares that building a request changes no visible state, so callers may create requests
