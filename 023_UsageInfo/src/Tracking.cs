@@ -18,11 +18,6 @@ namespace UsageInfo
         #region constants
 
         /// <summary>
-        /// Naked tracking URL.
-        /// </summary>
-        private const string TrackingUrlPrefix = "https://wa.tracking.example/brand/uas-de/s";
-
-        /// <summary>
         /// Max length of tracking queue.
         /// </summary>
         private const int MaxTrackingQueuesize = 100;
@@ -92,8 +87,9 @@ namespace UsageInfo
         /// Production code uses a TrackingSender object, via a MEF import.
         /// Test code uses a mock for the ITrackingSender its constructor.</param>
         /// <param name="application">Application object that holds the running program application version.</param>
+        /// <param name="programConfiguration">The program configuration that holds the tracking URL.</param>
         /// <param name="errorTrackingCollectionIntervalInMinutes">interval in minutes to collect error events and send a tracking event with the error counts.</param>
-        public Tracking(IBranding branding, ITrackingSender trackingSender, IApplication application, int errorTrackingCollectionIntervalInMinutes)
+        public Tracking(IBranding branding, ITrackingSender trackingSender, IApplication application, IProgramConfiguration programConfiguration, int errorTrackingCollectionIntervalInMinutes)
         {
             if (branding == null)
             {
@@ -110,6 +106,11 @@ namespace UsageInfo
                 throw new ArgumentNullException("application");
             }
 
+            if (programConfiguration == null)
+            {
+                throw new ArgumentNullException("programConfiguration");
+            }
+
             this.IsEnqueuingStopped = false;
 
             // The capacity only presizes the queue; the cap of 100 is enforced in
@@ -119,6 +120,7 @@ namespace UsageInfo
             this.trackingSender = trackingSender;
 
             Version = application.ProductVersion;
+            TrackingUrlPrefix = programConfiguration.TrackingUrl;
             AccountNameSuffix = branding.GetBrandingValue<string>("AccountNameSuffix");
             Brand = branding.GetBrandingValue<string>("TrackingBrand");
 
@@ -129,6 +131,12 @@ namespace UsageInfo
         #endregion
 
         #region properties
+        /// <summary>
+        /// Gets or sets the naked tracking URL.
+        /// </summary>
+        private string TrackingUrlPrefix
+        { get; set; }
+
         /// <summary>
         /// Gets or sets the brand Alias.
         /// </summary>
@@ -438,8 +446,14 @@ namespace UsageInfo
                     if (queueEmpty)
                     {
                         // Signalled after SendRequest returns, so Exit waits for the last request,
-                        // not just the dequeue.
-                        MreAllHandled.Set();
+                        // not just the dequeue; a url enqueued during the send keeps it reset.
+                        lock (this.lockQueue)
+                        {
+                            if (this.trackingQueue.Count == 0)
+                            {
+                                MreAllHandled.Set();
+                            }
+                        }
 
                         if (isEnqueuingStopped)
                         {

@@ -29,6 +29,7 @@ namespace CloudServer
             Directory.CreateDirectory(dataFolder);
             this.AddLoginRoutes();
             this.AddRestFsRoutes();
+            this.AddUpdateRoutes();
         }
 
         public string BaseUri { get; }

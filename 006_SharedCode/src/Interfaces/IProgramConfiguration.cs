@@ -21,6 +21,7 @@ namespace SharedCode.Interfaces
         /// </summary>
         int UpdateCheckInterval { get; }
         string UpdateBaseUrl { get; }
+        string TrackingUrl { get; }
         bool IsSetSysTrayIconEnabled { get; }
         bool IsShellExtensionPipeEnabled { get; }
         bool IsInstalledProductFound { get; }

@@ -31,6 +31,7 @@ namespace SmartDriveSync.Models.Settings
         private const string RegnameDebugRestFsShareUriFormat = "Debug_RestFsShareUriFormat";
 
         private const string RegnameDebugUpdateBaseUrl = "Debug_UpdateBaseUrl";
+        private const string RegnameDebugTrackingUrl = "Debug_TrackingUrl";
         private const string RegnameUpdateCheckInterval = "UpdateCheckInterval";
         private const string RegNameSetSysTrayIconEnabled = "SetSysTrayIconEnabled";
         private const string RegNameShellExtensionPipeEnabled = "ShellExtensionPipeEnabled";
@@ -84,6 +85,7 @@ namespace SmartDriveSync.Models.Settings
                 Logger.Debug("update base url: " + UpdateBaseUrl);
                 // Default is 3,600,000 ms, which is one hour.
                 UpdateCheckInterval = SystemRegistry.GetIntValue(registryKey, RegnameUpdateCheckInterval, 3600000);
+                TrackingUrl = SystemRegistry.GetStringValue(registryKey, RegnameDebugTrackingUrl, this.branding.GetBrandingValue<string>("TrackingUrl"));
                 registryKey.Close();
             }
 
@@ -127,6 +129,7 @@ namespace SmartDriveSync.Models.Settings
         public string UpdatePackageFolderPath { get; }
         public int UpdateCheckInterval { get; }
         public string UpdateBaseUrl { get; }
+        public string TrackingUrl { get; }
         public bool IsSetSysTrayIconEnabled { get; }
         public bool IsShellExtensionPipeEnabled { get; }
         public bool IsInstalledProductFound { get; }
