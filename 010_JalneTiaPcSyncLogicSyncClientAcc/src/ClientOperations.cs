@@ -558,7 +558,7 @@ namespace JalneTia.PcSync.Logic.Sync.ClientAccess
                 fileItem.Clear(); // client file system modification happened, now clear our dl data
 
                 // notify native fs
-                var fileDownsyncInfo = new FileDownsyncInfo(fileInfo.Name, FileDownsyncInfo.SyncResult.CREATED);
+                var fileDownsyncInfo = new FileDownsyncInfo(fileInfo.Name, FileDownsyncInfo.SyncResult.Added);
                 this.fileDownsyncListener.FileDownsynced(fileDownsyncInfo);
             }
             catch (Exception ex)
@@ -613,7 +613,7 @@ namespace JalneTia.PcSync.Logic.Sync.ClientAccess
                 fileItem.Clear(); // client file system modification happened, now clear our dl data
 
                 // notify native fs
-                var fileDownsyncInfo = new FileDownsyncInfo(fileInfo.Name, FileDownsyncInfo.SyncResult.CHANGED);
+                var fileDownsyncInfo = new FileDownsyncInfo(fileInfo.Name, FileDownsyncInfo.SyncResult.Replaced);
                 this.fileDownsyncListener.FileDownsynced(fileDownsyncInfo);
             }
             catch (Exception ex)

@@ -306,7 +306,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core
                 IJoinedNode rootNode = syncWorkerData.RootNode;
                 IJoinedData data = rootNode.Data;
                 data = data.SetClientScanNode(clientTreeSnapshot.RootNode);
-                data = data.SetWorkflowState(WorkflowState.Init);
+                data = data.SetWorkflowState(WorkflowState.ScanUnverified);
                 syncWorkerData.RootNode = rootNode.SetData(data);
             }
         }
@@ -327,7 +327,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core
                 IJoinedNode rootNode = syncWorkerData.RootNode;
                 IJoinedData data = rootNode.Data;
                 data = data.SetServerScanNode(serverTreeSnapshot.RootNode);
-                data = data.SetWorkflowState(WorkflowState.Init);
+                data = data.SetWorkflowState(WorkflowState.ScanUnverified);
                 syncWorkerData.RootNode = rootNode.SetData(data);
             }
         }

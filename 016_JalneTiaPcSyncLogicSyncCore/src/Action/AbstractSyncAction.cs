@@ -46,12 +46,12 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 		/// </summary>
 		public virtual SyncPhase SyncPhase
 		{
-			get { return SyncPhase.COMPLETE; }
+			get { return SyncPhase.Other; }
 		}
 
 		public virtual FileReuseFlags FileReuseFlags
 		{
-			get { return FileReuseFlags.Nothing; }
+			get { return FileReuseFlags.None; }
 		}
 
 		public virtual int TransferFileCount
@@ -87,7 +87,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			string etag = joinedTreePath.GetClientScanNodeData().Etag;
 
 			syncActionParams.ClientOperations.MoveDirectoryToTrashIfNotChanged(syncActionParams.Context, clientNodePath, etag);
-			return new SyncActionResult(null, WorkflowState.POST_HANDLED);
+			return new SyncActionResult(null, WorkflowState.FutureRescanRequested);
 		}
 
 		/// <summary>
@@ -101,7 +101,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			string etag = joinedTreePath.GetClientScanNodeData().Etag;
 
 			syncActionParams.ClientOperations.MoveFileToTrashIfNotChanged(syncActionParams.Context, clientNodePath, etag);
-			return new SyncActionResult(null, WorkflowState.HANDLED);
+			return new SyncActionResult(null, WorkflowState.FutureRescanRequested);
 		}
 
 		protected SyncActionResult MoveServerResourceToTrash(SyncActionParams syncActionParams)
@@ -115,7 +115,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			// Only a FILE resource is HANDLED here; any other resource type is treated like a
 			// directory and left POST_HANDLED.
 			WorkflowState workflowState = (resource.Type == ResourceType.File) ? 
-				WorkflowState.HANDLED : WorkflowState.POST_HANDLED;
+				WorkflowState.FutureRescanRequested : WorkflowState.FutureRescanRequested;
 			return new SyncActionResult(null, workflowState);
 		}
 
@@ -132,7 +132,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 
 			// Update Archive and WorkflowState. Note that the directory is postHandled as its descendants
 			// have yet to change.
-			return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.POST_HANDLED);
+			return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.FutureRescanRequested);
 		}
 
 		protected SyncActionResult CreateServerDirectory(SyncActionParams syncActionParams)
@@ -149,7 +149,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 
 			// Update Archive and WorkflowState. Note that the directory is postHandled as its descendants
 			// have yet to change.
-			return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.POST_HANDLED);
+			return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.FutureRescanRequested);
 		}
 
 		/// <summary>
@@ -184,7 +184,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			int maxLength = 249 - parentPathLength;
 			syncActionParams.ClientOperations.AutoRenameFileIfNotChanged(syncActionParams.Context, clientNodePath, etag, name, occupiedKeys, maxLength);
 			// Clear PostData
-			return new SyncActionResult(null, WorkflowState.POST_HANDLED);
+			return new SyncActionResult(null, WorkflowState.FutureRescanRequested);
 		}
 
 		/// <summary>
@@ -214,7 +214,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			int maxLength = 249 - parentPathLength;
 			syncActionParams.ServerOperations.AutoRenameFileIfNotChanged(syncActionParams.Context, resource, metaEtag, name, occupiedKeys, maxLength);
 			// Clear PostData
-			return new SyncActionResult(null, WorkflowState.POST_HANDLED);
+			return new SyncActionResult(null, WorkflowState.FutureRescanRequested);
 		}
 
 		/// <summary>
@@ -237,7 +237,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			syncActionParams.ClientOperations.LoadFileFromDownloadAreaIfDestinationFileMissing(syncActionParams.Context, clientNodePath, serverScanNodeData.ContentEtag, serverScanNodeData.CreatedTime, serverScanNodeData.LastModifiedTime);
 
 			// Update Archive, WorkflowState and PostData
-			return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, cdash64, serverScanNodeData.Size), WorkflowState.HANDLED);
+			return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, cdash64, serverScanNodeData.Size), WorkflowState.FutureRescanRequested);
 		}
 
 		/// <summary>
@@ -261,7 +261,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			syncActionParams.ClientOperations.LoadFileFromDownloadAreaIfDestinationFileNotChanged(syncActionParams.Context, clientNodePath, clientEtag, serverScanNodeData.ContentEtag, serverScanNodeData.CreatedTime, serverScanNodeData.LastModifiedTime);
 
 			// Update Archive, WorkflowState and PostData
-			return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, cdash64, serverScanNodeData.Size), WorkflowState.HANDLED);
+			return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, cdash64, serverScanNodeData.Size), WorkflowState.FutureRescanRequested);
 		}
 
 		/// <summary>
@@ -287,7 +287,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			if (oldCdash64.Equals(newCdash64))
 			{
 				syncActionParams.ClientOperations.ClearFileFromDownloadArea(serverScanNodeData.ContentEtag);
-				return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, oldCdash64, clientScanNodeData.Size), WorkflowState.SCHEDULED);
+				return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, oldCdash64, clientScanNodeData.Size), WorkflowState.UseSyncAction);
 			}
 
 			string clientEtag = clientScanNodeData.Etag;
@@ -313,7 +313,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			syncActionParams.ClientOperations.LoadFileFromDownloadAreaIfDestinationFileMissing(syncActionParams.Context, parentClientNodePath, serverScanNodeData.ContentEtag, serverScanNodeData.CreatedTime, serverScanNodeData.LastModifiedTime);
 			// Both files now exist, so the node is POST_HANDLED and its record describes the
 			// downloaded content.
-			return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, newCdash64, serverScanNodeData.Size), WorkflowState.POST_HANDLED);
+			return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, newCdash64, serverScanNodeData.Size), WorkflowState.FutureRescanRequested);
 		}
 
 		/// <summary>
@@ -335,7 +335,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			return new SyncActionResult(ArchiveData.GetFileInstance(
 				syncActionParams.ServerOperations.UploadFileFromTransferAreaIfDestinationFileMissing(
 					syncActionParams.Context, parentResource, clientScanNodeData.Name, transferPath, clientScanNodeData.Name, clientScanNodeData.CreatedTime, clientScanNodeData.LastModifiedTime
-				).ContentEtag, clientScanNodeData.Cdash64, clientScanNodeData.Size), WorkflowState.HANDLED);
+				).ContentEtag, clientScanNodeData.Cdash64, clientScanNodeData.Size), WorkflowState.FutureRescanRequested);
 		}
 
 		/// <summary>
@@ -357,7 +357,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			return new SyncActionResult(ArchiveData.GetFileInstance(
 				syncActionParams.ServerOperations.UploadFileFromTransferAreaIfDestinationFileNotChanged(
 					syncActionParams.Context, resource, metaEtag, clientScanNodeData.Name, transferPath, clientScanNodeData.CreatedTime, clientScanNodeData.LastModifiedTime
-				).ContentEtag, clientScanNodeData.Cdash64, clientScanNodeData.Size), WorkflowState.HANDLED);
+				).ContentEtag, clientScanNodeData.Cdash64, clientScanNodeData.Size), WorkflowState.FutureRescanRequested);
 		}
 	}
 }

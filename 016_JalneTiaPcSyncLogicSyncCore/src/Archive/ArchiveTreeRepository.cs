@@ -82,7 +82,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Archive
         /// </summary>
         private static IJoinedNode GetDefaultTree()
         {
-            return new JoinedNode(new JoinedData().SetName(string.Empty).SetWorkflowState(WorkflowState.Unfinished));
+            return new JoinedNode(new JoinedData().SetName(string.Empty).SetWorkflowState(WorkflowState.ScanUnverified));
         }
 
         /// <summary>

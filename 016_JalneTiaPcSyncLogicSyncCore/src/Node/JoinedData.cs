@@ -23,7 +23,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Node
             ServerScanNode = null;
             // New data starts Unverified, so the digest marks it with distance 0 until a workflow
             // sets another state.
-            WorkflowState = WorkflowState.Unverified;
+            WorkflowState = WorkflowState.ScanUnverified;
         }
 
         public string Key { get { return Name; } }

@@ -20,14 +20,14 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Node
             var isServerScanNodeSubtreeExcluded = (data.ServerScanNode != null) && (ServerScanDataExclusionState.Explicitly == data.ServerScanNode.TotalDigest.ExclusionState);
             // An Unverified node has distance 0 itself; otherwise it inherits the children's
             // distance, for example 2 when the nearest unverified grandchild is two levels down.
-            DistanceToUnverifiedNode = (data.WorkflowState != WorkflowState.Unverified) ? (isServerScanNodeSubtreeExcluded ? null : digestOverChildNodes.DistanceToUnverifiedNode) : (uint?) 0u;
+            DistanceToUnverifiedNode = (data.WorkflowState != WorkflowState.ScanUnverified) ? (isServerScanNodeSubtreeExcluded ? null : digestOverChildNodes.DistanceToUnverifiedNode) : (uint?) 0u;
             DistanceToRequiredSyncAction = digestOverChildNodes.DistanceToRequiredSyncAction;
             DistanceToArchiveRework = digestOverChildNodes.DistanceToArchiveRework;
             DistanceToDirectoryPrepare = digestOverChildNodes.DistanceToDirectoryPrepare;
 
             HasNestedAdditionsOrModifications = digestOverChildNodes.HasNestedAdditionsOrModifications;
-            HasNestedFutureRescanRequest = digestOverChildNodes.HasNestedFutureRescanRequest || (data.WorkflowState == WorkflowState.RescanWithDelay);
-            HasNestedImmediateRescanRequest = digestOverChildNodes.HasNestedImmediateRescanRequest || (data.WorkflowState == WorkflowState.RescanWithoutDelay);
+            HasNestedFutureRescanRequest = digestOverChildNodes.HasNestedFutureRescanRequest || (data.WorkflowState == WorkflowState.FutureRescanRequested);
+            HasNestedImmediateRescanRequest = digestOverChildNodes.HasNestedImmediateRescanRequest || (data.WorkflowState == WorkflowState.ImmediateRescanRequested);
 
             FileCount = digestOverChildNodes.FileCount;
             FileBytes = digestOverChildNodes.FileBytes;
@@ -35,14 +35,14 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Node
             FileReuseClientDestinationCount = digestOverChildNodes.FileReuseClientDestinationCount;
             FileReuseServerSourceCount = digestOverChildNodes.FileReuseServerSourceCount;
             FileReuseServerDestinationCount = digestOverChildNodes.FileReuseServerDestinationCount;
-            SyncStatus = FileSystemItemSyncStatus.InSync != digestOverChildNodes.SyncStatus ? FileSystemItemSyncStatus.NeedsSync : FileSystemItemSyncStatus.InSync;
+            SyncStatus = FileSystemItemSyncStatus.Insync != digestOverChildNodes.SyncStatus ? FileSystemItemSyncStatus.Syncing : FileSystemItemSyncStatus.Insync;
 
             SyncAction = null;
 
             // An action is only computed once the node is Ready and nothing below is still
             // unverified, because the matrix depends on the children's
             // HasNestedAdditionsOrModifications.
-            if ((data.WorkflowState == WorkflowState.Ready) && !DistanceToUnverifiedNode.HasValue)
+            if ((data.WorkflowState == WorkflowState.UseSyncAction) && !DistanceToUnverifiedNode.HasValue)
             {
                 var matrix = new SyncMatrix(data.ArchiveData, data.ClientScanNode, data.ServerScanNode, digestOverChildNodes.HasNestedAdditionsOrModifications);
                 SyncAction = matrix.CreateAction();
@@ -55,23 +55,23 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Node
                     // files and 10 bytes plus an action moving 1 file of 5 bytes give 4 and 15.
                     FileCount += SyncAction.TransferFileCount;
                     FileBytes += SyncAction.TransferFileBytes;
-                    if ((SyncAction.FileReuseFlags & FileReuseFlags.FromClient) != FileReuseFlags.None)
+                    if ((SyncAction.FileReuseFlags & FileReuseFlags.ClientSource) != FileReuseFlags.None)
                     {
                         ++FileReuseClientSourceCount;
                     }
-                    if ((SyncAction.FileReuseFlags & FileReuseFlags.ToClient) != FileReuseFlags.None)
+                    if ((SyncAction.FileReuseFlags & FileReuseFlags.ClientDestination) != FileReuseFlags.None)
                     {
                         ++FileReuseClientDestinationCount;
                     }
-                    if ((SyncAction.FileReuseFlags & FileReuseFlags.FromServer) != FileReuseFlags.None)
+                    if ((SyncAction.FileReuseFlags & FileReuseFlags.ServerSource) != FileReuseFlags.None)
                     {
                         ++FileReuseServerSourceCount;
                     }
-                    if ((SyncAction.FileReuseFlags & FileReuseFlags.ToServer) != FileReuseFlags.None)
+                    if ((SyncAction.FileReuseFlags & FileReuseFlags.ServerDestination) != FileReuseFlags.None)
                     {
                         ++FileReuseServerDestinationCount;
                     }
-                    SyncStatus = FileSystemItemSyncStatus.NeedsSync;
+                    SyncStatus = FileSystemItemSyncStatus.Syncing;
                 }
 
                 if (SyncAction.SyncPhase == SyncPhase.ArchiveRework)
@@ -96,7 +96,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Node
         /// </summary>
         public JoinedDigest(IEnumerable<IJoinedDigest> childNodeTotalDigestValues)
         {
-            SyncStatus = FileSystemItemSyncStatus.InSync;
+            SyncStatus = FileSystemItemSyncStatus.Insync;
             foreach (var childNodeTotalDigestValue in childNodeTotalDigestValues)
             {
                 // A null child distance means no target in that subtree and is skipped rather than
@@ -138,9 +138,9 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Node
                 FileReuseClientDestinationCount += childNodeTotalDigestValue.FileReuseClientDestinationCount;
                 FileReuseServerSourceCount += childNodeTotalDigestValue.FileReuseServerSourceCount;
                 FileReuseServerDestinationCount += childNodeTotalDigestValue.FileReuseServerDestinationCount;
-                if (FileSystemItemSyncStatus.InSync != childNodeTotalDigestValue.SyncStatus)
+                if (FileSystemItemSyncStatus.Insync != childNodeTotalDigestValue.SyncStatus)
                 {
-                    SyncStatus = FileSystemItemSyncStatus.NeedsSync;
+                    SyncStatus = FileSystemItemSyncStatus.Syncing;
                 }
             }
 

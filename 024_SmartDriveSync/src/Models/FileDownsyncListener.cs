@@ -67,7 +67,7 @@ namespace SmartDriveSync.Models
             {
                 this.latestInfo = info;
 
-                if (info.Result == FileDownsyncInfo.SyncResult.FileAdded)
+                if (info.Result == FileDownsyncInfo.SyncResult.Added)
                 {
                     this.addedCount++;
                 }

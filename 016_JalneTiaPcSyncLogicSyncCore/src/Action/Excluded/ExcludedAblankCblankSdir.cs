@@ -28,7 +28,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Excluded
         public override SyncPhase SyncPhase
         {
             // NO_SYNC_ACTION makes the scheduler skip this node, so Sync is not expected to run.
-            get { return SyncPhase.NO_SYNC_ACTION; }
+            get { return SyncPhase.None; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)

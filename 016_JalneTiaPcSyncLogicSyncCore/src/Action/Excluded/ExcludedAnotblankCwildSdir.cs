@@ -30,14 +30,14 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Excluded
         public override SyncPhase SyncPhase
         {
             // Grouped with the server recovery actions, so no transfer happens.
-            get { return SyncPhase.SERVER_CDASH64_RECOVERY; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
         {
             Logger.Debug("+++");
             // A null entry removes the archive record for the excluded path.
-            return new SyncActionResult(null, WorkflowState.SYNCED);
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
 
         public override SyncPhase SyncPhase
         {
-            get { return SyncPhase.InitialRemoving; }
+            get { return SyncPhase.None; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)

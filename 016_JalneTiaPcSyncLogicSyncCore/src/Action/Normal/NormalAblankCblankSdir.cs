@@ -26,7 +26,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         {
             // Runs in folder propagation so the folder exists before any file actions inside it
             // run.
-            get { return SyncPhase.DirPropagation; }
+            get { return SyncPhase.DirectoryPrepare; }
         }
 
         public override bool IsAdditionOrModification

@@ -27,7 +27,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         public override FileReuseFlags FileReuseFlags
         {
             // Asks that the existing remote file be kept as the source for the download.
-            get { return FileReuseFlags.KeepOldServerFile; }
+            get { return FileReuseFlags.ClientDestination; }
         }
 
         public override int TransferFileCount

@@ -26,7 +26,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         public override SyncPhase SyncPhase
         {
             // Runs in folder propagation so the remote folder exists before uploads into it.
-            get { return SyncPhase.DirPropagation; }
+            get { return SyncPhase.DirectoryPrepare; }
         }
 
         public override bool IsAdditionOrModification

@@ -25,14 +25,14 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
 
         public override SyncPhase SyncPhase
         {
-            get { return SyncPhase.FilePropagation; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
         {
             Logger.Debug("+++");
             // Records a folder entry in the archive, since both sides already match.
-            return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.ItemizedDone);
+            return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.UseSyncAction);
         }
     }
 }

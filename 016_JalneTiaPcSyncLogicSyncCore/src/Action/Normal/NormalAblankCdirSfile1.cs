@@ -27,7 +27,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         public override SyncPhase SyncPhase
         {
             // Runs in folder propagation so the rename is done before the folder is propagated.
-            get { return SyncPhase.DirPropagation; }
+            get { return SyncPhase.DirectoryPrepare; }
         }
 
         public override int TransferFileCount

@@ -26,7 +26,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         public override FileReuseFlags FileReuseFlags
         {
             // Asks that the existing local file be kept as the upload source.
-            get { return FileReuseFlags.KeepOldClientFile; }
+            get { return FileReuseFlags.ServerDestination; }
         }
 
         public override int TransferFileCount

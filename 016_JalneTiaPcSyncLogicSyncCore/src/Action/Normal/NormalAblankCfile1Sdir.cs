@@ -26,7 +26,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         public override SyncPhase SyncPhase
         {
             // Runs in folder propagation so the local name is freed before the folder arrives.
-            get { return SyncPhase.DirPropagation; }
+            get { return SyncPhase.DirectoryPrepare; }
 
         }
 

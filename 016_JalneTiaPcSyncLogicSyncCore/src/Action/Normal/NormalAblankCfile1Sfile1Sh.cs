@@ -26,7 +26,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
 
         public override SyncPhase SyncPhase
         {
-            get { return SyncPhase.FilePropagation; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
@@ -36,7 +36,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             // content means the local and remote values agree.
             return new SyncActionResult(ArchiveData.GetFileInstance(((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Cdash64,
                 ((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Cdash64, ((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Size),
-                WorkflowState.ItemizedDone);
+                WorkflowState.UseSyncAction);
         }
     }
 }

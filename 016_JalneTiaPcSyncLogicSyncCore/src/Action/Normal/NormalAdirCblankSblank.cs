@@ -24,14 +24,14 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
 
         public override SyncPhase SyncPhase
         {
-            get { return SyncPhase.FilePropagation; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
         {
             Logger.Debug("+++");
             // A null archive entry is returned, so the item is forgotten.
-            return new SyncActionResult(null, WorkflowState.ItemizedDone);
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             // With nested additions or modifications, the folder is recreated locally so that new
             // content inside it is kept. Otherwise the deletion is sent to the remote side late,
             // in final removing.
-            get { return HasNestedAdditionsOrModifications ? SyncPhase.DirPropagation : SyncPhase.FinalRemoving; }
+            get { return HasNestedAdditionsOrModifications ? SyncPhase.DirectoryPrepare : SyncPhase.Other; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)

@@ -25,7 +25,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
 
         public override SyncPhase SyncPhase
         {
-            get { return SyncPhase.FilePropagation; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
@@ -33,7 +33,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
             // A null archive entry is returned and the remote file is left untouched by this
             // action.
-            return new SyncActionResult(null, WorkflowState.ItemizedDone);
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);
         }
     }
 }

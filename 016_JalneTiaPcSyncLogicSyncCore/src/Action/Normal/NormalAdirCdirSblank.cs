@@ -36,10 +36,10 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
                 // Presync or trash the client directory in Presync.
                 if (HasNestedAdditionsOrModifications)
                 {
-                    return SyncPhase.Presync;
+                    return SyncPhase.DirectoryPrepare;
                 }
 
-                return SyncPhase.Uripsync;
+                return SyncPhase.Other;
             }
         }
         

@@ -36,10 +36,10 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
                 // rename, Uripsync with trashing the client directory.
                 if (HasNestedAdditionsOrModifications)
                 {
-                    return SyncPhase.Presync;
+                    return SyncPhase.DirectoryPrepare;
                 }
 
-                return SyncPhase.Uripsync;
+                return SyncPhase.Other;
             }
         }
         

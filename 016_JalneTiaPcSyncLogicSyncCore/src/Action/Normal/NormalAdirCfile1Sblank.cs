@@ -31,7 +31,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             {
                 // Noop means this state is left alone; Sync only reports the node as finished
                 // without touching client or server.
-                return SyncPhase.Noop;
+                return SyncPhase.ArchiveRework;
             }
         }
         
@@ -41,7 +41,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
             
             // A null result with Finished records no new archive entry for this node.
-            return new SyncActionResult(null, WorkflowState.Finished);            
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);            
         }
     }
 }

@@ -36,10 +36,10 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
                 // with trashing the server directory.
                 if (HasNestedAdditionsOrModifications)
                 {
-                    return SyncPhase.Presync;
+                    return SyncPhase.DirectoryPrepare;
                 }
 
-                return SyncPhase.Uripsync;
+                return SyncPhase.Other;
             }
         }
         

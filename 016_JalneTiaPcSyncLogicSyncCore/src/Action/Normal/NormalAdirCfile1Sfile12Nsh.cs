@@ -30,7 +30,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             get
             {
                 // Left unchanged; the Noop phase and the side-effect-free Sync belong together.
-                return SyncPhase.Noop;
+                return SyncPhase.ArchiveRework;
             }
         }
         
@@ -40,7 +40,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
             
             // leave them as they are. noop
-            return new SyncActionResult(null, WorkflowState.Finished);            
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);            
         }
     }
 }

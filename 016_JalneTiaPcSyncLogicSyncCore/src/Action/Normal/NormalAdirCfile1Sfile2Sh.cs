@@ -31,7 +31,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             {
                 // Both sides are left as they are; Sync must stay free of side effects to match
                 // the Noop phase.
-                return SyncPhase.Noop;
+                return SyncPhase.ArchiveRework;
             }
         }
         
@@ -41,7 +41,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
             
             // leave them as they are. noop
-            return new SyncActionResult(null, WorkflowState.Finished);            
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);            
         }
     }
 }

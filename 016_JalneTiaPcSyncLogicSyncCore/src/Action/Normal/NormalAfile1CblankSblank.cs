@@ -30,7 +30,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             get
             {
                 // Nothing is done for this state; Sync only ends the workflow.
-                return SyncPhase.Noop;
+                return SyncPhase.ArchiveRework;
             }
         }
         
@@ -40,7 +40,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
             
             // Null entry with Finished: nothing is written to the archive for this node.
-            return new SyncActionResult(null, WorkflowState.Finished);            
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);            
         }
     }
 }

@@ -30,7 +30,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             get
             {
                 // Noop even though the server state is new; the node is closed as it stands.
-                return SyncPhase.Noop;
+                return SyncPhase.ArchiveRework;
             }
         }
         
@@ -40,7 +40,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
             
             // historical: "pretend this is a new file, although it is not." That is not a problem since any regular modification works like a new file.
-            return new SyncActionResult(null, WorkflowState.Finished);            
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);            
         }
     }
 }

@@ -33,7 +33,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             {
                 // The server file is reused as a modified file; no phase is overridden here, so
                 // the base class decides when Sync runs.
-                return FileReuseFlags.UsedAsModifiedFile;
+                return FileReuseFlags.ServerSource;
             }
         }
         

@@ -30,7 +30,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             {
                 // Noop because the directory action for this path does the work; this file action
                 // does nothing.
-                return SyncPhase.Noop;
+                return SyncPhase.ArchiveRework;
             }
         }
         
@@ -40,7 +40,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
             
             // Finished with no archive entry.
-            return new SyncActionResult(null, WorkflowState.Finished);            
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);            
         }
     }
 }

@@ -35,7 +35,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             {
                 // Noop phase, yet Sync still returns an archive entry, so the archive is updated
                 // for this node without any transfer.
-                return SyncPhase.Noop;
+                return SyncPhase.ArchiveRework;
             }
         }
 
@@ -47,7 +47,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             
             // historical: dummy uri for subsequent syncs, null meaning create (uri is needed for subsequent syncs)
             // This is introduced to be compatible to the directory operation where empty directories have to be created at PSC as well.
-            return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.Finished);            
+            return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.UseSyncAction);            
         }
     }
 }

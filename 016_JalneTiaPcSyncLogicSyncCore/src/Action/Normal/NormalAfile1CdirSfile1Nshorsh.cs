@@ -31,7 +31,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             get
             {
                 // Presync so the server file is cleared before the client file is sent as new.
-                return SyncPhase.Presync;
+                return SyncPhase.DirectoryPrepare;
             }
         }
         
@@ -44,7 +44,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             MoveServerResourceToTrash(syncActionParams);
             
             // pretend this is a new file
-            return new SyncActionResult(null, WorkflowState.Pending);            
+            return new SyncActionResult(null, WorkflowState.FutureRescanRequested);            
         }
     }
 }

@@ -30,7 +30,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             get
             {
                 // Noop; the equality already known is not reported to the server.
-                return SyncPhase.Noop;
+                return SyncPhase.ArchiveRework;
             }
         }
         
@@ -40,7 +40,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
                         
             // pretend we didn't know that Nsh is the same. We don't want to see the Nsh.
-            return new SyncActionResult(null, WorkflowState.Finished);            
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);            
         }
     }
 }

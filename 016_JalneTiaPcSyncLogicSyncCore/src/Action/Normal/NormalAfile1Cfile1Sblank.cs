@@ -33,7 +33,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             {
                 // The client file is reused as a cached file; no phase is overridden, so the base
                 // class decides when Sync runs.
-                return FileReuseFlags.UsedAsCachedFile;
+                return FileReuseFlags.ClientSource;
             }
         }
         

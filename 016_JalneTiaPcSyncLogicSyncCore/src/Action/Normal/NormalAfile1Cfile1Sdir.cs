@@ -31,7 +31,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         {
             // Runs in the client recovery phase, so it is grouped with other actions that clean up
             // the client side.
-            get { return SyncPhase.CLIENT_CDASH64_RECOVERY; }
+            get { return SyncPhase.DirectoryPrepare; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
@@ -40,7 +40,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             MoveClientFileToTrash(syncActionParams);
             // No archive entry is returned and the node is marked for resync, so the server
             // directory is picked up in a later pass.
-            return new SyncActionResult(null, WorkflowState.NEEDS_RESYNC);
+            return new SyncActionResult(null, WorkflowState.FutureRescanRequested);
         }
     }
 }

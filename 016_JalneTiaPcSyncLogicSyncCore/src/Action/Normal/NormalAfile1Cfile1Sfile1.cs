@@ -29,7 +29,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         {
             // NO_SYNC_ACTION tells the scheduler to skip this node, which is why Sync should never
             // be called.
-            get { return SyncPhase.NO_SYNC_ACTION; }
+            get { return SyncPhase.None; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)

@@ -30,7 +30,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         public override SyncPhase SyncPhase
         {
             // Belongs to the server recovery phase, where no file content is transferred.
-            get { return SyncPhase.SERVER_CDASH64_RECOVERY; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
@@ -38,7 +38,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
             // Cdash64 is passed twice, once for each side's recorded value, because both sides
             // hold the same content. Size also comes from the client.
-            return new SyncActionResult(ArchiveData.GetFileInstance(OldClientScanNode.Data.Cdash64, OldClientScanNode.Data.Cdash64, OldClientScanNode.Data.Size), WorkflowState.SYNCED);
+            return new SyncActionResult(ArchiveData.GetFileInstance(OldClientScanNode.Data.Cdash64, OldClientScanNode.Data.Cdash64, OldClientScanNode.Data.Size), WorkflowState.UseSyncAction);
         }
     }
 }

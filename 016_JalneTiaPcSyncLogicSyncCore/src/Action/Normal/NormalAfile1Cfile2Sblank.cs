@@ -29,14 +29,14 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         public override SyncPhase SyncPhase
         {
             // Grouped with the server recovery actions, which do no transfer.
-            get { return SyncPhase.SERVER_CDASH64_RECOVERY; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
         {
             Logger.Debug("+++");
             // A null archive entry means no archive record is kept for this path after the step.
-            return new SyncActionResult(null, WorkflowState.SYNCED);
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);
         }
     }
 }

@@ -30,14 +30,14 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         {
             // Runs in the server recovery phase together with the other actions that do no
             // transfer.
-            get { return SyncPhase.SERVER_CDASH64_RECOVERY; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
         {
             Logger.Debug("+++");
             // No archive entry is returned, so the archived file record is not carried forward.
-            return new SyncActionResult(null, WorkflowState.SYNCED);
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);
         }
     }
 }

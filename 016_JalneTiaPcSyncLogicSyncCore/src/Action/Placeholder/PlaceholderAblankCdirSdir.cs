@@ -37,7 +37,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
         /// </summary>
         public override SyncPhase SyncPhase
         {
-            get { return SyncPhase.WorkWithDirectories; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         #endregion
@@ -49,7 +49,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
 
             // Stores a folder record and completes right away, since the local folder already
             // exists.
-            return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.Completed);
+            return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.UseSyncAction);
         }
 
         #endregion

@@ -25,7 +25,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
         public override SyncPhase SyncPhase
         {
             // Reported as the initial removing phase even though Sync never does any work.
-            get { return SyncPhase.InitialRemoving; }
+            get { return SyncPhase.None; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)

@@ -25,7 +25,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
 
         public override SyncPhase SyncPhase
         {
-            get { return SyncPhase.FilePropagation; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
@@ -33,7 +33,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
             Logger.Debug("+++");
             // Replaces the old file entry in the archive with a folder entry, since both sides now
             // agree on a folder.
-            return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.ItemizedDone);
+            return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.UseSyncAction);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
 
         public override SyncPhase SyncPhase
         {
-            get { return SyncPhase.FilePropagation; }
+            get { return SyncPhase.ArchiveRework; }
         }
 
         public override SyncActionResult Sync(SyncActionParams syncActionParams)
@@ -32,7 +32,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
             Logger.Debug("+++");
             // A null archive entry is returned, so after this step the item is no longer recorded
             // as archived.
-            return new SyncActionResult(null, WorkflowState.ItemizedDone);
+            return new SyncActionResult(null, WorkflowState.UseSyncAction);
         }
     }
 }

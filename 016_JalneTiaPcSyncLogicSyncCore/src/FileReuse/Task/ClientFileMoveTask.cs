@@ -66,13 +66,13 @@ namespace JalneTia.PcSync.Logic.Sync.Core.FileReuse.Task
             clientOperations.MoveFileIfNotChanged(context, treePath.GetClientNodePath(), node.Etag, DestinationPath.ParentPath);
 
             // Update data
-            var newDestinationActionResult = new SyncActionResult(ArchiveData.GetFileInstance(sourceNode.Data.ArchiveData.ContentEtag, sourceNode.Data.ArchiveData.Cdash64, sourceNode.Data.ArchiveData.Size), WorkflowState.UseThisNode);
+            var newDestinationActionResult = new SyncActionResult(ArchiveData.GetFileInstance(sourceNode.Data.ArchiveData.ContentEtag, sourceNode.Data.ArchiveData.Cdash64, sourceNode.Data.ArchiveData.Size), WorkflowState.FutureRescanRequested);
             // The destination is updated before the source, so the source is removed only after
             // the new location holds its archive data.
             rootNode = ReuseListToUpdateDestinationNode(rootNode, newDestinationActionResult, destinationNodeList);
             // A null archive with DeleteThisNode removes the old location from the synced
             // snapshot.
-            var newSourceActionResult = new SyncActionResult(null, WorkflowState.DeleteThisNode);
+            var newSourceActionResult = new SyncActionResult(null, WorkflowState.FutureRescanRequested);
             rootNode = UseNewListToUpdateSourceNode(rootNode, newSourceActionResult);
 
             Logger.Debug("---");

@@ -66,11 +66,11 @@ namespace JalneTia.PcSync.Logic.Sync.Core.FileReuse.Task
             clientOperations.RenameFileIfNotChanged(context, treePath.GetClientNodePath(), sourceNode.Data.ClientScanNode.Data.Etag, destinationName);
 
             // Update data
-            var newDestinationActionResult = new SyncActionResult(ArchiveData.GetFileInstance(sourceNode.Data.ArchiveData.ContentEtag, sourceNode.Data.ArchiveData.Cdash64, sourceNode.Data.ArchiveData.Size), WorkflowState.UseThisNode);
+            var newDestinationActionResult = new SyncActionResult(ArchiveData.GetFileInstance(sourceNode.Data.ArchiveData.ContentEtag, sourceNode.Data.ArchiveData.Cdash64, sourceNode.Data.ArchiveData.Size), WorkflowState.FutureRescanRequested);
             // This must run before the source update, because each call takes the root from the
             // previous call and returns a new root.
             rootNode = ReuseListToUpdateDestinationNode(rootNode, newDestinationActionResult, destinationNodeList);
-            var newSourceActionResult = new SyncActionResult(null, WorkflowState.DeleteThisNode);
+            var newSourceActionResult = new SyncActionResult(null, WorkflowState.FutureRescanRequested);
             // The source path is then marked for deletion, so the old name does not stay in the
             // snapshot.
             rootNode = UseNewListToUpdateSourceNode(rootNode, newSourceActionResult);

@@ -71,9 +71,9 @@ namespace JalneTia.PcSync.Logic.Sync.Core.FileReuse.Task
             serverOperations.MoveResourceIfNotChanged(context, resource, node.MetaEtag, destinationResource);
 
             // Update data
-            var newDestinationActionResult = new SyncActionResult(ArchiveData.GetFileInstance(sourceNode.Data.ArchiveData.ContentEtag, sourceNode.Data.ArchiveData.Cdash64, sourceNode.Data.ArchiveData.Size), WorkflowState.UseThisNode);
+            var newDestinationActionResult = new SyncActionResult(ArchiveData.GetFileInstance(sourceNode.Data.ArchiveData.ContentEtag, sourceNode.Data.ArchiveData.Cdash64, sourceNode.Data.ArchiveData.Size), WorkflowState.FutureRescanRequested);
             rootNode = ReuseListToUpdateDestinationNode(rootNode, newDestinationActionResult, destinationNodeList);
-            var newSourceActionResult = new SyncActionResult(null, WorkflowState.DeleteThisNode);
+            var newSourceActionResult = new SyncActionResult(null, WorkflowState.FutureRescanRequested);
             // The root returned by the destination update is passed on; using the older root would
             // drop that change.
             rootNode = UseNewListToUpdateSourceNode(rootNode, newSourceActionResult);

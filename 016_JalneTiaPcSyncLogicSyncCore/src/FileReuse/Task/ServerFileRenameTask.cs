@@ -67,11 +67,11 @@ namespace JalneTia.PcSync.Logic.Sync.Core.FileReuse.Task
 
             // Update data
 
-            var newDestinationActionResult = new SyncActionResult(ArchiveData.GetFileInstance(sourceNode.Data.ArchiveData.ContentEtag, sourceNode.Data.ArchiveData.Cdash64, sourceNode.Data.ArchiveData.Size), WorkflowState.UseThisNode);
+            var newDestinationActionResult = new SyncActionResult(ArchiveData.GetFileInstance(sourceNode.Data.ArchiveData.ContentEtag, sourceNode.Data.ArchiveData.Cdash64, sourceNode.Data.ArchiveData.Size), WorkflowState.FutureRescanRequested);
             // The destination entry takes over the source's content etag, Cdash64 and size, so the
             // next pass sees no content change.
             rootNode = ReuseListToUpdateDestinationNode(rootNode, newDestinationActionResult, destinationNodeList);
-            var newSourceActionResult = new SyncActionResult(null, WorkflowState.DeleteThisNode);
+            var newSourceActionResult = new SyncActionResult(null, WorkflowState.FutureRescanRequested);
             // This runs after the destination update and uses its returned root, so the source
             // removal is kept in the same snapshot.
             rootNode = UseNewListToUpdateSourceNode(rootNode, newSourceActionResult);

@@ -41,7 +41,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Update.PathUpdater
 		/// </summary>
 		protected override IJoinedNode UpdateTargetNode(IJoinedNode oldTarget)
 		{
-			IJoinedData data = oldTarget.Data.SetWorkflowState(WorkflowState.Updating);
+			IJoinedData data = oldTarget.Data.SetWorkflowState(WorkflowState.UseSyncAction);
 			this.updatedTarget = new JoinedNode(data);
 			// Client children go in first, so the server pass can find them by the same
 			// lower-cased key and attach its own scan node to them.
@@ -51,7 +51,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Update.PathUpdater
 			if (!string.IsNullOrEmpty(this.conflictingKey))
 			{
 				this.ResolveConflict();
-				IJoinedData notValiddata = oldTarget.Data.SetWorkflowState(WorkflowState.NotValid);
+				IJoinedData notValiddata = oldTarget.Data.SetWorkflowState(WorkflowState.ImmediateRescanRequested);
 				IJoinedNode notValid = oldTarget.SetData(notValiddata);
 
 				return notValid;
@@ -116,7 +116,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Update.PathUpdater
 			{
 				string key = MapKey(childNode.Key);
 				var newChildNode = new JoinedNode(
-					new JoinedData().SetName(key).SetClientScanNode(childNode).SetWorkflowState(WorkflowState.Unverified));
+					new JoinedData().SetName(key).SetClientScanNode(childNode).SetWorkflowState(WorkflowState.ScanUnverified));
 				newChildNodes.Add(newChildNode);
 			}
 
@@ -152,7 +152,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Update.PathUpdater
 				if (joinedNode == null)
 				{
 					var newChildNode = new JoinedNode(
-						new JoinedData().SetName(key).SetWorkflowState(WorkflowState.Unverified)
+						new JoinedData().SetName(key).SetWorkflowState(WorkflowState.ScanUnverified)
 							.SetServerScanNode(childNode));
 					newChildNodes.Add(newChildNode);
 				}
@@ -208,7 +208,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Update.PathUpdater
 				data = data.SetClientScanNode(newJoinedNode.Data.ClientScanNode);
 				data = data.SetServerScanNode(newJoinedNode.Data.ServerScanNode);
 				// handle as a completely new file
-				data = data.SetWorkflowState(WorkflowState.Unverified);
+				data = data.SetWorkflowState(WorkflowState.ScanUnverified);
 				newJoinedNode = oldJoinedNode.SetData(data);
 				preservedNodes.Add(newJoinedNode);
 			}
