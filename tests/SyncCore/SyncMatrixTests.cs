@@ -9,12 +9,15 @@ using JalneTia.PcSync.Logic.Sync.Common;
 using JalneTia.PcSync.Logic.Sync.Common.Contracts;
 using JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses;
 using JalneTia.PcSync.Logic.Sync.Common.Contracts.Exceptions;
+using JalneTia.PcSync.Logic.Sync.Common.Immutable.Update.PathSelector;
 using JalneTia.PcSync.Logic.Sync.Core.Action.Excluded;
 using JalneTia.PcSync.Logic.Sync.Core.Action.Normal;
 using JalneTia.PcSync.Logic.Sync.Core.Archive;
 using JalneTia.PcSync.Logic.Sync.Core.Contracts.Action;
 using JalneTia.PcSync.Logic.Sync.Core.Contracts.Archive;
 using JalneTia.PcSync.Logic.Sync.Core.Contracts.Node;
+using JalneTia.PcSync.Logic.Sync.Core.FileReuse;
+using JalneTia.PcSync.Logic.Sync.Core.FileReuse.Update;
 using JalneTia.PcSync.Logic.Sync.Core.Node;
 using JalneTia.PcSync.Logic.Sync.Core.Update;
 using JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts;
@@ -35,7 +38,7 @@ namespace Tests.SyncCore
     {
         private readonly ScannedFolder folder = new ScannedFolder(
             "up.txt=new here", "same.txt=same", "gone-on-server.txt=gone", "server-changed.txt=old",
-            "client-changed.txt=edited", "both.txt=mine", "both-same.txt=agreed", "Excluded/x.txt=x");
+            "client-changed.txt=edited", "both.txt=mine", "both-same.txt=agreed", "Excluded/x.txt=x", "LocalDir/", "moved.txt=moved", "Dir/");
 
         private readonly List<string> serverCalls = new List<string>();
         private readonly List<string> downsynced = new List<string>();
@@ -66,8 +69,10 @@ namespace Tests.SyncCore
             Assert.Equal(ScannedFolder.Cdash("down"), downloaded.Data.ArchiveData.Cdash64);
             Assert.Equal("down", File.ReadAllText(folder.SyncPath("down.txt")));
 
-            Run(Node("NewDir", null, ServerDir("NewDir")), typeof(NormalAblankCblankSdir), SyncPhase.DirectoryPrepare, WorkflowState.FutureRescanRequested);
+            // A new folder stops the phase: what is below it waits for the rescan that shows it.
+            Run(Node("NewDir", null, ServerDir("NewDir")), typeof(NormalAblankCblankSdir), SyncPhase.DirectoryPrepare, WorkflowState.ImmediateRescanRequested);
             Assert.True(Directory.Exists(folder.SyncPath("NewDir")));
+            Run(Node("LocalDir", null, null), typeof(NormalAblankCdirSblank), SyncPhase.DirectoryPrepare, WorkflowState.ImmediateRescanRequested);
 
             Run(Node("server-changed.txt", Archive("old"), ServerFile("server-changed.txt", "new")), typeof(NormalAfile1Cfile1Sfile2Sh), SyncPhase.Other, WorkflowState.FutureRescanRequested);
             Assert.Equal("new", File.ReadAllText(folder.SyncPath("server-changed.txt")));
@@ -91,6 +96,7 @@ namespace Tests.SyncCore
             {
                 "upload up.txt into ROOT: new here",
                 "download down.txt",
+                "mkdir LocalDir in ROOT",
                 "download server-changed.txt",
                 "overwrite id-client-changed.txt meta-client-changed.txt: edited",
                 "trash id-gone-here.txt meta-gone-here.txt",
@@ -102,7 +108,7 @@ namespace Tests.SyncCore
         {
             // Different changes: the archive record goes, then the local file is renamed aside.
             var node = Run(Node("both.txt", Archive("base"), ServerFile("both.txt", "theirs")), typeof(NormalAfile1Cfile2Sfile3Sh), SyncPhase.ArchiveRework, WorkflowState.UseSyncAction);
-            Run(node, typeof(NormalAblankCfile1Sfile2Sh), SyncPhase.Other, WorkflowState.FutureRescanRequested);
+            Run(node, typeof(NormalAblankCfile1Sfile2Sh), SyncPhase.Other, WorkflowState.ImmediateRescanRequested);
             Assert.False(File.Exists(folder.SyncPath("both.txt")));
             Assert.Equal("mine", File.ReadAllText(folder.SyncPath("both (1).txt")));
 
@@ -123,10 +129,32 @@ namespace Tests.SyncCore
         public void AnExcludedFolderLeavesTheClient()
         {
             var node = Run(Node("Excluded", ArchiveData.GetDirInstance(), ServerDir("Excluded").SetIsExcludedHint(true)), typeof(ExcludedAnotblankCwildSdir), SyncPhase.ArchiveRework, WorkflowState.UseSyncAction);
-            Run(node, typeof(ExcludedAblankCdirSdir), SyncPhase.Other, WorkflowState.FutureRescanRequested);
+            Run(node, typeof(ExcludedAblankCdirSdir), SyncPhase.Other, WorkflowState.ImmediateRescanRequested);
             Assert.False(Directory.Exists(folder.SyncPath("Excluded")));
 
             Assert.IsType<ExcludedAblankCblankSdir>(Node("Other", null, ServerDir("Other").SetIsExcludedHint(true)).TotalDigest.SyncAction);
+            Assert.Empty(serverCalls);
+        }
+
+        [Fact]
+        public void AFileMovedOnTheServerIsMovedHereNotDownloaded()
+        {
+            IServerScanNode serverDir = new ServerScanNode(ServerDir("Dir"));
+            serverDir = serverDir.AddChildNode(new ServerScanNode(ServerFile("moved.txt", "moved")));
+            var dir = new JoinedNode(new JoinedData().SetName("dir").SetArchiveData(ArchiveData.GetDirInstance())
+                    .SetClientScanNode(root.Data.ClientScanNode.TryGetChildNode("Dir")).SetServerScanNode(serverDir).SetWorkflowState(WorkflowState.UseSyncAction))
+                .AddChildNode(new JoinedNode(new JoinedData().SetName("moved.txt").SetServerScanNode(serverDir.TryGetChildNode("moved.txt")).SetWorkflowState(WorkflowState.UseSyncAction)));
+            var tree = root.AddChildNode(Node("moved.txt", Archive("moved"), null)).AddChildNode(dir);
+
+            var composer = new TasksComposerFactory(new TaskFactory(new NodePathSelectorFactory<IJoinedNode>(), new SyncResultPathUpdaterFactory(), clientOperations, this)).Create();
+            composer.Compose(tree);
+            tree = Assert.Single(composer.Tasks).Execute(tree);
+
+            Assert.Equal("moved", File.ReadAllText(folder.SyncPath(Path.Combine("Dir", "moved.txt"))));
+            Assert.False(File.Exists(folder.SyncPath("moved.txt")));
+            Assert.DoesNotContain(folder.SyncPath("dir"), Directory.GetDirectories(folder.SyncPath(string.Empty)));
+            Assert.Equal(ScannedFolder.Cdash("moved"), tree.TryGetChildNode("dir").TryGetChildNode("moved.txt").Data.ArchiveData.Cdash64);
+            Assert.True(tree.TotalDigest.HasNestedFutureRescanRequest);
             Assert.Empty(serverCalls);
         }
 
@@ -146,6 +174,11 @@ namespace Tests.SyncCore
             var item = downloadArea.GetFileItem(sourceFileContentEtag);
             File.WriteAllText(item.GetTempDataPath(), serverContents[sourceFileContentEtag]);
             item.SetDataFromTempData();
+        }
+
+        public void CreateDirectoryIfMissing(IContext context, Resource parentResource, string newDirectoryName)
+        {
+            serverCalls.Add("mkdir " + newDirectoryName + " in " + parentResource.Id);
         }
 
         public UploadResult UploadFileFromTransferAreaIfDestinationFileMissing(IContext context, Resource destinationParentDirResource, string originalFileName, string transferFileName, string fileName, Utc createdTime, Utc lastModifiedTime)
@@ -173,10 +206,6 @@ namespace Tests.SyncCore
             throw new NotSupportedException();
         }
 
-        public void CreateDirectoryIfMissing(IContext context, Resource parentResource, string newDirectoryName)
-        {
-            throw new NotSupportedException();
-        }
 
         public void AutoRenameFileIfNotChanged(IContext context, Resource sourceResource, string sourceMetaEtag, string oldFileName, ICollection<string> namesToSkip, int maxFileNameLength)
         {
@@ -241,6 +270,7 @@ namespace Tests.SyncCore
             Assert.Equal(expectedState, result.WorkflowState);
             node = node.SetData(node.Data.SetArchiveData(result.ArchiveData).SetWorkflowState(result.WorkflowState));
             Assert.Equal(expectedState == WorkflowState.FutureRescanRequested, node.TotalDigest.HasNestedFutureRescanRequest);
+            Assert.Equal(expectedState == WorkflowState.ImmediateRescanRequested, node.TotalDigest.HasNestedImmediateRescanRequest);
             Assert.Equal(expectedState == WorkflowState.UseSyncAction, node.TotalDigest.SyncAction != null);
             return node;
         }

@@ -87,7 +87,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			string etag = joinedTreePath.GetClientScanNodeData().Etag;
 
 			syncActionParams.ClientOperations.MoveDirectoryToTrashIfNotChanged(syncActionParams.Context, clientNodePath, etag);
-			return new SyncActionResult(null, WorkflowState.FutureRescanRequested);
+			return new SyncActionResult(null, WorkflowState.ImmediateRescanRequested);
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			// Only a FILE resource is HANDLED here; any other resource type is treated like a
 			// directory and left POST_HANDLED.
 			WorkflowState workflowState = (resource.Type == ResourceType.File) ? 
-				WorkflowState.FutureRescanRequested : WorkflowState.FutureRescanRequested;
+				WorkflowState.FutureRescanRequested : WorkflowState.ImmediateRescanRequested;
 			return new SyncActionResult(null, workflowState);
 		}
 
@@ -132,7 +132,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 
 			// Update Archive and WorkflowState. Note that the directory is postHandled as its descendants
 			// have yet to change.
-			return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.FutureRescanRequested);
+			return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.ImmediateRescanRequested);
 		}
 
 		protected SyncActionResult CreateServerDirectory(SyncActionParams syncActionParams)
@@ -149,7 +149,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 
 			// Update Archive and WorkflowState. Note that the directory is postHandled as its descendants
 			// have yet to change.
-			return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.FutureRescanRequested);
+			return new SyncActionResult(ArchiveData.GetDirInstance(), WorkflowState.ImmediateRescanRequested);
 		}
 
 		/// <summary>
@@ -184,7 +184,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			int maxLength = 249 - parentPathLength;
 			syncActionParams.ClientOperations.AutoRenameFileIfNotChanged(syncActionParams.Context, clientNodePath, etag, name, occupiedKeys, maxLength);
 			// Clear PostData
-			return new SyncActionResult(null, WorkflowState.FutureRescanRequested);
+			return new SyncActionResult(null, WorkflowState.ImmediateRescanRequested);
 		}
 
 		/// <summary>
@@ -214,7 +214,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			int maxLength = 249 - parentPathLength;
 			syncActionParams.ServerOperations.AutoRenameFileIfNotChanged(syncActionParams.Context, resource, metaEtag, name, occupiedKeys, maxLength);
 			// Clear PostData
-			return new SyncActionResult(null, WorkflowState.FutureRescanRequested);
+			return new SyncActionResult(null, WorkflowState.ImmediateRescanRequested);
 		}
 
 		/// <summary>
@@ -313,7 +313,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 			syncActionParams.ClientOperations.LoadFileFromDownloadAreaIfDestinationFileMissing(syncActionParams.Context, parentClientNodePath, serverScanNodeData.ContentEtag, serverScanNodeData.CreatedTime, serverScanNodeData.LastModifiedTime);
 			// Both files now exist, so the node is POST_HANDLED and its record describes the
 			// downloaded content.
-			return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, newCdash64, serverScanNodeData.Size), WorkflowState.FutureRescanRequested);
+			return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, newCdash64, serverScanNodeData.Size), WorkflowState.ImmediateRescanRequested);
 		}
 
 		/// <summary>

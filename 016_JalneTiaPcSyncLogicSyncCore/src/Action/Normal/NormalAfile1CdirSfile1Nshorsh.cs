@@ -44,7 +44,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             MoveServerResourceToTrash(syncActionParams);
             
             // pretend this is a new file
-            return new SyncActionResult(null, WorkflowState.FutureRescanRequested);            
+            return new SyncActionResult(null, WorkflowState.ImmediateRescanRequested);            
         }
     }
 }

@@ -40,7 +40,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             MoveClientFileToTrash(syncActionParams);
             // No archive entry is returned and the node is marked for resync, so the server
             // directory is picked up in a later pass.
-            return new SyncActionResult(null, WorkflowState.FutureRescanRequested);
+            return new SyncActionResult(null, WorkflowState.ImmediateRescanRequested);
         }
     }
 }

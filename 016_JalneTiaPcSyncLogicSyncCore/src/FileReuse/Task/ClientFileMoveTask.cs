@@ -63,7 +63,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.FileReuse.Task
             // The etag from the client scan lets the move be refused if the file changed after
             // scanning. Only the parent path is passed, so the file name is kept and the move
             // changes only its folder.
-            clientOperations.MoveFileIfNotChanged(context, treePath.GetClientNodePath(), node.Etag, DestinationPath.ParentPath);
+            clientOperations.MoveFileIfNotChanged(context, treePath.GetClientNodePath(), node.Etag, new JoinedTreePath(destinationNodeList).ParentTreePath().GetClientNodePath());
 
             // Update data
             var newDestinationActionResult = new SyncActionResult(ArchiveData.GetFileInstance(sourceNode.Data.ArchiveData.ContentEtag, sourceNode.Data.ArchiveData.Cdash64, sourceNode.Data.ArchiveData.Size), WorkflowState.FutureRescanRequested);
