@@ -40,7 +40,7 @@ namespace JalneTia.PcSync.Logic.ShellExtension
 
         public ContextMenuAction Action
         {
-            get { return ContextMenuAction.Undefined; }
+            get { return ContextMenuAction.None; }
         }
     }
 }

@@ -16,7 +16,7 @@ namespace JalneTia.PcSync.Logic.ShellExtension
 {
     /// <summary>
     /// Bridges the sync tree to the Explorer shell. Before a session starts or after it ends,
-    /// queries report NotShared or empty results.
+    /// queries report Undefined (no overlay) or empty results.
     /// </summary>
     public class ShellExtensionRequests : IShellExtensionRequestsHelper, IShellExtensionRequests
     {
@@ -138,16 +138,16 @@ namespace JalneTia.PcSync.Logic.ShellExtension
         public FileSystemItemSyncStatus GetSyncStatus(string path, uint attributes)
         {
             if (!isSessionStarted)
-                return FileSystemItemSyncStatus.NotShared;
+                return FileSystemItemSyncStatus.Undefined;
 
             var nodeListFromPathArgument = GetNodeListFromWinPath(path);
             if (nodeListFromPathArgument == null)
-                return FileSystemItemSyncStatus.NoStatus;
+                return FileSystemItemSyncStatus.Undefined;
 
             // A list of one holds only the root, meaning the path is the sync base folder itself,
-            // which is reported as NotShared.
+            // which is reported as Undefined (no overlay).
             if (nodeListFromPathArgument.Count == 1)
-                return FileSystemItemSyncStatus.NotShared;
+                return FileSystemItemSyncStatus.Undefined;
 
             return nodeListFromPathArgument[nodeListFromPathArgument.Count - 1].TotalDigest.SyncStatus;
         }
@@ -174,8 +174,8 @@ namespace JalneTia.PcSync.Logic.ShellExtension
             if (!Directory.Exists(path))
                 return returnValue;
 
-            var shareFolderContextMenu = resourceConverter.GetContextMenuItem(ContextMenuAction.ShareFolder,
-                isSessionStarted && node.TotalDigest.SyncStatus == FileSystemItemSyncStatus.AlreadyShared);
+            var shareFolderContextMenu = resourceConverter.GetContextMenuItem(ContextMenuAction.EnableFolderSharing,
+                isSessionStarted && node.TotalDigest.SyncStatus == FileSystemItemSyncStatus.Insync);
             returnValue.Add(shareFolderContextMenu);
 
             return returnValue;
