@@ -320,11 +320,16 @@ namespace JalneTia.ConfigWizard.Wizards.ViewModels
                     e);
                 return;
             }
-            // Only state changes that reach here while an analysis is live are handled; Cleanup
-            // nulls the field, so a late event after it would dereference null here.
+            // Only state changes of the live analysis are handled; Cleanup nulls the field, and an
+            // event queued before it must not reach the switch.
+            if (sender != this.selectiveSyncAnalysis)
+            {
+                return;
+            }
+
             switch (this.selectiveSyncAnalysis.State)
             {
-                case SelectiveSyncAnalysisState.SUCCEEDED:
+                case SelectiveSyncAnalysisState.Finished:
                     {
                         // Read the summary before cleanup, because cleanup nulls the analysis
                         // field that holds it.
@@ -341,7 +346,7 @@ namespace JalneTia.ConfigWizard.Wizards.ViewModels
                         this.NodeTreeVisibility = Visibility.Visible;
                         break;
                     }
-                case SelectiveSyncAnalysisState.FAILED:
+                case SelectiveSyncAnalysisState.Failed:
                     CleanupBackgroundWorker();
                     // On failure no tree is shown and nothing will be persisted; Accept is enabled
                     // again so the user can continue without selecting.
