@@ -40,9 +40,12 @@ namespace Tests.WholeSync
     /// Explorer notices (FileSystemNotifier calls shell32's SHChangeNotify), the crash reporter
     /// and tracking; and for the quota call, which only makes sure the account's storage exists,
     /// a recorder, since ServerAccessSetup has created the storage as RestFsQuotaProvider does.
-    /// The sync folder lies in a folder named "C:" that stands for drive C: (Mono has no drive
-    /// letters): ExplorerPath spells a path as Explorer would, with the working directory moved
-    /// there by AsDriveC.
+    /// WinPathConverter takes only drive-letter paths, as Explorer gives them, and Mono has no
+    /// drives: the sync folder lies in a folder named "C:" that stands for drive C:, ExplorerPath
+    /// spells a path from there (with "/", which WinPathConverter takes too and Mono maps after a
+    /// drive letter, where it leaves "\" alone), and AsDriveC moves the working directory beside
+    /// that folder, so that such a path also reaches the disk. The transfer folder's name differs
+    /// from ServerAccessSetup's by more than case: MONO_IOMAP=all would make them one folder.
     /// </summary>
     internal sealed class SyncedAccount : IDisposable, IProgramConfiguration, IUserConfiguration, ISyncProcessorStateListener,
         IClientScanStateListener, IServerScanStateListener, IFileHttpClientListener, IFileDownsyncListener, IQuotaProvider,

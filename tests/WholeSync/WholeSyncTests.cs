@@ -2,8 +2,12 @@ namespace Tests.WholeSync
 {
     using System.IO;
     using System.Linq;
+    using JalneTia.Communication.RestFs.Session;
+    using JalneTia.PcSync.CrossCutting.DependenciesConfiguration;
+    using JalneTia.PcSync.Logic.Sync.Common;
     using JalneTia.PcSync.Logic.Sync.Common.Contracts;
     using JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses;
+    using JalneTia.PcSync.Logic.Sync.Core;
     using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Node;
     using Tests.ServerAccess;
     using Xunit;
@@ -83,6 +87,27 @@ namespace Tests.WholeSync
                     new[] { RunState.Starting, RunState.Started, RunState.Stopping, RunState.Stopped, RunState.Starting, RunState.Started, RunState.Stopping, RunState.Stopped },
                     runStates.Where((state, i) => i == 0 || runStates[i - 1] != state).ToArray());
                 Assert.Empty(account.Reported);
+            }
+        }
+
+        [Fact]
+        public void TheWizardsAnalysisListsTheServersTopFolders_ThoseTheUserLeftOutUnchecked()
+        {
+            using (var account = new SyncedAccount())
+            {
+                ServerAccessSetup server = account.Server;
+                server.Operations.CreateDirectoryIfMissing(server.Context, Resource.Root, "Shared");
+                server.Operations.CreateDirectoryIfMissing(server.Context, Resource.Root, "Archive");
+                server.UploadNew(Resource.Root, "readme.txt", "readme");
+                account.Exclude("Archive");
+
+                var analysis = new SelectiveSyncAnalysis(
+                    account, account.Tracking, new MetaDataStoreJson(account.UserDataFolderPath), new SessionManager(account.UasUrl, account.UasSmartdriveServiceId),
+                    new ServerInspectorConfigurator(), account.UserName, account.Password, false);
+                analysis.StartAnalysis();
+                SyncedAccount.WaitFor(() => analysis.State == SelectiveSyncAnalysisState.Finished);
+
+                Assert.Equal(new[] { "Archive=False", "Shared=True" }, analysis.SummaryRoot.Children.Select(folder => folder.MappedName + "=" + folder.IsChecked).OrderBy(entry => entry));
             }
         }
 
