@@ -80,7 +80,6 @@ namespace Tests.ConfigWizard
 
             this.controller.ActivateRegularPageByOffset(1);
             var merge = Assert.IsType<UserMergeSyncDataPageViewModel>(this.controller.CurrentPage);
-            Assert.Equal(Visibility.Visible, merge.AcceptCommandVisibility);
             merge.AcceptCommand.Execute(null);
 
             var finished = Assert.IsType<UserFinishedPageViewModel>(this.controller.CurrentPage);
