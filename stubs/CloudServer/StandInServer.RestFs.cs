@@ -164,17 +164,16 @@ namespace CloudServer
         }
 
         /// <summary>
-        /// GET userinfo: 404 until the storage exists. POST userinfo creates it.
+        /// GET userinfo: 404 until the storage exists. POST userinfo creates it; both answer 200
+        /// with the quota, which the client's quota provider takes as a valid account.
         /// </summary>
         private void UserInfo(Exchange exchange, string userName)
         {
             string folder = this.AccountFolder(userName);
             AccountStorage storage = AccountStorage.Open(folder);
-            HttpStatusCode status = HttpStatusCode.OK;
             if (exchange.Method == "POST" && storage == null)
             {
                 storage = AccountStorage.Create(folder);
-                status = HttpStatusCode.Created;
             }
             else if (exchange.Method != "GET" && exchange.Method != "POST")
             {
@@ -186,7 +185,7 @@ namespace CloudServer
             }
 
             var contentSize = new JObject { ["current"] = storage.UsedBytes, ["max"] = this.ReadAccount(userName)["quota"] };
-            exchange.Json(status, new JObject
+            exchange.Json(HttpStatusCode.OK, new JObject
             {
                 ["quotas"] = new JObject { ["contentSize"] = contentSize },
                 ["limits"] = new JObject { ["fileSize"] = FileSizeLimit }

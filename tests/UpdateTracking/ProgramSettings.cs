@@ -15,17 +15,24 @@ namespace Tests.UpdateTracking
     }
 
     /// <summary>
-    /// The IProgramConfiguration and IApplication that 024 (ProgramConfiguration, SystemApplication;
-    /// not in the build yet) would hand the updater and tracking for a program of version 1.8.0.0
-    /// whose Debug_UpdateBaseUrl and Debug_TrackingUrl point at the stand-in: the same values,
-    /// built the same way from the branding. RolloutId is kept in memory instead of the registry.
-    /// Members the updater and tracking don't read throw.
+    /// The IProgramConfiguration and IApplication that 024 (ProgramConfiguration, SystemApplication,
+    /// which need Windows' known folders and an entry assembly, so don't build under Mono) hands the
+    /// updater, tracking and its models for a program of version 1.8.0.0 whose Debug_UasUrl,
+    /// Debug_RestFsApiUri, Debug_UpdateBaseUrl and Debug_TrackingUrl point at the stand-in: the same
+    /// values, built the same way from the branding. RolloutId is kept in memory instead of the
+    /// registry. Members none of them read throw.
     /// </summary>
     internal sealed class ProgramSettings : IProgramConfiguration, IApplication
     {
         internal ProgramSettings(IBranding branding, string serverUri, string installedDirPath)
         {
             this.UserAgent = branding.GetBrandingValue<string>("UserAgentPrefix") + "/" + this.ProductVersion;
+            this.RestFsXuiAppHeader = branding.GetBrandingValue<string>("RestFsXuiAppHeaderPrefix") + "/" + this.ProductVersion;
+            this.UasUrl = serverUri + "/uas";
+            this.UasServiceId = branding.GetBrandingValue<string>("UasServiceId");
+            this.UasSmartdriveServiceId = branding.GetBrandingValue<string>("UasSmartdriveServiceId");
+            this.RestFsApiKey = branding.GetBrandingValue<string>("RestFsApiKey");
+            this.RestFsApiUri = serverUri;
             this.UpdateBaseUrl = serverUri + "/update/";
             this.TrackingUrl = serverUri + "/track/s";
             this.UpdatePackageFolderPath = installedDirPath + @"Updates\";
@@ -40,12 +47,12 @@ namespace Tests.UpdateTracking
         public double? UpdateTestId { get; set; }
         public string ProductVersion => "1.8.0.0";
 
-        public string UasUrl => throw new NotSupportedException();
-        public string UasServiceId => throw new NotSupportedException();
-        public string UasSmartdriveServiceId => throw new NotSupportedException();
-        public string RestFsApiKey => throw new NotSupportedException();
-        public string RestFsApiUri => throw new NotSupportedException();
-        public string RestFsXuiAppHeader => throw new NotSupportedException();
+        public string UasUrl { get; }
+        public string UasServiceId { get; }
+        public string UasSmartdriveServiceId { get; }
+        public string RestFsApiKey { get; }
+        public string RestFsApiUri { get; }
+        public string RestFsXuiAppHeader { get; }
         public string RestFsShareUriFormat => throw new NotSupportedException();
         public string SyncFolderPath => throw new NotSupportedException();
         public string UserDataFolderPath => throw new NotSupportedException();
@@ -63,8 +70,8 @@ namespace Tests.UpdateTracking
         public string HockeyAppId => throw new NotSupportedException();
         public string HockeyAppUniqueId { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
         public bool SendErrorReport { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-        public int TrafficControlBaseIntervalMillis => throw new NotSupportedException();
-        public int TrafficControlMaximumStep => throw new NotSupportedException();
+        public int TrafficControlBaseIntervalMillis => 200;
+        public int TrafficControlMaximumStep => 8;
         public void DeleteEntries() => throw new NotSupportedException();
         public void CreateEntries() => throw new NotSupportedException();
 

@@ -90,7 +90,11 @@ namespace Tests.UpdateTracking
             Assert.NotEqual(reports[0]["wa_uas"], reports[1]["wa_uas"]);
         }
 
-        private sealed class User : IUserConfiguration
+        /// <summary>
+        /// The user settings kept in memory; 024's UserConfiguration keeps them in the registry, with
+        /// the password under a key made from Windows' volume serial and account SID.
+        /// </summary>
+        internal sealed class User : IUserConfiguration
         {
             public string UserName { get; set; }
             public string Password { get; set; }

@@ -51,7 +51,7 @@ namespace Tests.UpdateTracking
             return string.Concat(MD5.Create().ComputeHash(content).Select(b => b.ToString("X2")));
         }
 
-        private static void WaitFor(Func<bool> condition)
+        internal static void WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
             while (!condition())

@@ -102,7 +102,7 @@ namespace SmartDriveSync.Models
         /// </param>
         public void FileHttpClientProgressChanged(FileHttpClientProgress newProgress)
         {
-            // Tracking runs before throttling, so the Finishing update always reaches it even when
+            // Tracking runs before throttling, so the Succeeded update always reaches it even when
             // it falls inside the throttle window.
             this.fileTransferTracking.TrackFileTransfer(newProgress);
 
@@ -115,7 +115,7 @@ namespace SmartDriveSync.Models
         }
 
         /// <summary>
-        /// Returns true to drop an update. Only ProgressChanged updates arriving less than 20 ms
+        /// Returns true to drop an update. Only InProgress updates arriving less than 20 ms
         /// after the last accepted one are dropped. Any other state always passes and restarts the
         /// window. Because lastUpdateTime starts at DateTime.MinValue, the first update always
         /// passes.
@@ -125,7 +125,7 @@ namespace SmartDriveSync.Models
             DateTime now = this.timeProvider.Now;
             if ((now - this.lastUpdateTime).TotalMilliseconds < 20)
             {
-                if (newProgress.State == FileHttpClientProgress.TransferState.ProgressChanged)
+                if (newProgress.State == FileHttpClientProgress.TransferState.InProgress)
                 {
                     return true;
                 }
@@ -164,8 +164,9 @@ namespace SmartDriveSync.Models
 
         private void UpdateDisplayText(FileHttpClientProgress newProgress)
         {
-            // Finished clears the text, so the listener is told there is no transfer left to show.
-            if (newProgress.State == FileHttpClientProgress.TransferState.Finished)
+            // A finished transfer (succeeded or failed) clears the text, so the listener is told
+            // there is no transfer left to show.
+            if (newProgress.State != FileHttpClientProgress.TransferState.InProgress)
             {
                 this.displayText = string.Empty;
             }

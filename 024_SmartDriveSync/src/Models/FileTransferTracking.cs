@@ -44,9 +44,9 @@ namespace SmartDriveSync.Models
         /// <param name="progress">The file progress to track.</param>
         public void TrackFileTransfer(FileHttpClientProgress progress)
         {
-            // Only the Finishing state is tracked, so each transfer produces one event no matter
+            // Only the Succeeded state is tracked, so each transfer produces one event no matter
             // how many progress updates it sends.
-            if (progress.State != FileHttpClientProgress.TransferState.Finishing)
+            if (progress.State != FileHttpClientProgress.TransferState.Succeeded)
             {
                 return;
             }

@@ -6,7 +6,7 @@ namespace SmartDriveSync.Models
 	/// <summary>
 	/// the available commands
 	/// </summary>
-	internal enum PacketType : byte
+	internal enum RequestType : uint
 	{
 		NegotiateVersion = 0,
 		GetDirectories = 1,

@@ -28,7 +28,7 @@ namespace SmartDriveSync.Models
 
         public IContextMenuItem GetContextMenuItem(ContextMenuAction contextMenuAction, bool isEnabled)
         {
-            if (contextMenuAction == ContextMenuAction.WriteLinkAttributes)
+            if (contextMenuAction == ContextMenuAction.EnableFolderSharing)
             {
                 return new ContextMenuItem(
                     isEnabled,
@@ -37,7 +37,7 @@ namespace SmartDriveSync.Models
                     this.branding.GetBrandingValue<string>("ExplorerContextMenuEntryCreateLinkText"),
                     this.branding.GetBrandingValue<string>("ExplorerContextMenuEntryCreateLinkDescription"),
                     this.application.RunningDirPath + this.branding.GetBrandingValue<string>("ExplorerContextMenuEntryCreateLinkBitmapFilename"),
-                    ContextMenuAction.WriteLinkAttributes);
+                    ContextMenuAction.EnableFolderSharing);
             }
 
             throw new ArgumentException("missing conversion rule", "contextMenuAction");

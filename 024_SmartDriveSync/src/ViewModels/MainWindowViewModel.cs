@@ -14,7 +14,7 @@ namespace SmartDriveSync.ViewModels
     /// <summary>
     /// View model for the main window.
     /// </summary>
-    public class MainWindowViewModel : IMainWindowViewModel
+    public class MainWindowViewModel : IMainWindowViewModel, INotifyPropertyChanged
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 

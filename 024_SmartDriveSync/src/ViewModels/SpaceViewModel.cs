@@ -16,7 +16,7 @@ namespace SmartDriveSync.ViewModels
     /// <summary>
     /// View model for the space view.
     /// </summary>
-    public class SpaceViewModel : ISpaceViewModel
+    public class SpaceViewModel : ISpaceViewModel, INotifyPropertyChanged
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private readonly IBranding branding;

@@ -14,7 +14,7 @@ namespace SmartDriveSync.ViewModels
     /// <summary>
     /// ViewModel for the UserData page.
     /// </summary>
-    public class UserDataViewModel : IUserDataViewModel
+    public class UserDataViewModel : IUserDataViewModel, INotifyPropertyChanged
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 

@@ -279,6 +279,14 @@ namespace SmartDriveSync.Models.Settings
         public void ShowUpdateGuidelineView(bool withLimit)
         {
             Logger.Debug("+++");
+            // With the limit (at start) the view shows until the user has read this version of
+            // it; without (from the menu) it always shows.
+            if (!withLimit || programConfiguration.UpdateViewVersionReadByUser < programConfiguration.CurrentUpdateViewVersion)
+            {
+                dialogService.ShowPopupDialog(setupViewModelFactory.GetUpdateInfoViewModel());
+                SetVersionForUpdateView();
+            }
+
             Logger.Debug("--- (normal exit)");
         }
 

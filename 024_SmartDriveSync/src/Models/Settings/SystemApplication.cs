@@ -4,7 +4,6 @@ using System.Diagnostics.Contracts;
 using System.IO;
 using System.Reflection;
 using SharedCode.Interfaces;
-using JalneTia.PcSync.CrossCutting.DependenciesConfiguration.Contracts.DependencyInjection;
 using JalneTia.PcSync.Logic.Utilities;
 
 namespace SmartDriveSync.Models.Settings
