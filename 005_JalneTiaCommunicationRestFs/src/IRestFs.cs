@@ -25,8 +25,6 @@ namespace JalneTia.Communication.RestFs
 
         IFsResource FsResourceAliasChildrenCopy { get; }
 
-        IFsResource FsBlob { get; }
-
         IFsResource FsUserInfo { get; }
 
         IFsResource FsResourceShare { get; }

@@ -180,27 +180,6 @@ namespace CloudServer
             this.Changed(node);
         }
 
-        public Node Copy(Node node, Node newParent, string newName)
-        {
-            Node copy = this.Create(newParent, newName, node.Type);
-            copy.CreationMillis = node.CreationMillis;
-            copy.ModificationMillis = node.ModificationMillis;
-            if (node.IsFile)
-            {
-                System.IO.File.Copy(this.DiskPath(node), this.DiskPath(copy), true);
-                copy.ContentEtag = node.ContentEtag;
-                copy.Size = node.Size;
-            }
-
-            foreach (Node child in this.Children(node))
-            {
-                this.Copy(child, copy, child.Name);
-            }
-
-            this.Changed(copy);
-            return copy;
-        }
-
         /// <summary>
         /// Records a change of the node: it and every folder above it get a new metaETag, and the
         /// storage is saved.

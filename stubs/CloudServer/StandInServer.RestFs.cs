@@ -100,12 +100,6 @@ namespace CloudServer
                 throw new HttpError(HttpStatusCode.NotFound, "no such resource");
             }
 
-            if (kind == "blob")
-            {
-                this.SendContent(exchange, storage, exchange.Segments[3]);
-                return;
-            }
-
             Node node = storage.Get(exchange.Segments[3]);
             if (kind != "resource" && (kind != "resourceAlias" || node.ParentId != null))
             {
@@ -127,10 +121,7 @@ namespace CloudServer
                     this.CreateChildren(exchange, storage, node, userName);
                     break;
                 case "POST children/move":
-                    this.MoveOrCopy(exchange, storage, node, false);
-                    break;
-                case "POST children/copy":
-                    this.MoveOrCopy(exchange, storage, node, true);
+                    this.Move(exchange, storage, node);
                     break;
                 case "GET share":
                 case "POST share":
@@ -318,7 +309,6 @@ namespace CloudServer
         private void CreateChildren(Exchange exchange, AccountStorage storage, Node parent, string userName)
         {
             CheckFolder(parent);
-            CheckIfMatch(exchange, parent);
             var entries = exchange.ReadJson() as JArray ?? new JArray();
             var answer = new JObject();
             foreach (JToken entry in entries)
@@ -353,10 +343,10 @@ namespace CloudServer
         }
 
         /// <summary>
-        /// POST children/move or children/copy: a JSON array of resource addresses, whose last
-        /// segment is the id. A taken name gives 409, except in the trash, which finds a free one.
+        /// POST children/move: a JSON array of resource addresses, whose last segment is the id. A
+        /// taken name gives 409, except in the trash, which finds a free one.
         /// </summary>
-        private void MoveOrCopy(Exchange exchange, AccountStorage storage, Node destination, bool copy)
+        private void Move(Exchange exchange, AccountStorage storage, Node destination)
         {
             CheckFolder(destination);
             var sources = exchange.ReadJson() as JArray ?? new JArray();
@@ -372,22 +362,18 @@ namespace CloudServer
 
                 string name = node.Name;
                 Node taken = storage.Child(destination, name);
-                for (int number = 2; taken != null && (taken != node || copy) && destination.Id == TrashAlias; number++)
+                for (int number = 2; taken != null && taken != node && destination.Id == TrashAlias; number++)
                 {
                     name = Path.GetFileNameWithoutExtension(node.Name) + " (" + number + ")" + Path.GetExtension(node.Name);
                     taken = storage.Child(destination, name);
                 }
 
-                if (taken != null && (taken != node || copy))
+                if (taken != null && taken != node)
                 {
                     throw new HttpError(HttpStatusCode.Conflict, "the name is taken: " + name);
                 }
 
-                if (copy)
-                {
-                    storage.Copy(node, destination, name);
-                }
-                else if (taken == null)
+                if (taken == null)
                 {
                     storage.Move(node, destination, name);
                 }

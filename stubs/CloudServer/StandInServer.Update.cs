@@ -19,9 +19,9 @@ namespace CloudServer
         private readonly List<TrackedRequest> trackedRequests = new List<TrackedRequest>();
 
         /// <summary>
-        /// The folder the update files are served from; DataFolder/update unless set.
+        /// The folder the update files are served from, DataFolder/update.
         /// </summary>
-        public string UpdateFolder { get; set; }
+        public string UpdateFolder { get; private set; }
 
         /// <summary>
         /// The tracking requests received so far, oldest first.

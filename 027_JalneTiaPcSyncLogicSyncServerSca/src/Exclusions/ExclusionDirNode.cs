@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 
 namespace JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Exclusions
@@ -43,38 +44,19 @@ namespace JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Exclusions
         }
 
         /// <summary>
-        /// Returns a new tree without node and leaves root untouched. Subtrees that do not hold
-        /// node are shared rather than copied, so a node of the original tree is still found in a
-        /// tree that an earlier call returned. A folder left with no excluded child is dropped as
-        /// well. Returns root itself when node is not in it.
+        /// Returns a new root without the child node, sharing the other children, and leaves root
+        /// untouched. Returns root itself when node is not one of its children.
         /// </summary>
         public static ExclusionDirNode CloneWithoutNode(ExclusionDirNode root, ExclusionDirNode node)
         {
-            var clone = new ExclusionDirNode(root.MappedName);
-            bool isFound = false;
-
-            foreach (ExclusionDirNode child in root.children)
+            if (!root.children.Contains(node))
             {
-                if (!isFound && child == node)
-                {
-                    isFound = true;
-                    continue;
-                }
-
-                ExclusionDirNode newChild = (isFound || child.IsLeaf) ? child : CloneWithoutNode(child, node);
-                if (newChild != child)
-                {
-                    isFound = true;
-                    if (newChild.IsLeaf)
-                    {
-                        continue;
-                    }
-                }
-
-                clone.children.Add(newChild);
+                return root;
             }
 
-            return isFound ? clone : root;
+            var clone = new ExclusionDirNode(root.MappedName);
+            clone.children.AddRange(root.children.Where(child => child != node));
+            return clone;
         }
     }
 }

@@ -37,7 +37,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
         /// </summary>
         public override SyncPhase SyncPhase
         {
-            get { return SyncPhase.ArchiveRework; }
+            get { return SyncPhase.DirectoryPrepare; }
         }
 
         #endregion

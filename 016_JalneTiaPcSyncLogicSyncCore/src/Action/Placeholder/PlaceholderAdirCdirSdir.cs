@@ -24,7 +24,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Placeholder
 
         public override SyncPhase SyncPhase
         {
-            // Reported as the initial removing phase even though Sync never does any work.
+            // Reported as no phase, since Sync never does any work.
             get { return SyncPhase.None; }
         }
 
