@@ -12,8 +12,9 @@ namespace SmartDriveSync
             this.InitializeComponent();
             // The window has its own close button; the title bar has none.
             Views.NativeMethods.RemoveCloseButtonFromWindow(this);
-            // The hidden window is never loaded, so the tray icon is created here.
-            this.MyTrayIcon.ForceCreate();
+            // The hidden window is never loaded, so the tray icon is created here; false keeps
+            // the process out of efficiency mode, which would run the sync at idle priority.
+            this.MyTrayIcon.ForceCreate(false);
         }
     }
 }
