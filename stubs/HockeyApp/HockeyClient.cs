@@ -1,5 +1,5 @@
 // Stand-in for the HockeyApp crash-report SDK, which no registry serves; its crash-report service
-// can't be had here either. A plain stand-in: it keeps the settings the program makes and sends
+// can't be had here either. A plain stand-in: it takes the settings the program makes and sends
 // nothing. Not part of the product.
 namespace HockeyApp
 {
@@ -18,30 +18,18 @@ namespace HockeyApp
 
         public static HockeyClient Current { get; } = new HockeyClient();
 
-        public string AppId { get; private set; }
-
-        public string UserId { get; private set; }
-
-        public string ContactEmail { get; private set; }
-
-        public Func<Exception, string> ExceptionDescriptionLoader { get; private set; }
-
         public HockeyClient Configure(string appId)
         {
-            this.AppId = appId;
             return this;
         }
 
         public HockeyClient SetContactInfo(string userId, string contactEmail)
         {
-            this.UserId = userId;
-            this.ContactEmail = contactEmail;
             return this;
         }
 
         public HockeyClient SetExceptionDescriptionLoader(Func<Exception, string> descriptionLoader)
         {
-            this.ExceptionDescriptionLoader = descriptionLoader;
             return this;
         }
 

@@ -341,7 +341,7 @@ namespace SmartDriveSync.ViewModels
             }
 
             // IsActive is set before the switch and for every run state, including ones the switch
-            // does not handle. Only Stopped makes it false; Preparing and Running both count as
+            // does not handle. Only Stopped makes it false; Starting and Started both count as
             // active.
             this.IsActive = !(newState.RunState == JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses.RunState.Stopped);
 
@@ -622,7 +622,7 @@ namespace SmartDriveSync.ViewModels
         }
 
         /// <summary>
-        /// Every stop code except StoppedUser uses the error icon and, apart from the default
+        /// Every stop code except NormalStop uses the error icon and, apart from the default
         /// branch, shows an error balloon. Several codes take a specific tooltip but the generic
         /// stopped text for the menu. Unknown codes fall to the default: general error, no balloon.
         /// </summary>
