@@ -3,8 +3,11 @@
 // work, and adds the balloon calls the program makes. Not part of the product.
 namespace Hardcodet.Wpf.TaskbarNotification
 {
+    using System;
     using System.Drawing;
+    using System.Runtime.InteropServices;
     using H.NotifyIcon.Core;
+    using H.NotifyIcon.Interop;
 
     /// <summary>
     /// The standard icon of a balloon tip.
@@ -27,9 +30,21 @@ namespace Hardcodet.Wpf.TaskbarNotification
             this.ShowNotification(title, message, (NotificationIcon)symbol);
         }
 
+        /// <summary>
+        /// H.NotifyIcon takes a custom icon only in the tray's small icon size, which Windows
+        /// scaled it to for Hardcodet, so the icon is drawn in that size; the shell keeps a copy.
+        /// </summary>
         public void ShowBalloonTip(string title, string message, Icon customIcon)
         {
-            this.ShowNotification(title, message, NotificationIcon.None, customIcon.Handle);
+            using (var bitmap = new Bitmap(customIcon.ToBitmap(), IconUtilities.GetRequiredCustomIconSize(false)))
+            {
+                IntPtr handle = bitmap.GetHicon();
+                this.ShowNotification(title, message, NotificationIcon.None, handle);
+                DestroyIcon(handle);
+            }
         }
+
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr handle);
     }
 }
