@@ -12,7 +12,6 @@ using JalneTia.ConfigWizard.Wizards.ViewModels;
 using SharedCode;
 using SharedCode.Interfaces;
 using Tests.RestFs;
-using Tests.UpdateTracking;
 using Xunit;
 
 namespace Tests.ConfigWizard
@@ -27,7 +26,7 @@ namespace Tests.ConfigWizard
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
         private readonly IBranding branding = new BrandingContainer().GetActiveBranding();
-        private readonly Account account = new Account { UserName = "alice", Password = "old", LastQuota = 5 };
+        private readonly UserSettings account = new UserSettings { UserName = "alice", Password = "old", LastQuota = 5 };
         private readonly QuitDialog dialogs = new QuitDialog();
         private readonly WizardController controller = new WizardController();
         private readonly UserWizardData data;
@@ -46,7 +45,7 @@ namespace Tests.ConfigWizard
             var tracking = new RecordingTracking();
             this.pages = new List<IPageViewModel>
                 {
-                    new UserCredentialsPageViewModel(this.controller, this.data, this.branding, settings, this.account, this.dialogs, new NoServer(), new NoServer(), tracking),
+                    new UserCredentialsPageViewModel(this.controller, this.data, this.branding, settings, this.account, this.dialogs, Registered.QuotaProvider(settings), Registered.HashedAccountIdProvider(settings), tracking),
                     new UserSelectiveSyncPageViewModel(this.controller, this.data, false, this.branding, settings, this.account, this.dialogs, tracking),
                     new UserMergeSyncDataPageViewModel(this.controller, this.data, this.branding, settings, this.account, this.dialogs, tracking),
                     new UserSettingsCompleteViewModel(this.controller, this.data, this.branding, settings, this.account),
@@ -135,14 +134,6 @@ namespace Tests.ConfigWizard
             Directory.Delete(this.folder, true);
         }
 
-        private sealed class Account : IUserConfiguration
-        {
-            public string UserName { get; set; }
-            public string Password { get; set; }
-            public ulong LastQuota { get; set; }
-            public string HashedUasAccountId { get; set; }
-        }
-
         /// <summary>
         /// The user at the quit dialog: Continue, or Quit once Quit is set.
         /// </summary>
@@ -163,16 +154,6 @@ namespace Tests.ConfigWizard
             public bool ShowPopupDialog<T>() where T : new() => throw new NotSupportedException();
 
             public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton messageBoxButton) => throw new NotSupportedException();
-        }
-
-        /// <summary>
-        /// The credentials check is not run here.
-        /// </summary>
-        private sealed class NoServer : ICredentialsValidator, IHashedAccountIdProvider
-        {
-            public IQuotaInformation GetQuotaInformation(string userName, string password) => throw new NotSupportedException();
-
-            public string GetHashedAccountId(string userName, string password) => throw new NotSupportedException();
         }
     }
 }

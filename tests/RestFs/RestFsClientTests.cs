@@ -28,13 +28,13 @@ namespace Tests.RestFs
         {
             using (var standIn = new StandIn())
             {
-                var sessionManager = new SessionManager(standIn.UasUrl, "sync");
+                var sessionManager = new SessionManager(standIn.Settings.UasUrl, "sync");
                 string sessionId = sessionManager.GetNewSessionId(StandIn.UserName, StandIn.Password);
                 Assert.False(string.IsNullOrEmpty(sessionId));
                 Assert.Equal(sessionId, sessionManager.GetNewSessionId(StandIn.UserName, StandIn.Password));
                 Assert.Throws<SessionAuthorizationException>(() => sessionManager.GetNewSessionId(StandIn.UserName, "wrong"));
 
-                var pacs = new PersonalAgentContextService(standIn.UasUrl, "pacs", "Agent/1.0", "App/1.0");
+                var pacs = new PersonalAgentContextService(standIn.Settings.UasUrl, "pacs", "Agent/1.0", "App/1.0");
                 JObject context = JObject.Parse(pacs.GetServiceContext(StandIn.UserName, StandIn.Password));
                 Assert.StartsWith(standIn.Server.BaseUri + "/account/", (string)context["MobSI"]["UserData"]["accountId"]);
                 Assert.Equal(string.Empty, pacs.GetServiceContext(StandIn.UserName, "wrong"));

@@ -16,6 +16,7 @@ namespace Tests.RestFs
     using JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts;
     using JalneTia.PcSync.Logic.Utilities.Json;
     using Newtonsoft.Json;
+    using SharedCode;
     using SharedCode.Interfaces;
 
     /// <summary>
@@ -38,26 +39,30 @@ namespace Tests.RestFs
             this.Server = new StandInServer(port, Path.Combine(this.Folder, "server"));
             this.Server.AddAccount(UserName, Password, Quota);
             this.Server.Start();
+            this.Settings = new ProgramSettings(new BrandingContainer().GetActiveBranding(), this.Server.BaseUri, this.Folder);
         }
 
         internal StandInServer Server { get; }
+
+        /// <summary>
+        /// The program's settings, pointed at this server and below the test's folder.
+        /// </summary>
+        internal ProgramSettings Settings { get; }
 
         /// <summary>
         /// A temp folder for the test; the server's data is in its subfolder "server".
         /// </summary>
         internal string Folder { get; }
 
-        internal string UasUrl => this.Server.BaseUri + "/uas";
-
         internal IRestFsContext SignIn()
         {
-            string sessionId = new SessionManager(this.UasUrl, "sync").GetNewSessionId(UserName, Password);
+            string sessionId = new SessionManager(this.Settings.UasUrl, this.Settings.UasSmartdriveServiceId).GetNewSessionId(UserName, Password);
             return this.Context(this.Server.BaseUri, sessionId);
         }
 
         internal IRestFsContext Context(string apiUri, string sessionId)
         {
-            return new RestFsContext(apiUri, "api-key", "Agent/1.0", "App/1.0", UserName, sessionId);
+            return new RestFsContext(apiUri, this.Settings.RestFsApiKey, this.Settings.UserAgent, this.Settings.RestFsXuiAppHeader, UserName, sessionId);
         }
 
         internal IRestFs Connect(IRestFsContext context, ITrackingService tracking = null)
@@ -102,13 +107,15 @@ namespace Tests.RestFs
     {
         internal List<string> Events { get; } = new List<string>();
 
+        internal List<string> Errors { get; } = new List<string>();
+
         public bool TrackEvent(string section, string bereichslabels)
         {
             this.Events.Add(section + "?" + bereichslabels);
             return true;
         }
 
-        public void TrackError(string errorEventName) => this.Events.Add(errorEventName);
+        public void TrackError(string errorEventName) => this.Errors.Add(errorEventName);
 
         public bool TrackEventForUser(string section, string bereichslabels, string email, string hid) => this.TrackEvent(section, bereichslabels);
 

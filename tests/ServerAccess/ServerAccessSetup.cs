@@ -4,6 +4,7 @@ namespace Tests.ServerAccess
     using System.IO;
     using JalneTia.Communication.RestFs;
     using JalneTia.Communication.RestFs.HttpClient;
+    using JalneTia.PcSync.CrossCutting.DependenciesConfiguration;
     using JalneTia.PcSync.Logic.Sync.Common;
     using JalneTia.PcSync.Logic.Sync.Common.Contracts;
     using JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses;
@@ -15,13 +16,13 @@ namespace Tests.ServerAccess
     using Tests.RestFs;
 
     /// <summary>
-    /// The server access classes wired as SyncWorkerConfigurator and ShareOperationsConfigurator
-    /// wire them, in front of the stand-in server with a signed-in account and its storage.
+    /// The server access classes in front of the stand-in server with a signed-in account and its
+    /// storage: the inspector and share operations from ServerInspectorConfigurator and
+    /// ShareOperationsConfigurator, the server operations wired as SyncWorkerConfigurator wires
+    /// them.
     /// </summary>
     internal sealed class ServerAccessSetup : IDisposable
     {
-        internal const string ShareUriFormat = "https://share.example.com/{0}?user={1}";
-
         internal static readonly Utc Created = Utc.FromUnixTimeMilliSeconds(1500000000000);
 
         internal static readonly Utc Modified = Utc.FromUnixTimeMilliSeconds(1600000000000);
@@ -31,22 +32,20 @@ namespace Tests.ServerAccess
             this.StandIn = new StandIn();
             this.RestFs = this.StandIn.ConnectWithStorage();
             var jsonService = new JsonService();
-            this.RequestCreation = new RestFsRequestCreation(jsonService, new ResourcePathValidator());
-            var serverExceptionMapper = new ServerExceptionMapper();
-            this.Inspector = new ServerInspector(this.RestFs, serverExceptionMapper, this.AbortForwarder, this.RequestCreation);
+            this.Inspector = this.ConnectInspector(this.RestFs.Context.SessionId);
             var fileHttpClient = new FileHttpClient(this.RestFs.Context, new FileCdashComputer(), new RestFsResponseParser(new JsonService()), this.Listener);
             this.DownloadArea = new DownloadArea(Path.Combine(this.StandIn.Folder, "user"));
             this.TransferDir = new TransferDir(Path.Combine(this.StandIn.Folder, "transfer"));
             this.Operations = new ServerOperations(
-                this.RestFs, this.RequestCreation, this.Inspector, serverExceptionMapper, fileHttpClient, this.DownloadArea, this.TransferDir, new RenameCandidateGenerator(), this.AbortForwarder);
-            this.Shares = new ShareOperations(this.RestFs, this.RequestCreation, this.AbortForwarder, new ShareUriBuilder(ShareUriFormat, StandIn.UserName), "!ano");
+                this.RestFs, new RestFsRequestCreation(jsonService, new ResourcePathValidator()), this.Inspector, new ServerExceptionMapper(), fileHttpClient,
+                this.DownloadArea, this.TransferDir, new RenameCandidateGenerator(), this.AbortForwarder);
+            this.Shares = new ShareOperationsConfigurator(this.StandIn.Settings, new UserSettings { UserName = StandIn.UserName }, new RecordingTracking())
+                .Configure(this.AbortForwarder, "!ano", this.RestFs.Context.SessionId);
         }
 
         internal StandIn StandIn { get; }
 
         internal IRestFs RestFs { get; }
-
-        internal RestFsRequestCreation RequestCreation { get; }
 
         internal AbortForwarder AbortForwarder { get; } = new AbortForwarder();
 
@@ -56,11 +55,11 @@ namespace Tests.ServerAccess
 
         internal TransferDir TransferDir { get; }
 
-        internal ServerInspector Inspector { get; }
+        internal IServerInspector Inspector { get; }
 
         internal ServerOperations Operations { get; }
 
-        internal ShareOperations Shares { get; }
+        internal IShareOperations Shares { get; }
 
         internal IContext Context { get; } = new Context("/");
 
@@ -68,6 +67,11 @@ namespace Tests.ServerAccess
         /// The account's ROOT folder on the stand-in's disk.
         /// </summary>
         internal string RootFolder => Path.Combine(this.StandIn.Server.DataFolder, StandIn.UserName, "ROOT");
+
+        internal IServerInspector ConnectInspector(string sessionId)
+        {
+            return new ServerInspectorConfigurator().Configure(this.StandIn.Settings, new RecordingTracking(), this.AbortForwarder, StandIn.UserName, sessionId);
+        }
 
         internal static Resource ResourceOf(IServerScanNode node)
         {

@@ -170,7 +170,7 @@ namespace Tests.ServerAccess
 
                 string link = setup.Shares.ShareResource(setup.Context, docs, "Docs");
                 string token = link.Substring(0, link.IndexOf('?')).Split('/').Last();
-                Assert.Equal(string.Format(ServerAccessSetup.ShareUriFormat, token, StandIn.UserName), link);
+                Assert.Equal(string.Format(setup.StandIn.Settings.RestFsShareUriFormat, token, StandIn.UserName), link);
                 Assert.Contains(token, File.ReadAllText(Path.Combine(setup.RootFolder, "..", "storage.json")));
                 Assert.Equal(link, setup.Shares.ShareResource(setup.Context, docs, "Docs"));
                 Assert.Equal(link, setup.Shares.GetShareUri(setup.Context, docs));
@@ -191,9 +191,7 @@ namespace Tests.ServerAccess
                 Assert.Throws<SessionStopStorageCapacityServerException>(() => setup.UploadNew(Resource.Root, "big.txt", new string('x', (int)StandIn.Quota + 1)));
                 setup.Operations.CreateDirectoryIfMissing(setup.Context, Resource.Root, "Docs");
                 Assert.Throws<PreconditionFailedSyncException>(() => setup.UploadNew(Resource.Root, "Docs", "a"));
-                var expired = new ServerInspector(
-                    setup.StandIn.Connect(setup.StandIn.Context(setup.StandIn.Server.BaseUri, "expired")), new ServerExceptionMapper(), setup.AbortForwarder, setup.RequestCreation);
-                Assert.Throws<SessionRestartSessionExpiredException>(() => expired.InspectResource(setup.Context, Resource.Root));
+                Assert.Throws<SessionRestartSessionExpiredException>(() => setup.ConnectInspector("expired").InspectResource(setup.Context, Resource.Root));
 
                 setup.StandIn.Server.Dispose();
                 Assert.Throws<SessionRestartNoInternetException>(() => setup.Inspector.InspectResource(setup.Context, Resource.Root));

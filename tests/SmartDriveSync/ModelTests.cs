@@ -22,7 +22,6 @@ namespace Tests.SmartDriveSync
     using SharedCode;
     using SharedCode.Interfaces;
     using Tests.RestFs;
-    using Tests.UpdateTracking;
     using Xunit;
 
     /// <summary>
@@ -31,24 +30,6 @@ namespace Tests.SmartDriveSync
     /// </summary>
     public class ModelTests
     {
-        private static ProgramSettings Settings(StandIn standIn)
-        {
-            return new ProgramSettings(new BrandingContainer().GetActiveBranding(), standIn.Server.BaseUri, standIn.Folder + @"\");
-        }
-
-        /// <summary>
-        /// As App registers it: a RestFsQuotaProvider over a SessionManager for the sync service.
-        /// </summary>
-        private static RestFsQuotaProvider QuotaProvider(ProgramSettings settings)
-        {
-            return new RestFsQuotaProvider(settings, new SessionManager(settings.UasUrl, settings.UasSmartdriveServiceId), new RecordingTracking());
-        }
-
-        private static PersonalAgentContextService PersonalAgent(ProgramSettings settings)
-        {
-            return new PersonalAgentContextService(settings.UasUrl, settings.UasServiceId, settings.UserAgent, settings.UserAgent);
-        }
-
         /// <summary>
         /// A new account has no storage, so the userinfo GET answers 404 and the provider creates
         /// the storage; its quota is read. Bad credentials give 401, no server 0.
@@ -61,16 +42,16 @@ namespace Tests.SmartDriveSync
                 string accountFolder = Path.Combine(standIn.Server.DataFolder, StandIn.UserName);
                 Assert.Null(AccountStorage.Open(accountFolder));
 
-                IQuotaInformation quota = QuotaProvider(Settings(standIn)).GetQuotaInformation(StandIn.UserName, StandIn.Password);
+                IQuotaInformation quota = Registered.QuotaProvider(standIn.Settings).GetQuotaInformation(StandIn.UserName, StandIn.Password);
 
                 Assert.NotNull(AccountStorage.Open(accountFolder));
                 Assert.Equal(HttpStatusCode.OK, quota.StatusCode);
                 Assert.Equal(StandIn.Quota, quota.MaxSpace);
                 Assert.Equal(0UL, quota.UsedSpace);
 
-                Assert.Equal(HttpStatusCode.Unauthorized, QuotaProvider(Settings(standIn)).GetQuotaInformation(StandIn.UserName, "wrong").StatusCode);
-                var noServer = new ProgramSettings(new BrandingContainer().GetActiveBranding(), "http://127.0.0.1:1", standIn.Folder + @"\");
-                Assert.Equal((HttpStatusCode)0, QuotaProvider(noServer).GetQuotaInformation(StandIn.UserName, StandIn.Password).StatusCode);
+                Assert.Equal(HttpStatusCode.Unauthorized, Registered.QuotaProvider(standIn.Settings).GetQuotaInformation(StandIn.UserName, "wrong").StatusCode);
+                var noServer = new ProgramSettings(new BrandingContainer().GetActiveBranding(), "http://127.0.0.1:1", standIn.Folder);
+                Assert.Equal((HttpStatusCode)0, Registered.QuotaProvider(noServer).GetQuotaInformation(StandIn.UserName, StandIn.Password).StatusCode);
             }
         }
 
@@ -84,17 +65,17 @@ namespace Tests.SmartDriveSync
         {
             using (var standIn = new StandIn())
             {
-                ProgramSettings settings = Settings(standIn);
-                var user = new TrackingTests.User { UserName = StandIn.UserName, Password = StandIn.Password };
-                var checker = new QuotaChecker(settings, user, QuotaProvider(settings), PersonalAgent(settings), Dispatcher.CurrentDispatcher);
+                ProgramSettings settings = standIn.Settings;
+                var user = new UserSettings { UserName = StandIn.UserName, Password = StandIn.Password };
+                var checker = new QuotaChecker(settings, user, Registered.QuotaProvider(settings), Registered.PersonalAgent(settings), Dispatcher.CurrentDispatcher);
                 try
                 {
                     checker.Start();
-                    UpdateTests.WaitFor(() => user.LastQuota == StandIn.Quota);
+                    Wait.For(() => user.LastQuota == StandIn.Quota);
 
                     standIn.Server.AddAccount(StandIn.UserName, StandIn.Password, 3 * StandIn.Quota);
                     checker.CheckQuota();
-                    UpdateTests.WaitFor(() => user.LastQuota == 3 * StandIn.Quota);
+                    Wait.For(() => user.LastQuota == 3 * StandIn.Quota);
                 }
                 finally
                 {
@@ -112,13 +93,13 @@ namespace Tests.SmartDriveSync
         {
             using (var standIn = new StandIn())
             {
-                ProgramSettings settings = Settings(standIn);
-                var provider = new HashedAccountIdProvider(PersonalAgent(settings), new JsonService(), settings.UserAgent);
-                var user = new TrackingTests.User { UserName = StandIn.UserName, Password = StandIn.Password };
+                ProgramSettings settings = standIn.Settings;
+                HashedAccountIdProvider provider = Registered.HashedAccountIdProvider(settings);
+                var user = new UserSettings { UserName = StandIn.UserName, Password = StandIn.Password };
 
                 new HashedAccountIdUpdater(provider, user).Update();
 
-                UpdateTests.WaitFor(() => user.HashedUasAccountId != null);
+                Wait.For(() => user.HashedUasAccountId != null);
                 byte[] hash = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(StandIn.UserName));
                 Assert.Equal(string.Concat(hash.Select(b => b.ToString("x2"))), user.HashedUasAccountId);
                 Assert.Equal(string.Empty, provider.GetHashedAccountId(StandIn.UserName, "wrong"));

@@ -17,7 +17,6 @@ namespace Tests.UpdateTracking
     /// registers it (TrackingSender, Tracking with a 60-minute error interval, TrackingService),
     /// with 024's settings and user configuration handed in through the 006 interfaces.
     /// </summary>
-    [Collection("UpdateTracking")]
     public class TrackingTests
     {
         private static IList<TrackedRequest> Run(Action<TrackingService> track)
@@ -25,10 +24,9 @@ namespace Tests.UpdateTracking
             using (var standIn = new StandIn())
             {
                 var branding = new BrandingContainer().GetActiveBranding();
-                var settings = new ProgramSettings(branding, standIn.Server.BaseUri, standIn.Folder + @"\");
-                var tracking = new Tracking(branding, new TrackingSender(settings), settings, settings, 60);
+                var tracking = new Tracking(branding, new TrackingSender(standIn.Settings), standIn.Settings, standIn.Settings, 60);
                 tracking.StartTracking();
-                var service = new TrackingService(new User { UserName = "Alice", HashedUasAccountId = "h1d" }, tracking);
+                var service = new TrackingService(new UserSettings { UserName = "Alice", HashedUasAccountId = "h1d" }, tracking);
                 track(service);
                 service.Exit();
 
@@ -88,18 +86,6 @@ namespace Tests.UpdateTracking
             Assert.All(reports, query => Assert.Equal("0", query["intervalminutes"]));
             Assert.All(reports, query => Assert.Equal("r", query["wa_rec"]));
             Assert.NotEqual(reports[0]["wa_uas"], reports[1]["wa_uas"]);
-        }
-
-        /// <summary>
-        /// The user settings kept in memory; 024's UserConfiguration keeps them in the registry, with
-        /// the password under a key made from Windows' volume serial and account SID.
-        /// </summary>
-        internal sealed class User : IUserConfiguration
-        {
-            public string UserName { get; set; }
-            public string Password { get; set; }
-            public ulong LastQuota { get; set; }
-            public string HashedUasAccountId { get; set; }
         }
     }
 }

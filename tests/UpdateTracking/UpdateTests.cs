@@ -22,7 +22,6 @@ namespace Tests.UpdateTracking
     /// in ConfigureAndStartSilentUpdateDownloaderThread and ExitIfSilentUpdateInstallationRequired,
     /// with 024's settings handed in as ProgramSettings.
     /// </summary>
-    [Collection("UpdateTracking")]
     public class UpdateTests
     {
         private static readonly byte[] Setup = { 0x4d, 0x5a, 0x90, 0x00, 0x03 };
@@ -51,16 +50,6 @@ namespace Tests.UpdateTracking
             return string.Concat(MD5.Create().ComputeHash(content).Select(b => b.ToString("X2")));
         }
 
-        internal static void WaitFor(Func<bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                Assert.True(watch.ElapsedMilliseconds < 20000, "timed out");
-                Thread.Sleep(20);
-            }
-        }
-
         /// <summary>
         /// Starts the background check as the program does at each start, until the rollout is
         /// marked handled.
@@ -76,7 +65,7 @@ namespace Tests.UpdateTracking
             downloader.Start();
             try
             {
-                WaitFor(() => settings.RolloutId == rolloutId);
+                Wait.For(() => settings.RolloutId == rolloutId);
             }
             finally
             {
@@ -102,7 +91,8 @@ namespace Tests.UpdateTracking
             using (var standIn = new StandIn())
             {
                 var branding = new BrandingContainer().GetActiveBranding();
-                var settings = new ProgramSettings(branding, standIn.Server.BaseUri, standIn.Folder + @"\") { UpdateTestId = 0.5 };
+                ProgramSettings settings = standIn.Settings;
+                settings.UpdateTestId = 0.5;
                 Publish(standIn, 7,
                     Rule("1.0.0.0", "1.7.9.9", 1.0, "2.0.0.0", Md5(Setup)),
                     Rule("1.8.0.0", "2.9.9.9", 0.5, "3.0.0.0", Md5(Setup)),
@@ -128,9 +118,8 @@ namespace Tests.UpdateTracking
         {
             using (var standIn = new StandIn())
             {
-                var settings = new ProgramSettings(new BrandingContainer().GetActiveBranding(), standIn.Server.BaseUri, standIn.Folder + @"\");
                 Publish(standIn, 7);
-                var downloader = ExecutableDownloader(settings, new FileDownloader(settings.UserAgent));
+                var downloader = ExecutableDownloader(standIn.Settings, new FileDownloader(standIn.Settings.UserAgent));
 
                 Assert.Throws<InvalidDataException>(() =>
                     downloader.DownloadAndValidate("setup.bin", Md5(new byte[] { 1 }), new Version(3, 0, 0, 0), CancellationToken.None));
@@ -160,7 +149,7 @@ namespace Tests.UpdateTracking
                 var installer = new SilentUpdateInstaller(
                     new UpdateFolderOperations(new Version(1, 8, 0, 0), new FileSystemService(), updates + @"\"), new ProcessService());
                 Assert.True(installer.StartUpdateProcessIfRequired());
-                WaitFor(() => File.Exists(Path.Combine(folder, "started")) && File.ReadAllText(Path.Combine(folder, "started")).EndsWith("\n"));
+                Wait.For(() => File.Exists(Path.Combine(folder, "started")) && File.ReadAllText(Path.Combine(folder, "started")).EndsWith("\n"));
                 Assert.Equal("2.1.0.0 /update=1\n", File.ReadAllText(Path.Combine(folder, "started")));
 
                 installer = new SilentUpdateInstaller(

@@ -16,7 +16,7 @@ namespace Tests.WholeSync
         {
             using (var account = new SyncedAccount())
             {
-                account.WriteLocal("Docs/a.txt", "a");
+                account.WriteLocal("Docs/a.txt=a");
                 account.Start();
                 IShellExtensionRequests shell = account.Shell;
 
@@ -26,7 +26,7 @@ namespace Tests.WholeSync
                 Assert.Equal(FileSystemItemSyncStatus.Undefined, shell.GetSyncStatus(account.ExplorerPath(string.Empty), 0x10));
                 Assert.Equal(FileSystemItemSyncStatus.Undefined, shell.GetSyncStatus(account.ExplorerPath("Docs/b.txt"), 0x20));
                 Assert.Equal(FileSystemItemSyncStatus.Undefined, shell.GetSyncStatus("C:/Other/a.txt", 0x20));
-                SyncedAccount.WaitFor(() => { lock (account.ExplorerNotices) { return account.ExplorerNotices.Contains(@"c:\smartdrive\docs"); } });
+                Wait.For(() => { lock (account.ExplorerNotices) { return account.ExplorerNotices.Contains(@"c:\smartdrive\docs"); } });
 
                 // The entry is offered for one synced folder only, and its id comes back as the action.
                 account.AsDriveC(() =>
@@ -40,7 +40,7 @@ namespace Tests.WholeSync
                 });
 
                 shell.ExecuteContextMenuAction(new List<string> { account.ExplorerPath("Docs") }, ContextMenuAction.EnableFolderSharing);
-                SyncedAccount.WaitFor(() => { lock (account.ShareResults) { return account.ShareResults.Count == 1; } });
+                Wait.For(() => { lock (account.ShareResults) { return account.ShareResults.Count == 1; } });
                 FolderShareActionResult result = account.ShareResults[0];
                 Assert.Null(result.Exception);
                 Assert.True(result.WasSuccessful);

@@ -5,7 +5,6 @@ namespace Tests.WholeSync
     using System.IO;
     using System.Linq;
     using System.Threading;
-    using CommunicationDefinitions.Interfaces;
     using JalneTia.Communication.RestFs.Session;
     using JalneTia.PcSync.CrossCutting.DependenciesConfiguration;
     using JalneTia.PcSync.Logic.ShellExtension;
@@ -16,11 +15,13 @@ namespace Tests.WholeSync
     using JalneTia.PcSync.Logic.Sync.Common.Contracts;
     using JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses;
     using JalneTia.PcSync.Logic.Sync.Core;
+    using JalneTia.PcSync.Logic.Sync.Core.Contracts;
     using JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts;
     using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts;
     using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Exclusions;
     using JalneTia.PcSync.Logic.Sync.ServerScan.Exclusions;
     using JalneTia.PcSync.Logic.Utilities.Time;
+    using global::SmartDriveSync.Models;
     using SharedCode;
     using SharedCode.Interfaces;
     using Tests.RestFs;
@@ -29,17 +30,16 @@ namespace Tests.WholeSync
 
     /// <summary>
     /// The sync engine put together as App.xaml.cs (024) registers it: SyncProcessor with its state
-    /// controller, session context and error controller, the four configurators, a
-    /// BalancedStateController per session, and ShellExtensionRequests as the shell extension's
+    /// controller, session context (with RestFsQuotaProvider) and error controller (with
+    /// HockeyAppExceptionReporter), the four configurators, a BalancedStateController per session,
+    /// and ShellExtensionRequests (with ShellExtensionResourceConverter) as the shell extension's
     /// helper, in front of the stand-in server (ServerAccessSetup: the account with its storage,
-    /// and a second session that plays another device of the same user) and a sync folder the
-    /// test makes. In place of 024's classes (not in the build yet, and WPF or Windows) it hands in:
-    /// the settings ProgramConfiguration and UserConfiguration would give (they read known folders
-    /// through shell32 and the Windows identity), from the branding, with the addresses pointed at
-    /// the stand-in as the Debug_ registry values do; recorders for the tray's listeners, the
-    /// Explorer notices (FileSystemNotifier calls shell32's SHChangeNotify), the crash reporter
-    /// and tracking; and for the quota call, which only makes sure the account's storage exists,
-    /// a recorder, since ServerAccessSetup has created the storage as RestFsQuotaProvider does.
+    /// and a second session that plays another device of the same user), with the settings of
+    /// ProgramSettings and a sync folder the test fills. In place of 024's classes that need WPF
+    /// or Windows it hands in recorders: for the tray's listeners (the tray menu's view model,
+    /// the transfer text, the download and share balloons), for the Explorer notices
+    /// (FileSystemNotifier calls shell32's SHChangeNotify) and for the shell extension's refresh
+    /// (ShellExtensionNotifier sets the named Windows events of the extension's pipe clients).
     /// WinPathConverter takes only drive-letter paths, as Explorer gives them, and Mono has no
     /// drives: the sync folder lies in a folder named "C:" that stands for drive C:, ExplorerPath
     /// spells a path from there (with "/", which WinPathConverter takes too and Mono maps after a
@@ -47,38 +47,47 @@ namespace Tests.WholeSync
     /// that folder, so that such a path also reaches the disk. The transfer folder's name differs
     /// from ServerAccessSetup's by more than case: MONO_IOMAP=all would make them one folder.
     /// </summary>
-    internal sealed class SyncedAccount : IDisposable, IProgramConfiguration, IUserConfiguration, ISyncProcessorStateListener,
-        IClientScanStateListener, IServerScanStateListener, IFileHttpClientListener, IFileDownsyncListener, IQuotaProvider,
-        IExceptionReporter, IFileSystemNotifier, IShellExtensionNotifier, IShellExtensionResourceConverter, IFolderShareActionListener
+    internal sealed class SyncedAccount : IDisposable, ISyncProcessorStateListener, IClientScanStateListener, IServerScanStateListener,
+        IFileHttpClientListener, IFileDownsyncListener, IFileSystemNotifier, IShellExtensionNotifier, IFolderShareActionListener
     {
         private readonly List<SyncProcessorState> states = new List<SyncProcessorState>();
-        private readonly string productVersion = "1.8.0.0";
-        private readonly IBranding branding = new BrandingContainer().GetActiveBranding();
+        private readonly List<Thread> scannerThreads = new List<Thread>();
+        private readonly SyncProcessorStateController stateController;
+        private readonly SyncProcessorSessionContext sessionContext;
 
         internal SyncedAccount()
         {
-            this.SyncFolderPath = Path.Combine(this.Server.StandIn.Folder, "C:", this.branding.GetBrandingValue<string>("DefaultSyncDirName"));
-            this.UserDataFolderPath = Path.Combine(this.Server.StandIn.Folder, "UserData") + @"\";
-            this.SyncFileTransferDirPath = Path.Combine(this.Server.StandIn.Folder, "SyncTransfer") + @"\";
-            Directory.CreateDirectory(this.SyncFolderPath);
+            IBranding branding = new BrandingContainer().GetActiveBranding();
+            Directory.CreateDirectory(this.Settings.SyncFolderPath);
             var time = new TimeProvider();
-            var stateController = new SyncProcessorStateController(this);
-            var sessionContext = new SyncProcessorSessionContext(stateController, this, this, new SessionManager(this.UasUrl, this.UasSmartdriveServiceId), this, this.Tracking);
-            var errorController = new SyncProcessorErrorController(stateController, sessionContext, this, this.Tracking);
-            this.Shell = new ShellExtensionRequests(this, this, this, this, path => new WinPathConverter(path), this.ExplorerPath(string.Empty));
+            this.stateController = new SyncProcessorStateController(this);
+            this.sessionContext = new SyncProcessorSessionContext(
+                this.stateController, this.Settings, this.User, new SessionManager(this.Settings.UasUrl, this.Settings.UasSmartdriveServiceId), Registered.QuotaProvider(this.Settings, this.Tracking), this.Tracking);
+            var errorController = new SyncProcessorErrorController(this.stateController, this.sessionContext, new HockeyAppExceptionReporter(this.Settings), this.Tracking);
+            this.Shell = new ShellExtensionRequests(this, this, new ShellExtensionResourceConverter(branding, this.Settings), this, path => new WinPathConverter(path), this.ExplorerPath(string.Empty));
+            this.ClientScanner = new ClientScannerConfigurator(this.Settings, time, errorController, this);
+            this.ServerScanner = new ServerScannerConfigurator(this.Settings, this.User, this.Tracking, time, errorController, this);
             this.Processor = new SyncProcessor(
-                stateController,
-                sessionContext,
-                () => new BalancedStateController(new BalancedStateAdapter(stateController)),
+                this.stateController,
+                this.sessionContext,
+                () => new BalancedStateController(new BalancedStateAdapter(this.stateController)),
                 time,
-                new ClientScannerConfigurator(this, time, errorController, this),
-                new ServerScannerConfigurator(this, this, this.Tracking, time, errorController, this),
-                new SyncWorkerConfigurator(this, this, this.Tracking, time, this.Shell, errorController, new ShareOperationsConfigurator(this, this, this.Tracking), this, this));
+                this.ClientScanner,
+                this.ServerScanner,
+                new SyncWorkerConfigurator(this.Settings, this.User, this.Tracking, time, this.Shell, errorController, new ShareOperationsConfigurator(this.Settings, this.User, this.Tracking), this, this));
         }
 
         internal ServerAccessSetup Server { get; } = new ServerAccessSetup();
 
+        internal ProgramSettings Settings => this.Server.StandIn.Settings;
+
+        internal UserSettings User { get; } = new UserSettings { UserName = StandIn.UserName, Password = StandIn.Password };
+
         internal RecordingTracking Tracking { get; } = new RecordingTracking();
+
+        internal ClientScannerConfigurator ClientScanner { get; }
+
+        internal ServerScannerConfigurator ServerScanner { get; }
 
         internal SyncProcessor Processor { get; }
 
@@ -88,7 +97,11 @@ namespace Tests.WholeSync
 
         internal List<FolderShareActionResult> ShareResults { get; } = new List<FolderShareActionResult>();
 
-        internal List<Exception> Reported { get; } = new List<Exception>();
+        internal List<string> Downsynced { get; } = new List<string>();
+
+        internal List<ClientScanState> ClientScanStates { get; } = new List<ClientScanState>();
+
+        internal List<ServerScanState> ServerScanStates { get; } = new List<ServerScanState>();
 
         internal List<RunState> RunStates
         {
@@ -109,7 +122,7 @@ namespace Tests.WholeSync
         {
             int from = this.RunStates.Count;
             this.Processor.Start();
-            WaitFor(() =>
+            Wait.For(() =>
             {
                 lock (this.states)
                 {
@@ -122,7 +135,42 @@ namespace Tests.WholeSync
         internal void Stop()
         {
             this.Processor.Stop();
-            WaitFor(() => this.Processor.State.RunState == RunState.Stopped);
+            Wait.For(() => this.Processor.State.RunState == RunState.Stopped);
+        }
+
+        /// <summary>
+        /// Begins a session as SyncProcessor does (started, then set up: folders made, signed in,
+        /// storage made) and runs on a thread of its own only the scanner that the configurator
+        /// builds for it. A session begun before is first ended, as the processor ends it.
+        /// </summary>
+        internal IScanner<TNode> StartScanner<TNode>(Func<IBalancedStateController, IAbortForwarder, string, IScanner<TNode>> configure)
+            where TNode : class
+        {
+            this.stateController.AbortForwarder?.Abort();
+            this.scannerThreads.ForEach(thread => thread.Join());
+            if (this.stateController.ChangeToStarting())
+            {
+                this.stateController.ChangeToStarted();
+            }
+
+            Assert.True(this.sessionContext.Setup());
+            IScanner<TNode> scanner = configure(
+                new BalancedStateController(new BalancedStateAdapter(this.stateController)), this.stateController.AbortForwarder, this.sessionContext.ServerSessionId);
+            var scannerThread = new Thread(scanner.Run);
+            scannerThread.Start();
+            this.scannerThreads.Add(scannerThread);
+            return scanner;
+        }
+
+        /// <summary>
+        /// The scanner's first snapshot whose root fulfils the condition.
+        /// </summary>
+        internal static TreeSnapshotEventArgs<TNode> Snapshot<TNode>(IScanner<TNode> scanner, Func<TNode, bool> condition)
+            where TNode : class
+        {
+            TreeSnapshotEventArgs<TNode> snapshot = null;
+            Wait.For(() => (snapshot = scanner.LatestSuccessfulSnapshot) != null && condition(snapshot.RootNode));
+            return snapshot;
         }
 
         /// <summary>
@@ -139,13 +187,23 @@ namespace Tests.WholeSync
 
         internal string LocalPath(string relativePath)
         {
-            return Path.Combine(this.SyncFolderPath, relativePath);
+            return Path.Combine(this.Settings.SyncFolderPath, relativePath);
         }
 
-        internal void WriteLocal(string relativePath, string content)
+        /// <summary>
+        /// Writes the files ("path=content") and folders ("path/") into the sync folder.
+        /// </summary>
+        internal void WriteLocal(params string[] entries)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(this.LocalPath(relativePath)));
-            File.WriteAllText(this.LocalPath(relativePath), content);
+            foreach (string entry in entries)
+            {
+                string[] parts = entry.Split('=');
+                Directory.CreateDirectory(Path.GetDirectoryName(this.LocalPath(parts[0])));
+                if (parts.Length == 2)
+                {
+                    File.WriteAllText(this.LocalPath(parts[0]), parts[1]);
+                }
+            }
         }
 
         /// <summary>
@@ -153,7 +211,7 @@ namespace Tests.WholeSync
         /// </summary>
         internal string ExplorerPath(string relativePath)
         {
-            return ("C:/" + Path.GetFileName(this.SyncFolderPath) + "/" + relativePath).TrimEnd('/');
+            return ("C:/" + Path.GetFileName(this.Settings.SyncFolderPath) + "/" + relativePath).TrimEnd('/');
         }
 
         /// <summary>
@@ -186,71 +244,27 @@ namespace Tests.WholeSync
                 root.AddChild(new ExclusionDirNode(name));
             }
 
-            Directory.CreateDirectory(this.UserDataFolderPath);
-            ExclusionTreeSerializer.WriteToMetaData(new MetaDataStoreJson(this.UserDataFolderPath), root);
-        }
-
-        internal static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 600 && !condition(); i++)
-            {
-                Thread.Sleep(50);
-            }
-
-            Assert.True(condition(), "timed out");
+            Directory.CreateDirectory(this.Settings.UserDataFolderPath);
+            ExclusionTreeSerializer.WriteToMetaData(new MetaDataStoreJson(this.Settings.UserDataFolderPath), root);
         }
 
         public void Dispose()
         {
-            if (this.Processor.State.RunState != RunState.Stopped)
+            this.Processor.Stop();
+            if (this.scannerThreads.Count > 0)
             {
-                this.Stop();
+                // No processor thread runs a session that StartScanner began: it ends here as that
+                // thread would end it.
+                this.scannerThreads.ForEach(thread => thread.Join());
+                this.stateController.ChangeToStopped();
             }
+
+            Wait.For(() => this.Processor.State.RunState == RunState.Stopped);
 
             // Lets the state controller's worker end, as the program's close does.
             this.Processor.BlockStarting();
             this.Server.Dispose();
         }
-
-        public string UasUrl => this.Server.StandIn.UasUrl;
-        public string UasServiceId => this.branding.GetBrandingValue<string>("UasServiceId");
-        public string UasSmartdriveServiceId => this.branding.GetBrandingValue<string>("UasSmartdriveServiceId");
-        public string RestFsApiKey => this.branding.GetBrandingValue<string>("RestFsApiKey");
-        public string RestFsApiUri => this.Server.StandIn.Server.BaseUri;
-        public string RestFsXuiAppHeader => this.branding.GetBrandingValue<string>("RestFsXuiAppHeaderPrefix") + "/" + this.productVersion;
-        public string RestFsShareUriFormat => this.branding.GetBrandingValue<string>("RestFsShareUriFormat");
-        public string UserAgent => this.branding.GetBrandingValue<string>("UserAgentPrefix") + "/" + this.productVersion;
-        public string SyncFolderPath { get; }
-        public string UserDataFolderPath { get; }
-        public string SyncFileTransferDirPath { get; }
-        public int TrafficControlBaseIntervalMillis => 200;
-        public int TrafficControlMaximumStep => 8;
-        public string UserName { get; set; } = StandIn.UserName;
-        public string Password { get; set; } = StandIn.Password;
-        public ulong LastQuota { get; set; }
-        public string HashedUasAccountId { get; set; }
-
-        public string UpdatePackageFolderPath => throw new NotSupportedException();
-        public int UpdateCheckInterval => throw new NotSupportedException();
-        public string UpdateBaseUrl => throw new NotSupportedException();
-        public string TrackingUrl => throw new NotSupportedException();
-        public bool IsSetSysTrayIconEnabled => throw new NotSupportedException();
-        public bool IsShellExtensionPipeEnabled => throw new NotSupportedException();
-        public bool IsInstalledProductFound => throw new NotSupportedException();
-        public string FoundInstalledProductVersion => throw new NotSupportedException();
-        public string FoundInstalledProductExeName => throw new NotSupportedException();
-        public bool AutoStart { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-        public int RolloutId { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-        public int ShellExtGuidelineDisplayCount { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-        public int ShellExtGuidelineDisplayMaximum => throw new NotSupportedException();
-        public int CurrentUpdateViewVersion => throw new NotSupportedException();
-        public int UpdateViewVersionReadByUser { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-        public double? UpdateTestId => throw new NotSupportedException();
-        public string HockeyAppId => throw new NotSupportedException();
-        public string HockeyAppUniqueId { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-        public bool SendErrorReport { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-        public void DeleteEntries() => throw new NotSupportedException();
-        public void CreateEntries() => throw new NotSupportedException();
 
         public void SyncProcessorStateChanged(SyncProcessorState newState)
         {
@@ -259,10 +273,6 @@ namespace Tests.WholeSync
                 this.states.Add(newState);
             }
         }
-
-        public IQuotaInformation GetQuotaInformation(string userName, string password) => null;
-
-        public void ReportException(Exception ex) => this.Reported.Add(ex);
 
         public void NotifyChange(string path)
         {
@@ -276,11 +286,6 @@ namespace Tests.WholeSync
 
         public void NotifyRefreshDirectoryList() => this.NotifyChange("directory list");
 
-        public IContextMenuItem GetContextMenuItem(ContextMenuAction contextMenuAction, bool isEnabled)
-        {
-            return new ContextMenuItem(isEnabled, false, "createlink", "Link erstellen", string.Empty, string.Empty, contextMenuAction);
-        }
-
         public void FolderShareActionExecuted(FolderShareActionResult result)
         {
             lock (this.ShareResults)
@@ -291,10 +296,18 @@ namespace Tests.WholeSync
 
         public void ClientScanStateChanged(ClientScanState newState)
         {
+            lock (this.ClientScanStates)
+            {
+                this.ClientScanStates.Add(newState);
+            }
         }
 
         public void ServerScanStateChanged(ServerScanState newState)
         {
+            lock (this.ServerScanStates)
+            {
+                this.ServerScanStates.Add(newState);
+            }
         }
 
         public void FileHttpClientProgressChanged(FileHttpClientProgress newProgress)
@@ -303,6 +316,10 @@ namespace Tests.WholeSync
 
         public void FileDownsynced(FileDownsyncInfo info)
         {
+            lock (this.Downsynced)
+            {
+                this.Downsynced.Add(info.FileName + " " + info.Result);
+            }
         }
     }
 }

@@ -9,6 +9,7 @@ namespace Tests.WholeSync
     using JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses;
     using JalneTia.PcSync.Logic.Sync.Core;
     using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Node;
+    using Tests.RestFs;
     using Tests.ServerAccess;
     using Xunit;
 
@@ -20,12 +21,7 @@ namespace Tests.WholeSync
             using (var account = new SyncedAccount())
             {
                 ServerAccessSetup server = account.Server;
-                foreach (string entry in new[] { "Reports/q1.txt=q1", "Reports/q2.txt=q2", "Reports/q3.txt=q3", "todo.txt=todo", "draft.txt=draft" })
-                {
-                    account.WriteLocal(entry.Split('=')[0], entry.Split('=')[1]);
-                }
-
-                Directory.CreateDirectory(account.LocalPath("Empty"));
+                account.WriteLocal("Reports/q1.txt=q1", "Reports/q2.txt=q2", "Reports/q3.txt=q3", "todo.txt=todo", "draft.txt=draft", "Empty/");
                 server.Operations.CreateDirectoryIfMissing(server.Context, Resource.Root, "Shared");
                 server.Operations.CreateDirectoryIfMissing(server.Context, Resource.Root, "Archive");
                 Resource shared = ServerAccessSetup.ResourceOf(server.Child(Resource.Root, "Shared"));
@@ -45,17 +41,17 @@ namespace Tests.WholeSync
                     "Empty/", "Reports/", "Reports/q1.txt=q1", "Reports/q2.txt=q2", "Reports/q3.txt=q3", "Shared/", "Shared/budget.txt=budget",
                     "Shared/notes.txt=notes", "Shared/plan.txt=plan", "draft.txt=draft", "readme.txt=readme", "todo.txt=todo",
                 };
-                Assert.Equal(synced, SyncedAccount.Tree(account.SyncFolderPath));
+                Assert.Equal(synced, SyncedAccount.Tree(account.Settings.SyncFolderPath));
                 Assert.Equal(new[] { "Archive/", "Archive/old.txt=old" }.Concat(synced), SyncedAccount.Tree(server.RootFolder));
                 string q1Id = Child(server, "Reports", "q1.txt").Data.ResourceId;
 
                 // An edit, a rename, a move and a delete on each side, and the same file edited on
                 // both.
-                account.WriteLocal("todo.txt", "todo 2");
+                account.WriteLocal("todo.txt=todo 2");
                 File.Move(account.LocalPath("Reports/q1.txt"), account.LocalPath("Reports/q1-final.txt"));
                 File.Move(account.LocalPath("Reports/q2.txt"), account.LocalPath("Empty/q2.txt"));
                 File.Delete(account.LocalPath("Reports/q3.txt"));
-                account.WriteLocal("draft.txt", "draft here");
+                account.WriteLocal("draft.txt=draft here");
                 IServerScanNode readme = Child(server, "readme.txt");
                 server.Operations.UploadFileFromTransferAreaIfDestinationFileNotChanged(
                     server.Context, ServerAccessSetup.ResourceOf(readme), readme.Data.MetaEtag, "readme.txt", server.ToTransferDir("readme 2"), ServerAccessSetup.Created, ServerAccessSetup.Modified);
@@ -71,7 +67,7 @@ namespace Tests.WholeSync
 
                 account.Start();
                 account.Stop();
-                string[] local = SyncedAccount.Tree(account.SyncFolderPath);
+                string[] local = SyncedAccount.Tree(account.Settings.SyncFolderPath);
                 string[] drafts = local.Where(entry => entry.StartsWith("draft")).ToArray();
                 Assert.Equal(new[] { "draft here", "draft there" }, drafts.Select(entry => entry.Split('=')[1]).OrderBy(content => content));
                 Assert.Equal(
@@ -86,7 +82,7 @@ namespace Tests.WholeSync
                 Assert.Equal(
                     new[] { RunState.Starting, RunState.Started, RunState.Stopping, RunState.Stopped, RunState.Starting, RunState.Started, RunState.Stopping, RunState.Stopped },
                     runStates.Where((state, i) => i == 0 || runStates[i - 1] != state).ToArray());
-                Assert.Empty(account.Reported);
+                Assert.Empty(account.Tracking.Errors);
             }
         }
 
@@ -101,11 +97,12 @@ namespace Tests.WholeSync
                 server.UploadNew(Resource.Root, "readme.txt", "readme");
                 account.Exclude("Archive");
 
+                ProgramSettings settings = account.Settings;
                 var analysis = new SelectiveSyncAnalysis(
-                    account, account.Tracking, new MetaDataStoreJson(account.UserDataFolderPath), new SessionManager(account.UasUrl, account.UasSmartdriveServiceId),
-                    new ServerInspectorConfigurator(), account.UserName, account.Password, false);
+                    settings, account.Tracking, new MetaDataStoreJson(settings.UserDataFolderPath), new SessionManager(settings.UasUrl, settings.UasSmartdriveServiceId),
+                    new ServerInspectorConfigurator(), StandIn.UserName, StandIn.Password, false);
                 analysis.StartAnalysis();
-                SyncedAccount.WaitFor(() => analysis.State == SelectiveSyncAnalysisState.Finished);
+                Wait.For(() => analysis.State == SelectiveSyncAnalysisState.Finished);
 
                 Assert.Equal(new[] { "Archive=False", "Shared=True" }, analysis.SummaryRoot.Children.Select(folder => folder.MappedName + "=" + folder.IsChecked).OrderBy(entry => entry));
             }
