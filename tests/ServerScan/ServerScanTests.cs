@@ -1,13 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using JalneTia.PcSync.Logic.Sync.Common;
 using JalneTia.PcSync.Logic.Sync.Common.Contracts;
 using JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses;
-using JalneTia.PcSync.Logic.Sync.Common.Contracts.Exceptions.Abort;
-using JalneTia.PcSync.Logic.Sync.Common.Immutable.Update.TreeUpdater;
-using JalneTia.PcSync.Logic.Sync.Core.Contracts;
 using JalneTia.PcSync.Logic.Sync.ServerScan;
 using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts;
 using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Exclusions;
@@ -16,114 +12,115 @@ using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.TreeRepository;
 using JalneTia.PcSync.Logic.Sync.ServerScan.Exclusions;
 using JalneTia.PcSync.Logic.Sync.ServerScan.Node;
 using JalneTia.PcSync.Logic.Sync.ServerScan.TreeRepository;
-using JalneTia.PcSync.Logic.Sync.ServerScan.Update.PathSelector;
-using JalneTia.PcSync.Logic.Sync.ServerScan.Update.PathUpdater;
-using JalneTia.PcSync.Logic.Utilities.Contracts.Time;
-using SharedCode.Interfaces;
+using Tests.ServerAccess;
+using Tests.WholeSync;
 using Xunit;
 
 namespace Tests.ServerScan
 {
-    /// <summary>
-    /// The scanner is put together as 007's ServerScannerConfigurator does it, with the in-memory
-    /// server in place of the RestFs inspector. The class itself stands in for the parts of the
-    /// session that are not in the build yet (016's error controller, 021's time provider, the
-    /// tray's listeners and the user settings).
-    /// </summary>
-    public class ServerScanTests : IDisposable, ITimeProvider, ISyncProcessorErrorController,
-        IServerScanStateListener, IBalancedStateListener, IUserConfiguration
+    public class ServerScanTests
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "serverscan-" + Guid.NewGuid().ToString("N"));
-        private Exception unexpectedException;
-        private ServerScanState lastState;
-
-        public ServerScanTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
+        /// <summary>
+        /// The scanner that ServerScannerConfigurator builds for a session reads the stand-in
+        /// through 018's ServerInspector. Once the tree is verified it marks the exclusions (the
+        /// special folder and the user's choice, whose case differs from the server's) and
+        /// publishes it; the tree is saved, and the next session's scanner starts from it and
+        /// asks the server only for the root (not modified): one step between its first and last
+        /// report.
+        /// </summary>
         [Fact]
         public void ScanCyclePublishesTotalsMarksExclusionsAndReloadsTheSavedTree()
         {
-            var server = new InMemoryServer();
-            server.Add("ROOT", "Docs", "container", "d1", 0);
-            server.Add("d1", "a.txt", "file", "f1", 100);
-            server.Add("d1", "b.txt", "file", "f2", 50);
-            server.Add("ROOT", "photos", "container", "p1", 0);
-            server.Add("p1", "c.jpg", "file", "f3", 1000);
-            server.Add("ROOT", "Trash", "aliascontainer", "TRASH", 0);
-            server.Add("ROOT", "Neue Dateianlagen", "container", "n1", 0);
-            server.Add("ROOT", "top.txt", "file", "f4", 7);
-            var choice = new ExclusionDirNode(string.Empty);
-            choice.AddChild(new ExclusionDirNode("Photos"));
-            new SelectiveSyncDialogResult(dir).PersistChanges(choice);
-
-            TreeSnapshotEventArgs<IServerScanNode> snapshot = RunOneCycle(server);
-
-            Assert.Null(unexpectedException);
-            Assert.Equal(0UL, snapshot.Version);
-            AssertScannedTree(snapshot.RootNode);
-            Assert.False(lastState.IsDirty);
-            Assert.Equal(1157, lastState.ScannedBytes);
-
-            // The tree is saved on a worker thread: wait for the verified one, then a new session's
-            // scanner starts from it, and only the root is asked again (NotModified).
-            IServerScanTreeRepository savedTrees = new MetaDataStoreTreeRepository(
-                new ServerScanNodeSerializer(), new MetaDataStoreJson(dir), "restfs_serverscantree");
-            for (int i = 0; i < 500 && !IsVerified(savedTrees.LoadTree()); i++)
+            using (var account = new SyncedAccount())
             {
-                Thread.Sleep(10);
+                ServerAccessSetup server = account.Server;
+                foreach (string folder in new[] { "Docs", "photos", "Neue Dateianlagen" })
+                {
+                    server.Operations.CreateDirectoryIfMissing(server.Context, Resource.Root, folder);
+                }
+
+                Resource docs = ServerAccessSetup.ResourceOf(server.Child(Resource.Root, "Docs"));
+                server.UploadNew(docs, "a.txt", new string('a', 100));
+                server.UploadNew(docs, "b.txt", new string('b', 50));
+                server.UploadNew(ServerAccessSetup.ResourceOf(server.Child(Resource.Root, "photos")), "c.jpg", new string('c', 1000));
+                server.UploadNew(Resource.Root, "top.txt", "7 bytes");
+                account.Exclude("Photos");
+
+                TreeSnapshotEventArgs<IServerScanNode> snapshot = SyncedAccount.Snapshot(account.StartScanner<IServerScanNode>(account.ServerScanner.Configure), root => true);
+
+                Assert.Empty(account.Tracking.Errors);
+                Assert.Equal(0UL, snapshot.Version);
+                AssertScannedTree(snapshot.RootNode);
+                ServerScanState lastState = account.ServerScanStates.Last();
+                Assert.False(lastState.IsDirty);
+                Assert.Equal(1157, lastState.ScannedBytes);
+
+                // The tree is saved on a worker thread: wait for the verified one.
+                IServerScanTreeRepository savedTrees = new MetaDataStoreTreeRepository(
+                    new ServerScanNodeSerializer(), new MetaDataStoreJson(account.Settings.UserDataFolderPath), "restfs_serverscantree");
+                Wait.For(() => savedTrees.LoadTree()?.TotalDigest.DistanceToUnverifiedNode == null);
+
+                int reportsBefore = account.ServerScanStates.Count;
+                snapshot = SyncedAccount.Snapshot(account.StartScanner<IServerScanNode>(account.ServerScanner.Configure), root => true);
+
+                Assert.Equal(reportsBefore + 3, account.ServerScanStates.Count);
+                AssertScannedTree(snapshot.RootNode);
             }
-
-            int inspectionsBefore = server.InspectionCount;
-            snapshot = RunOneCycle(server);
-
-            Assert.Equal(inspectionsBefore + 1, server.InspectionCount);
-            AssertScannedTree(snapshot.RootNode);
         }
 
+        /// <summary>
+        /// The wizard saved the unticked folders; two of them were deleted on the server since and
+        /// are dropped from the stored choice. The server's trash is always excluded.
+        /// </summary>
         [Fact]
         public void SelectiveSyncChoiceIsAppliedOnTheNextScanAndStaleEntriesAreDropped()
         {
-            // The wizard saves the unticked folders; two of them were deleted on the server since.
-            var choice = new ExclusionDirNode(string.Empty);
-            foreach (string name in new[] { "Old1", "Photos", "Old2" })
+            string dir = Path.Combine(Path.GetTempPath(), "serverscan-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
             {
-                choice.AddChild(new ExclusionDirNode(name));
-            }
+                var choice = new ExclusionDirNode(string.Empty);
+                foreach (string name in new[] { "Old1", "Photos", "Old2" })
+                {
+                    choice.AddChild(new ExclusionDirNode(name));
+                }
 
-            new SelectiveSyncDialogResult(dir).PersistChanges(choice);
-            var builder = new ServerScanNodeBuilder { ResourceType = "aliascontainer", ResourceId = "ROOT" };
-            foreach (string name in new[] { "Docs", "photos" })
+                new SelectiveSyncDialogResult(dir).PersistChanges(choice);
+                var builder = new ServerScanNodeBuilder { ResourceType = "aliascontainer", ResourceId = "ROOT" };
+                foreach (string name in new[] { "Docs", "photos" })
+                {
+                    builder.AddChild(new ServerScanNodeBuilder { Name = name, ResourceType = "container", ResourceId = name });
+                }
+
+                builder.AddChild(new ServerScanNodeBuilder { Name = "Trash", ResourceType = "aliascontainer", ResourceId = "TRASH" });
+
+                // Put together as ServerScannerConfigurator does.
+                var store = new MetaDataStoreJson(dir);
+                var marker = new ExclusionMarker(new SpecialFoldersExclusions(), new UserDefinedExclusions(store, new UserSettings()));
+                IServerScanNode marked = marker.MarkExclusions(builder.Build());
+
+                Assert.True(marked.GetChildNode("photos").Data.IsExcludedHint);
+                Assert.True(marked.GetChildNode("Trash").Data.IsExcludedHint);
+                Assert.False(marked.GetChildNode("Docs").Data.IsExcludedHint);
+                ExclusionDirNode stored = ExclusionTreeSerializer.ReadFromMetaData(store);
+                Assert.Equal(new[] { "Photos" }, stored.Children.Select(child => child.MappedName));
+
+                // The wizard's folder tree shows the stored choice again; the root is then mixed.
+                var summaryRoot = new SummaryDirNode(string.Empty, 0);
+                summaryRoot.AddChild(new SummaryDirNode("Docs", 0));
+                summaryRoot.AddChild(new SummaryDirNode("photos", 0));
+                new SummaryTreeExclusionHelper(summaryRoot).AddExclusions(stored);
+                Assert.Equal(new bool?[] { true, false }, summaryRoot.Children.Select(child => child.IsChecked));
+                Assert.Null(summaryRoot.IsChecked);
+
+                // Once the last excluded folder is gone as well, nothing stays excluded.
+                marker.MarkExclusions(marked.RemoveChildNode("photos"));
+                Assert.Null(ExclusionTreeSerializer.ReadFromMetaData(store));
+            }
+            finally
             {
-                builder.AddChild(new ServerScanNodeBuilder { Name = name, ResourceType = "container", ResourceId = name });
+                Directory.Delete(dir, true);
             }
-
-            var store = new MetaDataStoreJson(dir);
-            var marker = new ExclusionMarker(new SpecialFoldersExclusions(), new UserDefinedExclusions(store, this));
-            IServerScanNode marked = marker.MarkExclusions(builder.Build());
-
-            Assert.True(marked.GetChildNode("photos").Data.IsExcludedHint);
-            Assert.False(marked.GetChildNode("Docs").Data.IsExcludedHint);
-            ExclusionDirNode stored = ExclusionTreeSerializer.ReadFromMetaData(store);
-            Assert.Equal(new[] { "Photos" }, stored.Children.Select(child => child.MappedName));
-
-            // The wizard's folder tree shows the stored choice again; the root is then mixed.
-            var summaryRoot = new SummaryDirNode(string.Empty, 0);
-            summaryRoot.AddChild(new SummaryDirNode("Docs", 0));
-            summaryRoot.AddChild(new SummaryDirNode("photos", 0));
-            new SummaryTreeExclusionHelper(summaryRoot).AddExclusions(stored);
-            Assert.Equal(new bool?[] { true, false }, summaryRoot.Children.Select(child => child.IsChecked));
-            Assert.Null(summaryRoot.IsChecked);
-
-            // Once the last excluded folder is gone as well, nothing stays excluded.
-            marker.MarkExclusions(marked.RemoveChildNode("photos"));
-            Assert.Null(ExclusionTreeSerializer.ReadFromMetaData(store));
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dir, true);
         }
 
         private static void AssertScannedTree(IServerScanNode root)
@@ -132,95 +129,11 @@ namespace Tests.ServerScan
             Assert.Null(totals.DistanceToUnverifiedNode);
             Assert.Equal(4, totals.ScannedFiles);
             Assert.Equal(1157, totals.ScannedBytes);
-            Assert.Equal(5, totals.ScannedDirectories);
+            Assert.Equal(4, totals.ScannedDirectories);
             Assert.Equal(ServerScanDataExclusionState.Implicitly, totals.ExclusionState);
             Assert.Equal(
-                new[] { "Neue Dateianlagen", "Trash", "photos" },
+                new[] { "Neue Dateianlagen", "photos" },
                 root.ChildNodesValues.Where(node => node.Data.IsExcludedHint).Select(node => node.Key).OrderBy(key => key, StringComparer.Ordinal));
         }
-
-        private static bool IsVerified(IServerScanNode root)
-        {
-            return root != null && root.TotalDigest.DistanceToUnverifiedNode == null;
-        }
-
-        private TreeSnapshotEventArgs<IServerScanNode> RunOneCycle(InMemoryServer server)
-        {
-            var abortForwarder = new AbortForwarder();
-            var metaDataStore = new MetaDataStoreJson(dir);
-            var scanner = new ServerScanner(
-                new CachingTreeRepository(new AsyncTreeRepository(
-                    new MetaDataStoreTreeRepository(new ServerScanNodeSerializer(), metaDataStore, "restfs_serverscantree"))),
-                new DefaultTreeUpdaterFactory<IServerScanNode>(
-                    new ServerScanUnverifiedPathSelectorFactory(), new ServerScanUnverifiedPathUpdaterFactory(server)),
-                new ExclusionMarker(new SpecialFoldersExclusions(), new UserDefinedExclusions(metaDataStore, this)),
-                abortForwarder,
-                this,
-                new BalancedStateController(this),
-                this,
-                this);
-            var thread = new Thread(scanner.Run);
-            thread.Start();
-            for (int i = 0; i < 3000 && scanner.LatestSuccessfulSnapshot == null && thread.IsAlive; i++)
-            {
-                Thread.Sleep(10);
-            }
-
-            abortForwarder.Abort();
-            thread.Join();
-            return scanner.LatestSuccessfulSnapshot;
-        }
-
-        public DateTime Now
-        {
-            get { return DateTime.Now; }
-        }
-
-        public void SleepSeconds(int seconds)
-        {
-            Thread.Sleep(seconds * 1000);
-        }
-
-        public void SleepMilliseconds(int milliseconds)
-        {
-            Thread.Sleep(milliseconds);
-        }
-
-        public void SleepMilliseconds(int milliseconds, CancellationToken cancellationToken)
-        {
-            cancellationToken.WaitHandle.WaitOne(milliseconds);
-        }
-
-        public void SleepRandomMilliseconds(int minMilliseconds, int maxMilliseconds, CancellationToken cancellationToken)
-        {
-            SleepMilliseconds(minMilliseconds, cancellationToken);
-        }
-
-        public void HandleUnexpectedException(Exception ex, string errorTrackingEventName)
-        {
-            unexpectedException = ex;
-        }
-
-        public bool HandleExpectedException(Exception ex)
-        {
-            return ex is AbortRequestedException;
-        }
-
-        public void ServerScanStateChanged(ServerScanState newState)
-        {
-            lastState = newState;
-        }
-
-        public void BalancedStateChanged(bool newValue)
-        {
-        }
-
-        public string UserName { get; set; }
-
-        public string Password { get; set; }
-
-        public ulong LastQuota { get; set; }
-
-        public string HashedUasAccountId { get; set; }
     }
 }
