@@ -1,6 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using JalneTia.PcSync.Logic.Sync.ClientAccess;
 using JalneTia.PcSync.Logic.Sync.ClientAccess.Contracts;
 using JalneTia.PcSync.Logic.Sync.ClientScan;
@@ -24,38 +24,37 @@ using JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts;
 using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Node;
 using JalneTia.PcSync.Logic.Sync.ServerScan.Node;
 using JalneTia.PcSync.Logic.Utilities.FileSystem;
-using Tests.ClientScan;
+using Tests.ServerAccess;
+using Tests.WholeSync;
 using Xunit;
 
 namespace Tests.SyncCore
 {
     /// <summary>
     /// The action that each joined node's digest takes from SyncMatrix, run as SyncActionPathUpdater
-    /// runs it: on the client through ClientOperations over a scanned folder, on the server
-    /// through this class, which records the calls (018's ServerOperations is not in the build).
+    /// runs it, through ClientOperations over the sync folder that a session's client scanner
+    /// watches and ServerOperations against the stand-in, wired as SyncWorkerConfigurator wires
+    /// them (they share the download area and the transfer folder).
     /// </summary>
-    public class SyncMatrixTests : IDisposable, IServerOperations, IFileDownsyncListener
+    public class SyncMatrixTests : IDisposable
     {
-        private readonly ScannedFolder folder = new ScannedFolder(
-            "up.txt=new here", "same.txt=same", "gone-on-server.txt=gone", "server-changed.txt=old",
-            "client-changed.txt=edited", "both.txt=mine", "both-same.txt=agreed", "Excluded/x.txt=x", "LocalDir/", "moved.txt=moved", "Dir/");
-
-        private readonly List<string> serverCalls = new List<string>();
-        private readonly List<string> downsynced = new List<string>();
-        private readonly Dictionary<string, string> serverContents = new Dictionary<string, string>();
-        private readonly DownloadArea downloadArea;
+        private readonly SyncedAccount account = new SyncedAccount();
+        private readonly ServerAccessSetup server;
         private readonly ClientOperations clientOperations;
         private readonly IJoinedNode root;
 
         public SyncMatrixTests()
         {
-            downloadArea = new DownloadArea(folder.Root);
-            clientOperations = new ClientOperations(folder.AbortForwarder, downloadArea,
-                new TransferDir(Path.Combine(folder.Root, "transfer")), new RenameCandidateGenerator(),
-                new ClientScanTreeEtagValidator(folder.Scanner), new FileCdashComputer(), this, folder.SyncPath(string.Empty));
+            server = account.Server;
+            account.WriteLocal(
+                "up.txt=new here", "same.txt=same", "gone-on-server.txt=gone", "server-changed.txt=old",
+                "client-changed.txt=edited", "both.txt=mine", "both-same.txt=agreed", "Excluded/x.txt=x", "LocalDir/", "moved.txt=moved", "Dir/");
+            IScanner<IClientScanNode> scanner = account.StartScanner((balanced, abortForwarder, sessionId) => account.ClientScanner.Configure(balanced, abortForwarder));
+            clientOperations = new ClientOperations(server.AbortForwarder, server.DownloadArea, server.TransferDir, new RenameCandidateGenerator(),
+                new ClientScanTreeEtagValidator(scanner), new FileCdashComputer(), account, account.Settings.SyncFolderPath);
             IServerScanData serverRoot = new ServerScanData();
             root = new JoinedNode(new JoinedData()
-                .SetClientScanNode(folder.WaitForSnapshot(r => true))
+                .SetClientScanNode(SyncedAccount.Snapshot(scanner, r => true).RootNode)
                 .SetServerScanNode(new ServerScanNode(serverRoot.SetResourceType("aliascontainer").SetResourceId("ROOT"))));
         }
 
@@ -66,17 +65,17 @@ namespace Tests.SyncCore
             Assert.Equal(FileReuseFlags.ServerDestination, Node("up.txt", null, null).TotalDigest.SyncAction.FileReuseFlags);
 
             var downloaded = Run(Node("down.txt", null, ServerFile("down.txt", "down")), typeof(NormalAblankCblankSfile1), SyncPhase.Other, WorkflowState.FutureRescanRequested);
-            Assert.Equal(ScannedFolder.Cdash("down"), downloaded.Data.ArchiveData.Cdash64);
-            Assert.Equal("down", File.ReadAllText(folder.SyncPath("down.txt")));
+            Assert.Equal(SyncedAccount.Cdash("down"), downloaded.Data.ArchiveData.Cdash64);
+            Assert.Equal("down", File.ReadAllText(account.LocalPath("down.txt")));
 
             // A new folder stops the phase: what is below it waits for the rescan that shows it.
             Run(Node("NewDir", null, ServerDir("NewDir")), typeof(NormalAblankCblankSdir), SyncPhase.DirectoryPrepare, WorkflowState.ImmediateRescanRequested);
-            Assert.True(Directory.Exists(folder.SyncPath("NewDir")));
+            Assert.True(Directory.Exists(account.LocalPath("NewDir")));
             Run(Node("LocalDir", null, null), typeof(NormalAblankCdirSblank), SyncPhase.DirectoryPrepare, WorkflowState.ImmediateRescanRequested);
 
             Run(Node("server-changed.txt", Archive("old"), ServerFile("server-changed.txt", "new")), typeof(NormalAfile1Cfile1Sfile2Sh), SyncPhase.Other, WorkflowState.FutureRescanRequested);
-            Assert.Equal("new", File.ReadAllText(folder.SyncPath("server-changed.txt")));
-            Assert.Equal(new[] { "down.txt Added", "server-changed.txt Replaced" }, downsynced);
+            Assert.Equal("new", File.ReadAllText(account.LocalPath("server-changed.txt")));
+            Assert.Equal(new[] { "down.txt Added", "server-changed.txt Replaced" }, account.Downsynced);
 
             Run(Node("client-changed.txt", Archive("original"), ServerFile("client-changed.txt", "original")), typeof(NormalAfile1Cfile2Sfile1Nshorsh), SyncPhase.Other, WorkflowState.FutureRescanRequested);
 
@@ -84,7 +83,7 @@ namespace Tests.SyncCore
             Assert.Throws<PreconditionFailedSyncException>(() => clientOperations.MoveFileToTrashIfNotChanged(new Context("/"), new NodePath("/gone-on-server.txt"), "stale"));
             var trashed = Run(Node("gone-on-server.txt", Archive("gone"), null), typeof(NormalAfile1Cfile1Sblank), SyncPhase.Other, WorkflowState.FutureRescanRequested);
             Assert.Null(trashed.Data.ArchiveData);
-            Assert.False(File.Exists(folder.SyncPath("gone-on-server.txt")));
+            Assert.False(File.Exists(account.LocalPath("gone-on-server.txt")));
 
             Run(Node("gone-here.txt", Archive("kept"), ServerFile("gone-here.txt", "kept")), typeof(NormalAfile1CblankSfile1Nshorsh), SyncPhase.Other, WorkflowState.FutureRescanRequested);
 
@@ -92,15 +91,11 @@ namespace Tests.SyncCore
             Assert.IsType<NormalAfile1Cfile1Sfile1>(unchanged.TotalDigest.SyncAction);
             Assert.Null(unchanged.TotalDigest.DistanceToRequiredSyncAction);
 
-            Assert.Equal(new[]
-            {
-                "upload up.txt into ROOT: new here",
-                "download down.txt",
-                "mkdir LocalDir in ROOT",
-                "download server-changed.txt",
-                "overwrite id-client-changed.txt meta-client-changed.txt: edited",
-                "trash id-gone-here.txt meta-gone-here.txt",
-            }, serverCalls);
+            Assert.Equal(new[] { "down.txt", "server-changed.txt" }, Downloads());
+            Assert.Equal(
+                new[] { "LocalDir/", "NewDir/", "client-changed.txt=edited", "down.txt=down", "same.txt=same", "server-changed.txt=new", "up.txt=new here" },
+                SyncedAccount.Tree(server.RootFolder));
+            Assert.True(File.Exists(Path.Combine(server.RootFolder, "..", "TRASH", "gone-here.txt")));
         }
 
         [Fact]
@@ -109,8 +104,8 @@ namespace Tests.SyncCore
             // Different changes: the archive record goes, then the local file is renamed aside.
             var node = Run(Node("both.txt", Archive("base"), ServerFile("both.txt", "theirs")), typeof(NormalAfile1Cfile2Sfile3Sh), SyncPhase.ArchiveRework, WorkflowState.UseSyncAction);
             Run(node, typeof(NormalAblankCfile1Sfile2Sh), SyncPhase.Other, WorkflowState.ImmediateRescanRequested);
-            Assert.False(File.Exists(folder.SyncPath("both.txt")));
-            Assert.Equal("mine", File.ReadAllText(folder.SyncPath("both (1).txt")));
+            Assert.False(File.Exists(account.LocalPath("both.txt")));
+            Assert.Equal("mine", File.ReadAllText(account.LocalPath("both (1).txt")));
 
             // The same change on both sides only updates the archive.
             node = Run(Node("both-same.txt", Archive("base"), ServerFile("both-same.txt", "agreed")), typeof(NormalAfile1Cfile2Sfile2Sh), SyncPhase.ArchiveRework, WorkflowState.UseSyncAction);
@@ -120,9 +115,10 @@ namespace Tests.SyncCore
             // Deleted here, changed there: the server's version comes back.
             node = Run(Node("edited-there.txt", Archive("base"), ServerFile("edited-there.txt", "edited")), typeof(NormalAfile1CblankSfile2Sh), SyncPhase.ArchiveRework, WorkflowState.UseSyncAction);
             Run(node, typeof(NormalAblankCblankSfile1), SyncPhase.Other, WorkflowState.FutureRescanRequested);
-            Assert.Equal("edited", File.ReadAllText(folder.SyncPath("edited-there.txt")));
+            Assert.Equal("edited", File.ReadAllText(account.LocalPath("edited-there.txt")));
 
-            Assert.Equal(new[] { "download edited-there.txt" }, serverCalls);
+            Assert.Equal(new[] { "edited-there.txt" }, Downloads());
+            Assert.Equal(new[] { "both-same.txt=agreed", "both.txt=theirs", "edited-there.txt=edited" }, SyncedAccount.Tree(server.RootFolder));
         }
 
         [Fact]
@@ -130,127 +126,84 @@ namespace Tests.SyncCore
         {
             var node = Run(Node("Excluded", ArchiveData.GetDirInstance(), ServerDir("Excluded").SetIsExcludedHint(true)), typeof(ExcludedAnotblankCwildSdir), SyncPhase.ArchiveRework, WorkflowState.UseSyncAction);
             Run(node, typeof(ExcludedAblankCdirSdir), SyncPhase.Other, WorkflowState.ImmediateRescanRequested);
-            Assert.False(Directory.Exists(folder.SyncPath("Excluded")));
+            Assert.False(Directory.Exists(account.LocalPath("Excluded")));
 
             Assert.IsType<ExcludedAblankCblankSdir>(Node("Other", null, ServerDir("Other").SetIsExcludedHint(true)).TotalDigest.SyncAction);
-            Assert.Empty(serverCalls);
+            Assert.Equal(new[] { "Excluded/", "Other/" }, SyncedAccount.Tree(server.RootFolder));
         }
 
         [Fact]
         public void AFileMovedOnTheServerIsMovedHereNotDownloaded()
         {
-            IServerScanNode serverDir = new ServerScanNode(ServerDir("Dir"));
-            serverDir = serverDir.AddChildNode(new ServerScanNode(ServerFile("moved.txt", "moved")));
+            var movedFile = ServerFile("moved.txt", "moved", new Resource(ResourceType.Container, ServerDir("Dir").ResourceId));
+            IServerScanNode serverDir = new ServerScanNode(server.Child(Resource.Root, "Dir").Data).AddChildNode(new ServerScanNode(movedFile));
             var dir = new JoinedNode(new JoinedData().SetName("dir").SetArchiveData(ArchiveData.GetDirInstance())
                     .SetClientScanNode(root.Data.ClientScanNode.TryGetChildNode("Dir")).SetServerScanNode(serverDir).SetWorkflowState(WorkflowState.UseSyncAction))
                 .AddChildNode(new JoinedNode(new JoinedData().SetName("moved.txt").SetServerScanNode(serverDir.TryGetChildNode("moved.txt")).SetWorkflowState(WorkflowState.UseSyncAction)));
             var tree = root.AddChildNode(Node("moved.txt", Archive("moved"), null)).AddChildNode(dir);
 
-            var composer = new TasksComposerFactory(new TaskFactory(new NodePathSelectorFactory<IJoinedNode>(), new SyncResultPathUpdaterFactory(), clientOperations, this)).Create();
+            var composer = new TasksComposerFactory(new TaskFactory(new NodePathSelectorFactory<IJoinedNode>(), new SyncResultPathUpdaterFactory(), clientOperations, server.Operations)).Create();
             composer.Compose(tree);
             tree = Assert.Single(composer.Tasks).Execute(tree);
 
-            Assert.Equal("moved", File.ReadAllText(folder.SyncPath(Path.Combine("Dir", "moved.txt"))));
-            Assert.False(File.Exists(folder.SyncPath("moved.txt")));
-            Assert.DoesNotContain(folder.SyncPath("dir"), Directory.GetDirectories(folder.SyncPath(string.Empty)));
-            Assert.Equal(ScannedFolder.Cdash("moved"), tree.TryGetChildNode("dir").TryGetChildNode("moved.txt").Data.ArchiveData.Cdash64);
+            Assert.Equal("moved", File.ReadAllText(account.LocalPath(Path.Combine("Dir", "moved.txt"))));
+            Assert.False(File.Exists(account.LocalPath("moved.txt")));
+            Assert.DoesNotContain(account.LocalPath("dir"), Directory.GetDirectories(account.Settings.SyncFolderPath));
+            Assert.Equal(SyncedAccount.Cdash("moved"), tree.TryGetChildNode("dir").TryGetChildNode("moved.txt").Data.ArchiveData.Cdash64);
             Assert.True(tree.TotalDigest.HasNestedFutureRescanRequest);
-            Assert.Empty(serverCalls);
+            Assert.Empty(Downloads());
+            Assert.Equal(new[] { "Dir/", "Dir/moved.txt=moved" }, SyncedAccount.Tree(server.RootFolder));
         }
 
         public void Dispose()
         {
-            folder.Dispose();
-        }
-
-        public void MoveResourceToTrashIfNotChanged(IContext context, Resource sourceResource, string sourceMetaEtag)
-        {
-            serverCalls.Add("trash " + sourceResource.Id + " " + sourceMetaEtag);
-        }
-
-        public void DownloadFileToDownloadAreaIfSourceFileNotChanged(IContext context, string originalFileName, Resource sourceFileResource, string sourceFileMetaEtag, string sourceFileContentEtag)
-        {
-            serverCalls.Add("download " + originalFileName);
-            var item = downloadArea.GetFileItem(sourceFileContentEtag);
-            File.WriteAllText(item.GetTempDataPath(), serverContents[sourceFileContentEtag]);
-            item.SetDataFromTempData();
-        }
-
-        public void CreateDirectoryIfMissing(IContext context, Resource parentResource, string newDirectoryName)
-        {
-            serverCalls.Add("mkdir " + newDirectoryName + " in " + parentResource.Id);
-        }
-
-        public UploadResult UploadFileFromTransferAreaIfDestinationFileMissing(IContext context, Resource destinationParentDirResource, string originalFileName, string transferFileName, string fileName, Utc createdTime, Utc lastModifiedTime)
-        {
-            return Upload("upload " + fileName + " into " + destinationParentDirResource.Id, transferFileName);
-        }
-
-        public UploadResult UploadFileFromTransferAreaIfDestinationFileNotChanged(IContext context, Resource destinationFileResource, string destinationFileMetaEtag, string originalFileName, string transferFileName, Utc createdTime, Utc lastModifiedTime)
-        {
-            return Upload("overwrite " + destinationFileResource.Id + " " + destinationFileMetaEtag, transferFileName);
-        }
-
-        public void MoveResourceIfNotChanged(IContext context, Resource sourceResource, string sourceMetaEtag, Resource destinationParentResource)
-        {
-            throw new NotSupportedException();
-        }
-
-        public void CopyResourceIfNotChanged(IContext context, Resource sourceResource, string sourceMetaEtag, Resource destinationParentResource)
-        {
-            throw new NotSupportedException();
-        }
-
-        public void RenameResourceIfNotChanged(IContext context, Resource sourceResource, string sourceMetaEtag, string newName)
-        {
-            throw new NotSupportedException();
-        }
-
-
-        public void AutoRenameFileIfNotChanged(IContext context, Resource sourceResource, string sourceMetaEtag, string oldFileName, ICollection<string> namesToSkip, int maxFileNameLength)
-        {
-            throw new NotSupportedException();
-        }
-
-        public void UpdateFileWin32Properties(Resource destinationFileResource, Utc createdTime, Utc lastModifiedTime)
-        {
-            throw new NotSupportedException();
-        }
-
-        public void FileDownsynced(FileDownsyncInfo fileDownsyncInfo)
-        {
-            downsynced.Add(fileDownsyncInfo.FileName + " " + fileDownsyncInfo.Result);
+            account.Dispose();
         }
 
         private static IArchiveData Archive(string content)
         {
-            return ArchiveData.GetFileInstance(ScannedFolder.Cdash(content), ScannedFolder.Cdash(content), content.Length);
+            return ArchiveData.GetFileInstance(SyncedAccount.Cdash(content), SyncedAccount.Cdash(content), content.Length);
         }
 
-        private static IServerScanData ServerDir(string name)
+        /// <summary>
+        /// The files downloaded from the server so far.
+        /// </summary>
+        private string[] Downloads()
         {
-            IServerScanData data = new ServerScanData();
-            return data.SetName(name).SetResourceType("container").SetResourceId("id-" + name).SetMetaEtag("meta-" + name);
+            return server.Listener.Progress
+                .Where(progress => progress.Mode == FileHttpClientProgress.TransferMode.Download && progress.State == FileHttpClientProgress.TransferState.Succeeded)
+                .Select(progress => progress.FileName).ToArray();
         }
 
-        private IServerScanData ServerFile(string name, string content)
+        /// <summary>
+        /// A new folder on the server, as its scan gives it.
+        /// </summary>
+        private IServerScanData ServerDir(string name)
         {
-            serverContents[ScannedFolder.Cdash(content)] = content;
-            var now = new Utc(DateTime.UtcNow);
-            return ServerDir(name).SetResourceType("file").SetContentEtag(ScannedFolder.Cdash(content))
-                .SetSize(content.Length).SetCreatedTime(now).SetLastModifiedTime(now);
+            server.Operations.CreateDirectoryIfMissing(server.Context, Resource.Root, name);
+            return server.Child(Resource.Root, name).Data;
+        }
+
+        /// <summary>
+        /// A new file on the server, as its scan gives it.
+        /// </summary>
+        private IServerScanData ServerFile(string name, string content, Resource folder = null)
+        {
+            folder = folder ?? Resource.Root;
+            server.UploadNew(folder, name, content);
+            return server.Child(folder, name).Data;
         }
 
         /// <summary>
         /// A verified joined node, as JoinedNodeUnverifiedPathUpdater leaves it.
         /// </summary>
-        private IJoinedNode Node(string name, IArchiveData archive, IServerScanData server)
+        private IJoinedNode Node(string name, IArchiveData archive, IServerScanData serverData)
         {
             return new JoinedNode(new JoinedData()
                 .SetName(name.ToLowerInvariant())
                 .SetArchiveData(archive)
                 .SetClientScanNode(root.Data.ClientScanNode.TryGetChildNode(name))
-                .SetServerScanNode(server == null ? null : new ServerScanNode(server))
+                .SetServerScanNode(serverData == null ? null : new ServerScanNode(serverData))
                 .SetWorkflowState(WorkflowState.UseSyncAction));
         }
 
@@ -265,7 +218,7 @@ namespace Tests.SyncCore
             Assert.Equal(expectedPhase, action.SyncPhase);
             Assert.Equal(0u, node.TotalDigest.DistanceToRequiredSyncAction);
 
-            var result = action.Sync(new SyncActionParams(new Context("/" + node.Key), new JoinedTreePath(new[] { root, node }), clientOperations, this));
+            var result = action.Sync(new SyncActionParams(new Context("/" + node.Key), new JoinedTreePath(new[] { root, node }), clientOperations, server.Operations));
 
             Assert.Equal(expectedState, result.WorkflowState);
             node = node.SetData(node.Data.SetArchiveData(result.ArchiveData).SetWorkflowState(result.WorkflowState));
@@ -273,13 +226,6 @@ namespace Tests.SyncCore
             Assert.Equal(expectedState == WorkflowState.ImmediateRescanRequested, node.TotalDigest.HasNestedImmediateRescanRequest);
             Assert.Equal(expectedState == WorkflowState.UseSyncAction, node.TotalDigest.SyncAction != null);
             return node;
-        }
-
-        private UploadResult Upload(string call, string transferFileName)
-        {
-            var content = File.ReadAllText(Path.Combine(folder.Root, "transfer", transferFileName));
-            serverCalls.Add(call + ": " + content);
-            return new UploadResult(ScannedFolder.Cdash(content));
         }
     }
 }

@@ -4,6 +4,8 @@ namespace Tests.WholeSync
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Security.Cryptography;
+    using System.Text;
     using System.Threading;
     using JalneTia.Communication.RestFs.Session;
     using JalneTia.PcSync.CrossCutting.DependenciesConfiguration;
@@ -20,6 +22,7 @@ namespace Tests.WholeSync
     using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts;
     using JalneTia.PcSync.Logic.Sync.ServerScan.Contracts.Exclusions;
     using JalneTia.PcSync.Logic.Sync.ServerScan.Exclusions;
+    using JalneTia.PcSync.Logic.Utilities.Contracts.FileSystem;
     using JalneTia.PcSync.Logic.Utilities.Time;
     using global::SmartDriveSync.Models;
     using SharedCode;
@@ -171,6 +174,14 @@ namespace Tests.WholeSync
             TreeSnapshotEventArgs<TNode> snapshot = null;
             Wait.For(() => (snapshot = scanner.LatestSuccessfulSnapshot) != null && condition(snapshot.RootNode));
             return snapshot;
+        }
+
+        /// <summary>
+        /// The content hash of the text, as the client computes a file's and the server gives it.
+        /// </summary>
+        internal static string Cdash(string content)
+        {
+            return new Cdash(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(content))).Cdash64;
         }
 
         /// <summary>
