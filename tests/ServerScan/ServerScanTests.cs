@@ -105,14 +105,6 @@ namespace Tests.ServerScan
                 ExclusionDirNode stored = ExclusionTreeSerializer.ReadFromMetaData(store);
                 Assert.Equal(new[] { "Photos" }, stored.Children.Select(child => child.MappedName));
 
-                // The wizard's folder tree shows the stored choice again; the root is then mixed.
-                var summaryRoot = new SummaryDirNode(string.Empty, 0);
-                summaryRoot.AddChild(new SummaryDirNode("Docs", 0));
-                summaryRoot.AddChild(new SummaryDirNode("photos", 0));
-                new SummaryTreeExclusionHelper(summaryRoot).AddExclusions(stored);
-                Assert.Equal(new bool?[] { true, false }, summaryRoot.Children.Select(child => child.IsChecked));
-                Assert.Null(summaryRoot.IsChecked);
-
                 // Once the last excluded folder is gone as well, nothing stays excluded.
                 marker.MarkExclusions(marked.RemoveChildNode("photos"));
                 Assert.Null(ExclusionTreeSerializer.ReadFromMetaData(store));

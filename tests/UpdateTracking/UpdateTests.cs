@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Threading;
 using JalneTia.PcSync.Logic.Utilities.FileSystem;
@@ -111,10 +112,11 @@ namespace Tests.UpdateTracking
         }
 
         /// <summary>
-        /// A setup whose MD5 differs from the rule's is refused and not kept as a setup.
+        /// A setup whose MD5 differs from the rule's is refused and not kept as a setup; one the
+        /// server does not have fails the download.
         /// </summary>
         [Fact]
-        public void SetupWithWrongMd5IsRefused()
+        public void SetupWithWrongMd5OrMissingIsRefused()
         {
             using (var standIn = new StandIn())
             {
@@ -124,6 +126,7 @@ namespace Tests.UpdateTracking
                 Assert.Throws<InvalidDataException>(() =>
                     downloader.DownloadAndValidate("setup.bin", Md5(new byte[] { 1 }), new Version(3, 0, 0, 0), CancellationToken.None));
                 Assert.False(File.Exists(Path.Combine(standIn.Folder, "Updates", "setup-3.0.0.0.exe")));
+                Assert.Throws<WebException>(() => downloader.DownloadAndValidate("missing.bin", Md5(Setup), new Version(3, 0, 0, 0), CancellationToken.None));
             }
         }
 
