@@ -135,7 +135,8 @@ namespace Tests.ConfigWizard
         }
 
         /// <summary>
-        /// The user at the quit dialog: Continue, or Quit once Quit is set.
+        /// The user at the quit dialog: Continue, or Quit once Quit is set. (024's DialogService
+        /// shows a WPF window.)
         /// </summary>
         private sealed class QuitDialog : IDialogService
         {

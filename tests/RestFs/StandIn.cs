@@ -103,6 +103,10 @@ namespace Tests.RestFs
         }
     }
 
+    /// <summary>
+    /// Records what is tracked. 023's Tracking keeps its wait handles in static fields, so one
+    /// process holds one (TrackingTests runs it against the stand-in); the other tests hand in this.
+    /// </summary>
     internal sealed class RecordingTracking : ITrackingService
     {
         internal List<string> Events { get; } = new List<string>();
@@ -124,6 +128,10 @@ namespace Tests.RestFs
         }
     }
 
+    /// <summary>
+    /// Records the transfer progress; 024's FileHttpClientListener hands it to WPF's
+    /// Application.Current, which Mono lacks.
+    /// </summary>
     internal sealed class RecordingListener : IFileHttpClientListener
     {
         internal List<FileHttpClientProgress> Progress { get; } = new List<FileHttpClientProgress>();

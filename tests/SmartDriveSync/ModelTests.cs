@@ -147,6 +147,9 @@ namespace Tests.SmartDriveSync
             Assert.Equal(new[] { "event.traffic.upload?bytescount=1024&fileext=pdf" }, tracking.Events);
         }
 
+        /// <summary>
+        /// The tray menu's view model (024's ContextMenuViewModel, WPF) shows the text.
+        /// </summary>
         private sealed class TextListener : IFileProgressDisplayTextListener
         {
             internal List<string> Texts { get; } = new List<string>();

@@ -25,7 +25,7 @@ namespace Tests.Utilities
         }
 
         [Fact]
-        public void FileLockIsHeldUntilReleasedAndNeedsTheFolder()
+        public async Task FileLockIsHeldUntilReleasedAndNeedsTheFolder()
         {
             var path = Path.Combine(this.folder, "Config.json");
             using (var first = new FileLocker(path))
@@ -33,10 +33,10 @@ namespace Tests.Utilities
             {
                 Assert.True(first.Acquire());
                 var waiting = Task.Run(() => second.Acquire());
-                Assert.False(waiting.Wait(300));
+                Assert.NotSame(waiting, await Task.WhenAny(waiting, Task.Delay(300)));
 
                 first.Release();
-                Assert.True(waiting.Result);
+                Assert.True(await waiting);
             }
 
             Assert.False(File.Exists(path + ".lock"));
