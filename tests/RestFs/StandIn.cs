@@ -72,13 +72,13 @@ namespace Tests.RestFs
         }
 
         /// <summary>
-        /// Signs in and creates the account's storage, as the quota provider does on a 404.
+        /// Signs in once the account's storage is there: the quota provider creates it, as at the
+        /// start of each sync session.
         /// </summary>
         internal IRestFs ConnectWithStorage()
         {
-            IRestFs restFs = this.Connect(this.SignIn());
-            restFs.FsUserInfo.Post<UserInfoWrapper>(new RestFsRequest { Body = "{}" }, CancellationToken.None);
-            return restFs;
+            Registered.QuotaProvider(this.Settings).GetQuotaInformation(UserName, Password);
+            return this.Connect(this.SignIn());
         }
 
         internal static UploadResponseEntry CreateChild(IRestFs restFs, string parentId, string name, string type)
