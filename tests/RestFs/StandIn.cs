@@ -16,6 +16,7 @@ namespace Tests.RestFs
     using JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts;
     using JalneTia.PcSync.Logic.Utilities.Json;
     using Newtonsoft.Json;
+    using SharedCode;
     using SharedCode.Interfaces;
 
     /// <summary>
@@ -38,26 +39,30 @@ namespace Tests.RestFs
             this.Server = new StandInServer(port, Path.Combine(this.Folder, "server"));
             this.Server.AddAccount(UserName, Password, Quota);
             this.Server.Start();
+            this.Settings = new ProgramSettings(new BrandingContainer().GetActiveBranding(), this.Server.BaseUri, this.Folder);
         }
 
         internal StandInServer Server { get; }
+
+        /// <summary>
+        /// The program's settings, pointed at this server and below the test's folder.
+        /// </summary>
+        internal ProgramSettings Settings { get; }
 
         /// <summary>
         /// A temp folder for the test; the server's data is in its subfolder "server".
         /// </summary>
         internal string Folder { get; }
 
-        internal string UasUrl => this.Server.BaseUri + "/uas";
-
         internal IRestFsContext SignIn()
         {
-            string sessionId = new SessionManager(this.UasUrl, "sync").GetNewSessionId(UserName, Password);
+            string sessionId = new SessionManager(this.Settings.UasUrl, this.Settings.UasSmartdriveServiceId).GetNewSessionId(UserName, Password);
             return this.Context(this.Server.BaseUri, sessionId);
         }
 
         internal IRestFsContext Context(string apiUri, string sessionId)
         {
-            return new RestFsContext(apiUri, "api-key", "Agent/1.0", "App/1.0", UserName, sessionId);
+            return new RestFsContext(apiUri, this.Settings.RestFsApiKey, this.Settings.UserAgent, this.Settings.RestFsXuiAppHeader, UserName, sessionId);
         }
 
         internal IRestFs Connect(IRestFsContext context, ITrackingService tracking = null)
@@ -67,13 +72,13 @@ namespace Tests.RestFs
         }
 
         /// <summary>
-        /// Signs in and creates the account's storage, as the quota provider does on a 404.
+        /// Signs in once the account's storage is there: the quota provider creates it, as at the
+        /// start of each sync session.
         /// </summary>
         internal IRestFs ConnectWithStorage()
         {
-            IRestFs restFs = this.Connect(this.SignIn());
-            restFs.FsUserInfo.Post<UserInfoWrapper>(new RestFsRequest { Body = "{}" }, CancellationToken.None);
-            return restFs;
+            Registered.QuotaProvider(this.Settings).GetQuotaInformation(UserName, Password);
+            return this.Connect(this.SignIn());
         }
 
         internal static UploadResponseEntry CreateChild(IRestFs restFs, string parentId, string name, string type)
@@ -98,9 +103,15 @@ namespace Tests.RestFs
         }
     }
 
+    /// <summary>
+    /// Records what is tracked. 023's Tracking keeps its wait handles in static fields, so one
+    /// process holds one (TrackingTests runs it against the stand-in); the other tests hand in this.
+    /// </summary>
     internal sealed class RecordingTracking : ITrackingService
     {
         internal List<string> Events { get; } = new List<string>();
+
+        internal List<string> Errors { get; } = new List<string>();
 
         public bool TrackEvent(string section, string bereichslabels)
         {
@@ -108,7 +119,7 @@ namespace Tests.RestFs
             return true;
         }
 
-        public void TrackError(string errorEventName) => this.Events.Add(errorEventName);
+        public void TrackError(string errorEventName) => this.Errors.Add(errorEventName);
 
         public bool TrackEventForUser(string section, string bereichslabels, string email, string hid) => this.TrackEvent(section, bereichslabels);
 
@@ -117,6 +128,10 @@ namespace Tests.RestFs
         }
     }
 
+    /// <summary>
+    /// Records the transfer progress; 024's FileHttpClientListener hands it to WPF's
+    /// Application.Current, which Mono lacks.
+    /// </summary>
     internal sealed class RecordingListener : IFileHttpClientListener
     {
         internal List<FileHttpClientProgress> Progress { get; } = new List<FileHttpClientProgress>();
