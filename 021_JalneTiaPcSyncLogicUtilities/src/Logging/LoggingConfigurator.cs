@@ -7,10 +7,10 @@ namespace JalneTia.PcSync.Logic.Utilities.Logging
     using NLog.Targets;
 
     /// <summary>
-    /// Sets up NLog in code for the running phase: a normal program run keeps its log in memory,
-    /// install writes the log file, and uninstall writes both the console and the log file. The
-    /// log file is "productName_brand.log" in the temp folder, shared by all runs, which append to
-    /// it.
+    /// Sets up NLog in code for the running phase: a normal program run writes
+    /// "productName_brand_program.log", install writes "productName_brand.log", and uninstall writes
+    /// both the console and that log file. The files are in the temp folder, shared by all runs,
+    /// which append to them.
     /// </summary>
     public static class LoggingConfigurator
     {
@@ -19,15 +19,8 @@ namespace JalneTia.PcSync.Logic.Utilities.Logging
         public static void Configure(string productName, string brand, LoggingMode loggingMode)
         {
             var configuration = new LoggingConfiguration();
-            if (loggingMode == LoggingMode.Program)
-            {
-                configuration.AddRule(LogLevel.Debug, LogLevel.Fatal, new MemoryTarget("memory"));
-            }
-            else
-            {
-                var fileName = Path.Combine(Path.GetTempPath(), productName + "_" + brand + ".log");
-                configuration.AddRule(LogLevel.Debug, LogLevel.Fatal, new FileTarget("file") { FileName = fileName, Layout = Layout });
-            }
+            var fileName = Path.Combine(Path.GetTempPath(), productName + "_" + brand + (loggingMode == LoggingMode.Program ? "_program" : string.Empty) + ".log");
+            configuration.AddRule(LogLevel.Debug, LogLevel.Fatal, new FileTarget("file") { FileName = fileName, Layout = Layout });
 
             if (loggingMode == LoggingMode.Uninstall)
             {

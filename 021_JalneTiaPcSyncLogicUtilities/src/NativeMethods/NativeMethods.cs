@@ -78,7 +78,7 @@ namespace JalneTia.PcSync.Logic.Utilities.NativeMethods
             uint serialNumber;
             uint maximumComponentLength;
             uint fileSystemFlags;
-            if (!GetVolumeInformation(driveLetter + @":", null, 0, out serialNumber, out maximumComponentLength, out fileSystemFlags, null, 0))
+            if (!GetVolumeInformation(driveLetter + @":\", null, 0, out serialNumber, out maximumComponentLength, out fileSystemFlags, null, 0))
             {
                 return string.Empty;
             }

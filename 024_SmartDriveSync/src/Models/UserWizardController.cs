@@ -2,13 +2,17 @@ namespace SmartDriveSync.Models
 {
     using System;
     using JalneTia.ConfigWizard;
+    using JalneTia.PcSync.Logic.Sync.Common.Contracts.DataClasses;
+    using JalneTia.PcSync.Logic.Sync.Core.Contracts;
+    using JalneTia.PcSync.Logic.Utilities.Contracts.Time;
     using NLog;
     using SmartDriveSync.Interfaces;
 
     /// <summary>
     /// Opens the user wizard, or its selective-sync page alone, as a modal dialog. Sync is stopped
     /// while it is open, since the wizard may clear the sync folder and rewrite the exclusions, and
-    /// started again when it closes, whatever its result.
+    /// started again when it closes, whatever its result. The wizard is shown only once the
+    /// processor reports Stopped, since Stop only asks the running session to end.
     /// </summary>
     public class UserWizardController : IUserWizardController
     {
@@ -16,8 +20,14 @@ namespace SmartDriveSync.Models
 
         private readonly ISettingsViewModelFactory settingsViewModelFactory;
         private readonly IDialogService dialogService;
+        private readonly Func<ISyncProcessor> getSyncProcessor;
+        private readonly ITimeProvider timeProvider;
 
-        public UserWizardController(ISettingsViewModelFactory settingsViewModelFactory, IDialogService dialogService)
+        /// <summary>
+        /// The processor comes through a Func, since its state listener, the context menu view
+        /// model, needs this controller.
+        /// </summary>
+        public UserWizardController(ISettingsViewModelFactory settingsViewModelFactory, IDialogService dialogService, Func<ISyncProcessor> getSyncProcessor, ITimeProvider timeProvider)
         {
             if (settingsViewModelFactory == null)
             {
@@ -31,6 +41,8 @@ namespace SmartDriveSync.Models
 
             this.settingsViewModelFactory = settingsViewModelFactory;
             this.dialogService = dialogService;
+            this.getSyncProcessor = getSyncProcessor;
+            this.timeProvider = timeProvider;
         }
 
         public event EventHandler<EventArgs> StartSyncEvent;
@@ -64,6 +76,11 @@ namespace SmartDriveSync.Models
             try
             {
                 this.StopSyncEvent?.Invoke(this, EventArgs.Empty);
+                while (this.getSyncProcessor().State.RunState != RunState.Stopped)
+                {
+                    this.timeProvider.SleepMilliseconds(100);
+                }
+
                 this.dialogService.ShowPopupDialog(createWizardViewModel());
                 this.StartSyncEvent?.Invoke(this, EventArgs.Empty);
             }
