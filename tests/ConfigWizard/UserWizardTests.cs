@@ -24,6 +24,7 @@ namespace Tests.ConfigWizard
     /// </summary>
     public sealed class UserWizardTests : IDisposable
     {
+        private readonly StandIn standIn = new StandIn();
         private readonly string folder = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
         private readonly IBranding branding = new BrandingContainer().GetActiveBranding();
         private readonly UserSettings account = new UserSettings { UserName = "alice", Password = "old", LastQuota = 5 };
@@ -41,7 +42,8 @@ namespace Tests.ConfigWizard
             this.controller.RaiseCurrentPageChanged = page => { };
             this.controller.RaiseResultCodeChanged = result => this.closed = this.controller.Close(result);
 
-            var settings = new ProgramSettings(this.branding, "http://127.0.0.1:1", this.folder);
+            this.standIn.Server.AddAccount("bob", "new", StandIn.Quota);
+            var settings = new ProgramSettings(this.branding, this.standIn.Server.BaseUri, this.folder);
             var tracking = new RecordingTracking();
             this.pages = new List<IPageViewModel>
                 {
@@ -56,9 +58,9 @@ namespace Tests.ConfigWizard
         }
 
         /// <summary>
-        /// Typing the credentials enables Next when WPF re-queries the commands; after the check
-        /// (here the step the credentials page takes on the server's OK) the selective sync page
-        /// skips itself for an account under 250 MB, and the merge page asks a new user about the
+        /// Typing the credentials enables Next when WPF re-queries the commands; after the server's
+        /// OK to the check the hashed account id is fetched, the selective sync page skips itself
+        /// for an account with under 250 MB in use, and the merge page asks a new user about the
         /// files in the sync folder. Next, past the settings-complete step, reaches the finished
         /// page, whose OK closes without asking and stores the account; the sync folder is set up
         /// for the new user.
@@ -77,7 +79,8 @@ namespace Tests.ConfigWizard
             Assert.Equal(1, raised);
             Assert.True(credentials.AcceptCommand.CanExecute(null));
 
-            this.controller.ActivateRegularPageByOffset(1);
+            credentials.AcceptCommand.Execute(null);
+            Wait.For(() => this.controller.CurrentPage != credentials);
             var merge = Assert.IsType<UserMergeSyncDataPageViewModel>(this.controller.CurrentPage);
             merge.AcceptCommand.Execute(null);
 
@@ -88,18 +91,27 @@ namespace Tests.ConfigWizard
             Assert.True(this.closed);
             Assert.Empty(this.dialogs.Asked);
             Assert.Equal(new object[] { "bob", "new", 0UL }, new object[] { this.account.UserName, this.account.Password, this.account.LastQuota });
+            Assert.False(string.IsNullOrEmpty(this.account.HashedUasAccountId));
             Assert.True(File.Exists(Path.Combine(this.folder, "sync", "old.txt")));
             Assert.True(Directory.Exists(Path.Combine(this.folder, "data")));
         }
 
         /// <summary>
+        /// A wrong password keeps the credentials page, with the unauthorized message shown.
         /// Closing with the window's close button asks: Continue keeps the wizard on its page,
         /// Quit closes it and nothing is stored. Cancel asks the same way.
         /// </summary>
         [Fact]
-        public void ClosingAsksAndContinueKeepsTheWizard()
+        public void AWrongPasswordOrContinueKeepsTheWizard()
         {
-            var credentials = this.controller.CurrentPage;
+            var credentials = (UserCredentialsPageViewModel)this.controller.CurrentPage;
+            credentials.UserName = "bob";
+            credentials.Password = "wrong";
+            credentials.AcceptCommand.Execute(null);
+            Wait.For(() => credentials.ErrorBoxVisibility == Visibility.Visible);
+            Assert.Same(credentials, this.controller.CurrentPage);
+            Assert.Equal(this.branding.GetBrandingValue<string>("ConfigUserCredentialsUnauthorizedErrorMessageText"), credentials.ErrorMessageText);
+
             Assert.False(this.controller.Close(false));
             Assert.Same(credentials, this.controller.CurrentPage);
 
@@ -131,6 +143,7 @@ namespace Tests.ConfigWizard
 
         public void Dispose()
         {
+            this.standIn.Dispose();
             Directory.Delete(this.folder, true);
         }
 

@@ -5,17 +5,13 @@ namespace Tests.RestFs
     using System.IO;
     using System.Net;
     using System.Net.Sockets;
-    using System.Threading;
     using CloudServer;
     using JalneTia.Communication.RestFs;
     using JalneTia.Communication.RestFs.HttpClient;
-    using JalneTia.Communication.RestFs.Representations;
-    using JalneTia.Communication.RestFs.Request;
     using JalneTia.Communication.RestFs.Session;
     using JalneTia.Communication.RestFs.TrafficControl;
     using JalneTia.PcSync.Logic.Sync.ServerAccess.Contracts;
     using JalneTia.PcSync.Logic.Utilities.Json;
-    using Newtonsoft.Json;
     using SharedCode;
     using SharedCode.Interfaces;
 
@@ -79,21 +75,6 @@ namespace Tests.RestFs
         {
             Registered.QuotaProvider(this.Settings).GetQuotaInformation(UserName, Password);
             return this.Connect(this.SignIn());
-        }
-
-        internal static UploadResponseEntry CreateChild(IRestFs restFs, string parentId, string name, string type)
-        {
-            var request = new ChildrenPostRestFsRequest { ResourceId = parentId };
-            request.ResourceList.Add(new ResourceDataForPost { Path = name, ResourceType = type, ForceOverwrite = type == "file" });
-            request.Body = JsonConvert.SerializeObject(request.ResourceList);
-            var children = parentId == "ROOT" ? restFs.FsResourceAliasChildren : restFs.FsResourceChildren;
-            return children.Post<Dictionary<string, UploadResponseEntry>>(request, CancellationToken.None).ContentData[name];
-        }
-
-        internal static ResourceDataWrapper Get(IRestFs restFs, string id, string ifNoneMatch, params string[] query)
-        {
-            var request = new RestFsRequest { ResourceId = id, QueryParameters = query, IfNoneMatchHeader = ifNoneMatch == null ? null : "\"" + ifNoneMatch + "\"" };
-            return (id == "ROOT" ? restFs.FsResourceAlias : restFs.FsResource).Get<ResourceDataWrapper>(request, CancellationToken.None).ContentData;
         }
 
         public void Dispose()

@@ -33,11 +33,11 @@ namespace Tests.ServerAccess
             this.RestFs = this.StandIn.ConnectWithStorage();
             var jsonService = new JsonService();
             this.Inspector = this.ConnectInspector(this.RestFs.Context.SessionId);
-            var fileHttpClient = new FileHttpClient(this.RestFs.Context, new FileCdashComputer(), new RestFsResponseParser(new JsonService()), this.Listener);
+            this.FileHttpClient = new FileHttpClient(this.RestFs.Context, new FileCdashComputer(), new RestFsResponseParser(new JsonService()), this.Listener);
             this.DownloadArea = new DownloadArea(Path.Combine(this.StandIn.Folder, "user"));
             this.TransferDir = new TransferDir(Path.Combine(this.StandIn.Folder, "transfer"));
             this.Operations = new ServerOperations(
-                this.RestFs, new RestFsRequestCreation(jsonService, new ResourcePathValidator()), this.Inspector, new ServerExceptionMapper(), fileHttpClient,
+                this.RestFs, new RestFsRequestCreation(jsonService, new ResourcePathValidator()), this.Inspector, new ServerExceptionMapper(), this.FileHttpClient,
                 this.DownloadArea, this.TransferDir, new RenameCandidateGenerator(), this.AbortForwarder);
             this.Shares = new ShareOperationsConfigurator(this.StandIn.Settings, new UserSettings { UserName = StandIn.UserName }, new RecordingTracking())
                 .Configure(this.AbortForwarder, "!ano", this.RestFs.Context.SessionId);
@@ -50,6 +50,8 @@ namespace Tests.ServerAccess
         internal AbortForwarder AbortForwarder { get; } = new AbortForwarder();
 
         internal RecordingListener Listener { get; } = new RecordingListener();
+
+        internal IFileHttpClient FileHttpClient { get; }
 
         internal DownloadArea DownloadArea { get; }
 

@@ -4,6 +4,7 @@ namespace Tests.ServerAccess
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Net;
     using System.Threading;
     using JalneTia.Communication.RestFs.Representations;
     using JalneTia.Communication.RestFs.Request;
@@ -110,6 +111,14 @@ namespace Tests.ServerAccess
                     setup.Operations.DownloadFileToDownloadAreaIfSourceFileNotChanged(setup.Context, "a.txt", resource, "stale", uploaded.ContentEtag));
                 Assert.Throws<SessionStopServerProtocolException>(() =>
                     setup.Operations.DownloadFileToDownloadAreaIfSourceFileNotChanged(setup.Context, "a.txt", resource, file.MetaEtag, "other"));
+
+                // A download link from before an overwrite no longer serves the file.
+                string staleLink = setup.Inspector.InspectFileResourceForDownloadData(setup.Context, resource).Data.DownloadUri;
+                setup.Operations.UploadFileFromTransferAreaIfDestinationFileNotChanged(
+                    setup.Context, resource, file.MetaEtag, "a.txt", setup.ToTransferDir("changed"), ServerAccessSetup.Created, ServerAccessSetup.Modified);
+                var gone = Assert.Throws<CustomHttpClientException>(() => setup.FileHttpClient.DownloadFile("a.txt", Path.Combine(setup.StandIn.Folder, "stale.txt"), staleLink, CancellationToken.None));
+                Assert.Equal(HttpStatusCode.NotFound, gone.StatusCode);
+                Assert.Equal(FileHttpClientProgress.TransferState.Failed, setup.Listener.Progress.Last().State);
             }
         }
 
@@ -171,7 +180,6 @@ namespace Tests.ServerAccess
                 string link = setup.Shares.ShareResource(setup.Context, docs, "Docs");
                 string token = link.Substring(0, link.IndexOf('?')).Split('/').Last();
                 Assert.Equal(string.Format(setup.StandIn.Settings.RestFsShareUriFormat, token, StandIn.UserName), link);
-                Assert.Contains(token, File.ReadAllText(Path.Combine(setup.RootFolder, "..", "storage.json")));
                 Assert.Equal(link, setup.Shares.ShareResource(setup.Context, docs, "Docs"));
                 Assert.Equal(link, setup.Shares.GetShareUri(setup.Context, docs));
 

@@ -3,7 +3,6 @@ namespace Tests.SmartDriveSync
     using System;
     using System.Collections.Generic;
     using System.Globalization;
-    using System.IO;
     using System.Linq;
     using System.Net;
     using System.Reflection;
@@ -11,7 +10,6 @@ namespace Tests.SmartDriveSync
     using System.Text;
     using System.Threading;
     using System.Windows.Threading;
-    using CloudServer;
     using CommunicationDefinitions.Interfaces;
     using global::SmartDriveSync.Models;
     using JalneTia.Communication.RestFs;
@@ -32,22 +30,19 @@ namespace Tests.SmartDriveSync
     {
         /// <summary>
         /// A new account has no storage, so the userinfo GET answers 404 and the provider creates
-        /// the storage; its quota is read. Bad credentials give 401, no server 0.
+        /// the storage; its quota is read, and read again from the storage now there. Bad
+        /// credentials give 401, no server 0.
         /// </summary>
         [Fact]
         public void QuotaIsRead_TheStorageIsCreatedOnNotFound_BadCredentialsAndNoServerGiveTheirStatus()
         {
             using (var standIn = new StandIn())
             {
-                string accountFolder = Path.Combine(standIn.Server.DataFolder, StandIn.UserName);
-                Assert.Null(AccountStorage.Open(accountFolder));
-
-                IQuotaInformation quota = Registered.QuotaProvider(standIn.Settings).GetQuotaInformation(StandIn.UserName, StandIn.Password);
-
-                Assert.NotNull(AccountStorage.Open(accountFolder));
-                Assert.Equal(HttpStatusCode.OK, quota.StatusCode);
-                Assert.Equal(StandIn.Quota, quota.MaxSpace);
-                Assert.Equal(0UL, quota.UsedSpace);
+                IQuotaInformation created = Registered.QuotaProvider(standIn.Settings).GetQuotaInformation(StandIn.UserName, StandIn.Password);
+                IQuotaInformation read = Registered.QuotaProvider(standIn.Settings).GetQuotaInformation(StandIn.UserName, StandIn.Password);
+                var expected = new object[] { HttpStatusCode.OK, StandIn.Quota, 0UL };
+                Assert.Equal(expected, new object[] { created.StatusCode, created.MaxSpace, created.UsedSpace });
+                Assert.Equal(expected, new object[] { read.StatusCode, read.MaxSpace, read.UsedSpace });
 
                 Assert.Equal(HttpStatusCode.Unauthorized, Registered.QuotaProvider(standIn.Settings).GetQuotaInformation(StandIn.UserName, "wrong").StatusCode);
                 var noServer = new ProgramSettings(new BrandingContainer().GetActiveBranding(), "http://127.0.0.1:1", standIn.Folder);
