@@ -109,9 +109,14 @@ namespace Tests
     /// </summary>
     internal static class Registered
     {
+        internal static SessionManager SessionManager(IProgramConfiguration settings)
+        {
+            return new SessionManager(settings.UasUrl, settings.UasSmartdriveServiceId);
+        }
+
         internal static RestFsQuotaProvider QuotaProvider(IProgramConfiguration settings, ITrackingService tracking = null)
         {
-            return new RestFsQuotaProvider(settings, new SessionManager(settings.UasUrl, settings.UasSmartdriveServiceId), tracking ?? new RecordingTracking());
+            return new RestFsQuotaProvider(settings, SessionManager(settings), tracking ?? new RecordingTracking());
         }
 
         internal static IPersonalAgentContextService PersonalAgent(IProgramConfiguration settings)

@@ -25,7 +25,6 @@ namespace Tests.ConfigWizard
     public sealed class UserWizardTests : IDisposable
     {
         private readonly StandIn standIn = new StandIn();
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "wizard-" + Guid.NewGuid().ToString("N"));
         private readonly IBranding branding = new BrandingContainer().GetActiveBranding();
         private readonly UserSettings account = new UserSettings { UserName = "alice", Password = "old", LastQuota = 5 };
         private readonly QuitDialog dialogs = new QuitDialog();
@@ -36,14 +35,14 @@ namespace Tests.ConfigWizard
 
         public UserWizardTests()
         {
-            Directory.CreateDirectory(Path.Combine(this.folder, "sync"));
-            File.WriteAllText(Path.Combine(this.folder, "sync", "old.txt"), "old");
-            this.data = new UserWizardData(this.account.UserName, this.account.Password, this.branding.GetBrandingValue<string>("AccountNameSuffix"), Path.Combine(this.folder, "sync"), Path.Combine(this.folder, "data"), null);
+            Directory.CreateDirectory(Path.Combine(this.standIn.Folder, "sync"));
+            File.WriteAllText(Path.Combine(this.standIn.Folder, "sync", "old.txt"), "old");
+            this.data = new UserWizardData(this.account.UserName, this.account.Password, this.branding.GetBrandingValue<string>("AccountNameSuffix"), Path.Combine(this.standIn.Folder, "sync"), Path.Combine(this.standIn.Folder, "data"), null);
             this.controller.RaiseCurrentPageChanged = page => { };
             this.controller.RaiseResultCodeChanged = result => this.closed = this.controller.Close(result);
 
             this.standIn.Server.AddAccount("bob", "new", StandIn.Quota);
-            var settings = new ProgramSettings(this.branding, this.standIn.Server.BaseUri, this.folder);
+            ProgramSettings settings = this.standIn.Settings;
             var tracking = new RecordingTracking();
             this.pages = new List<IPageViewModel>
                 {
@@ -92,8 +91,8 @@ namespace Tests.ConfigWizard
             Assert.Empty(this.dialogs.Asked);
             Assert.Equal(new object[] { "bob", "new", 0UL }, new object[] { this.account.UserName, this.account.Password, this.account.LastQuota });
             Assert.False(string.IsNullOrEmpty(this.account.HashedUasAccountId));
-            Assert.True(File.Exists(Path.Combine(this.folder, "sync", "old.txt")));
-            Assert.True(Directory.Exists(Path.Combine(this.folder, "data")));
+            Assert.True(File.Exists(Path.Combine(this.standIn.Folder, "sync", "old.txt")));
+            Assert.True(Directory.Exists(Path.Combine(this.standIn.Folder, "data")));
         }
 
         /// <summary>
@@ -138,13 +137,12 @@ namespace Tests.ConfigWizard
             Assert.True(this.controller.Close(false));
             Assert.Empty(this.dialogs.Asked);
             Assert.Equal(new object[] { "alice", "new", 5UL }, new object[] { this.account.UserName, this.account.Password, this.account.LastQuota });
-            Assert.False(Directory.Exists(Path.Combine(this.folder, "data")));
+            Assert.False(Directory.Exists(Path.Combine(this.standIn.Folder, "data")));
         }
 
         public void Dispose()
         {
             this.standIn.Dispose();
-            Directory.Delete(this.folder, true);
         }
 
         /// <summary>

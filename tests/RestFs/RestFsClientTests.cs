@@ -17,7 +17,7 @@ namespace Tests.RestFs
         {
             using (var standIn = new StandIn())
             {
-                var sessionManager = new SessionManager(standIn.Settings.UasUrl, "sync");
+                var sessionManager = Registered.SessionManager(standIn.Settings);
                 string sessionId = sessionManager.GetNewSessionId(StandIn.UserName, StandIn.Password);
                 Assert.False(string.IsNullOrEmpty(sessionId));
                 Assert.Equal(sessionId, sessionManager.GetNewSessionId(StandIn.UserName, StandIn.Password));

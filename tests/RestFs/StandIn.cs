@@ -52,18 +52,13 @@ namespace Tests.RestFs
 
         internal IRestFsContext SignIn()
         {
-            string sessionId = new SessionManager(this.Settings.UasUrl, this.Settings.UasSmartdriveServiceId).GetNewSessionId(UserName, Password);
-            return this.Context(this.Server.BaseUri, sessionId);
-        }
-
-        internal IRestFsContext Context(string apiUri, string sessionId)
-        {
-            return new RestFsContext(apiUri, this.Settings.RestFsApiKey, this.Settings.UserAgent, this.Settings.RestFsXuiAppHeader, UserName, sessionId);
+            string sessionId = Registered.SessionManager(this.Settings).GetNewSessionId(UserName, Password);
+            return new RestFsContext(this.Settings.RestFsApiUri, this.Settings.RestFsApiKey, this.Settings.UserAgent, this.Settings.RestFsXuiAppHeader, UserName, sessionId);
         }
 
         internal IRestFs Connect(IRestFsContext context, ITrackingService tracking = null)
         {
-            var trafficController = new TrafficController(new TrafficInterval(200, 8), tracking ?? new RecordingTracking());
+            var trafficController = new TrafficController(new TrafficInterval(this.Settings.TrafficControlBaseIntervalMillis, this.Settings.TrafficControlMaximumStep), tracking ?? new RecordingTracking());
             return RestFsConfigurator.Configure(context, new RestFsResponseParser(new JsonService()), trafficController);
         }
 

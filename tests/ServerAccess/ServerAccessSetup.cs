@@ -88,6 +88,15 @@ namespace Tests.ServerAccess
             return this.Inspector.InspectResource(this.Context, folder).GetChildNode(name);
         }
 
+        /// <summary>
+        /// A new folder in ROOT, as the server lists it then.
+        /// </summary>
+        internal IServerScanNode CreateFolder(string name)
+        {
+            this.Operations.CreateDirectoryIfMissing(this.Context, Resource.Root, name);
+            return this.Child(Resource.Root, name);
+        }
+
         internal UploadResult UploadNew(Resource folder, string name, string content)
         {
             return this.Operations.UploadFileFromTransferAreaIfDestinationFileMissing(this.Context, folder, name, this.ToTransferDir(content), name, Created, Modified);

@@ -28,8 +28,7 @@ namespace Tests.ServerAccess
         {
             using (var setup = new ServerAccessSetup())
             {
-                setup.Operations.CreateDirectoryIfMissing(setup.Context, Resource.Root, "Docs");
-                Resource docs = ServerAccessSetup.ResourceOf(setup.Child(Resource.Root, "Docs"));
+                Resource docs = ServerAccessSetup.ResourceOf(setup.CreateFolder("Docs"));
                 UploadResult uploaded = setup.UploadNew(docs, "a.txt", "hello");
 
                 IServerScanNode root = setup.Inspector.InspectResource(setup.Context, Resource.Root);
@@ -60,8 +59,7 @@ namespace Tests.ServerAccess
         {
             using (var setup = new ServerAccessSetup())
             {
-                setup.Operations.CreateDirectoryIfMissing(setup.Context, Resource.Root, "Docs");
-                Resource docs = ServerAccessSetup.ResourceOf(setup.Child(Resource.Root, "Docs"));
+                Resource docs = ServerAccessSetup.ResourceOf(setup.CreateFolder("Docs"));
                 setup.Operations.CreateDirectoryIfMissing(setup.Context, docs, "Sub");
                 Assert.True(Directory.Exists(Path.Combine(setup.RootFolder, "Docs", "Sub")));
 
@@ -148,8 +146,7 @@ namespace Tests.ServerAccess
         {
             using (var setup = new ServerAccessSetup())
             {
-                setup.Operations.CreateDirectoryIfMissing(setup.Context, Resource.Root, "Docs");
-                IServerScanData docs = setup.Child(Resource.Root, "Docs").Data;
+                IServerScanData docs = setup.CreateFolder("Docs").Data;
                 setup.UploadNew(Resource.Root, "a.txt", "a");
                 IServerScanData a = setup.Child(Resource.Root, "a.txt").Data;
                 var file = new Resource(ResourceType.File, a.ResourceId);
@@ -173,8 +170,7 @@ namespace Tests.ServerAccess
         {
             using (var setup = new ServerAccessSetup())
             {
-                setup.Operations.CreateDirectoryIfMissing(setup.Context, Resource.Root, "Docs");
-                Resource docs = ServerAccessSetup.ResourceOf(setup.Child(Resource.Root, "Docs"));
+                Resource docs = ServerAccessSetup.ResourceOf(setup.CreateFolder("Docs"));
                 Assert.False(setup.Shares.IsResourceShared(setup.Context, docs));
 
                 string link = setup.Shares.ShareResource(setup.Context, docs, "Docs");

@@ -180,8 +180,7 @@ namespace Tests.SyncCore
         /// </summary>
         private IServerScanData ServerDir(string name)
         {
-            server.Operations.CreateDirectoryIfMissing(server.Context, Resource.Root, name);
-            return server.Child(Resource.Root, name).Data;
+            return server.CreateFolder(name).Data;
         }
 
         /// <summary>

@@ -47,11 +47,11 @@ namespace Tests.Utilities
             Assert.Equal(-1, Program.Main(new[] { "/mode=install", "/brand=" + Brand, "/product_version=1.0" }));
 
             Assert.Equal(0, RunSetupProgram("install"));
-            Assert.Equal(new Version(1, 0, 0, 0), CreateDeployment().GetVerifiedExistingVersion());
+            Assert.Equal(new Version(1, 0, 0, 0), new ExtraComponentFactory(Brand, "1.0", ProductA).CreateShellExtensionComponent().GetVerifiedExistingVersion());
             Assert.Contains("\"ProductName\":\"" + ProductA + "\"", File.ReadAllText(ConfigFilePath));
 
             Assert.Equal(0, RunSetupProgram("uninstall"));
-            Assert.Null(CreateDeployment().GetVerifiedExistingVersion());
+            Assert.Null(new ExtraComponentFactory(Brand, "1.0", ProductA).CreateShellExtensionComponent().GetVerifiedExistingVersion());
             Assert.Null(new RegistryService().GetStringValue(
                 ShellExtensionConstants.RegPathInprocServer32, string.Empty));
             Assert.False(File.Exists(ConfigFilePath));
@@ -94,16 +94,6 @@ namespace Tests.Utilities
             var processService = new ProcessService();
             Assert.True(processService.StartProcess(processService.GetRunningDirPath() + "ExtraComponentsSetup.exe", commandLine.BuildArguments(), out exitCode, true, false, ProcessWindowStyle.Hidden));
             return exitCode;
-        }
-
-        /// <summary>
-        /// Built as the program builds it for its startup report.
-        /// </summary>
-        private static ShellExtensionDeployment CreateDeployment()
-        {
-            var installHelper = new InstallHelper(new JsonService(), new ProcessService(), new FileSystemService(), ProductA, "1.0");
-            var verifier = new OverlayIconHandlerRegistrationVerifier(new RegistryService(), new ProcessService());
-            return new ShellExtensionDeployment(new RegistryService(), new ProcessService(), new FileSystemService(), installHelper, verifier, Brand, "1.0", ProductA);
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace Tests.WholeSync
             var time = new TimeProvider();
             this.stateController = new SyncProcessorStateController(this);
             this.sessionContext = new SyncProcessorSessionContext(
-                this.stateController, this.Settings, this.User, new SessionManager(this.Settings.UasUrl, this.Settings.UasSmartdriveServiceId), Registered.QuotaProvider(this.Settings, this.Tracking), this.Tracking);
+                this.stateController, this.Settings, this.User, Registered.SessionManager(this.Settings), Registered.QuotaProvider(this.Settings, this.Tracking), this.Tracking);
             var errorController = new SyncProcessorErrorController(this.stateController, this.sessionContext, new HockeyAppExceptionReporter(this.Settings), this.Tracking);
             this.Shell = new ShellExtensionRequests(this, this, new ShellExtensionResourceConverter(branding, this.Settings), this, path => new WinPathConverter(path), this.ExplorerPath(string.Empty));
             this.ClientScanner = new ClientScannerConfigurator(this.Settings, time, errorController, this);
@@ -256,7 +256,7 @@ namespace Tests.WholeSync
             }
 
             Directory.CreateDirectory(this.Settings.UserDataFolderPath);
-            ExclusionTreeSerializer.WriteToMetaData(new MetaDataStoreJson(this.Settings.UserDataFolderPath), root);
+            new SelectiveSyncDialogResult(this.Settings.UserDataFolderPath).PersistChanges(root);
         }
 
         public void Dispose()

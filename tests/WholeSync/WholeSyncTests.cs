@@ -99,7 +99,7 @@ namespace Tests.WholeSync
 
                 ProgramSettings settings = account.Settings;
                 var analysis = new SelectiveSyncAnalysis(
-                    settings, account.Tracking, new MetaDataStoreJson(settings.UserDataFolderPath), new SessionManager(settings.UasUrl, settings.UasSmartdriveServiceId),
+                    settings, account.Tracking, new MetaDataStoreJson(settings.UserDataFolderPath), Registered.SessionManager(settings),
                     new ServerInspectorConfigurator(), StandIn.UserName, StandIn.Password, false);
                 analysis.StartAnalysis();
                 Wait.For(() => analysis.State == SelectiveSyncAnalysisState.Finished);
