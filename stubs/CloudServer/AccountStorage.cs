@@ -176,7 +176,7 @@ namespace CloudServer
                 Directory.Move(oldPath, newPath);
             }
 
-            this.Changed(oldParent);
+            this.Touch(oldParent);
             this.Changed(node);
         }
 
@@ -186,12 +186,16 @@ namespace CloudServer
         /// </summary>
         public void Changed(Node node)
         {
+            this.Touch(node);
+            this.Save();
+        }
+
+        private void Touch(Node node)
+        {
             foreach (Node n in this.SelfAndAncestors(node))
             {
                 n.MetaEtag = NewEtag();
             }
-
-            this.Save();
         }
 
         /// <summary>

@@ -60,9 +60,7 @@ namespace CloudServer
 
         private void SignIn(Exchange exchange)
         {
-            Dictionary<string, string> form = exchange.ReadBody().Split('&')
-                .Select(pair => pair.Split(new[] { '=' }, 2))
-                .ToDictionary(pair => Exchange.Unescape(pair[0]), pair => pair.Length > 1 ? Exchange.Unescape(pair[1]) : string.Empty);
+            Dictionary<string, string> form = Exchange.ParsePairs(exchange.ReadBody()).ToDictionary(pair => pair.Key, pair => pair.Value);
             string userName;
             string password;
             form.TryGetValue("username", out userName);

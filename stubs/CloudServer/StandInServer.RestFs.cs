@@ -516,13 +516,7 @@ namespace CloudServer
                 throw new HttpError(HttpStatusCode.NotFound, "no such content");
             }
 
-            using (var file = File.OpenRead(storage.DiskPath(node)))
-            {
-                if (exchange.Begin(HttpStatusCode.OK, "application/octet-stream", file.Length))
-                {
-                    file.CopyTo(exchange.Response.OutputStream);
-                }
-            }
+            exchange.SendFile(storage.DiskPath(node), "application/octet-stream");
         }
     }
 }

@@ -60,13 +60,7 @@ namespace CloudServer
             }
 
             string contentType = name.EndsWith(".json", StringComparison.OrdinalIgnoreCase) ? "application/json; charset=utf-8" : "application/octet-stream";
-            using (var file = File.OpenRead(path))
-            {
-                if (exchange.Begin(HttpStatusCode.OK, contentType, file.Length))
-                {
-                    file.CopyTo(exchange.Response.OutputStream);
-                }
-            }
+            exchange.SendFile(path, contentType);
         }
 
         private void Track(Exchange exchange)

@@ -123,10 +123,7 @@ namespace CloudServer
             this.context = context;
             this.Segments = context.Request.Url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(Uri.UnescapeDataString).ToArray();
-            this.Query = context.Request.Url.Query.TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(pair => pair.Split(new[] { '=' }, 2))
-                .Select(pair => new KeyValuePair<string, string>(Unescape(pair[0]), pair.Length > 1 ? Unescape(pair[1]) : string.Empty))
-                .ToList();
+            this.Query = ParsePairs(context.Request.Url.Query.TrimStart('?'));
         }
 
         public string Method => this.context.Request.HttpMethod;
@@ -156,6 +153,17 @@ namespace CloudServer
         public static string Unescape(string value)
         {
             return Uri.UnescapeDataString(value.Replace('+', ' '));
+        }
+
+        /// <summary>
+        /// The name and value pairs of a query or form body, unescaped, in order.
+        /// </summary>
+        public static List<KeyValuePair<string, string>> ParsePairs(string text)
+        {
+            return text.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(pair => pair.Split(new[] { '=' }, 2))
+                .Select(pair => new KeyValuePair<string, string>(Unescape(pair[0]), pair.Length > 1 ? Unescape(pair[1]) : string.Empty))
+                .ToList();
         }
 
         public string QueryValue(string name)
@@ -222,6 +230,20 @@ namespace CloudServer
             this.context.Response.ContentType = contentType;
             this.context.Response.ContentLength64 = length;
             return true;
+        }
+
+        /// <summary>
+        /// Answers 200 with the file as the body.
+        /// </summary>
+        public void SendFile(string path, string contentType)
+        {
+            using (var file = File.OpenRead(path))
+            {
+                if (this.Begin(HttpStatusCode.OK, contentType, file.Length))
+                {
+                    file.CopyTo(this.context.Response.OutputStream);
+                }
+            }
         }
 
         public void Close()
