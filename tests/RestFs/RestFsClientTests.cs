@@ -22,6 +22,7 @@ namespace Tests.RestFs
                 Assert.False(string.IsNullOrEmpty(sessionId));
                 Assert.Equal(sessionId, sessionManager.GetNewSessionId(StandIn.UserName, StandIn.Password));
                 Assert.Throws<SessionAuthorizationException>(() => sessionManager.GetNewSessionId(StandIn.UserName, "wrong"));
+                Assert.Throws<SessionAuthorizationException>(() => sessionManager.GetNewSessionId(StandIn.UserName, "wrong"));
             }
         }
 

@@ -104,6 +104,7 @@ namespace JalneTia.Communication.RestFs.Session
             // counts as the current credentials but leaves no session id.
             this.currentUserName = userName;
             this.currentPassword = password;
+            this.sessionId = null;
 
             HttpClientHandler clientHandler = new HttpClientHandler()
             {
