@@ -208,9 +208,12 @@ namespace JalneTia.PcSync.Logic.ShellExtension
                 return;
 
             var pathString = path as string;
-            // Unlike GetNodeListFromWinPath, a null node path is not checked here before its
+            // As in GetNodeListFromWinPath, a null node path is checked here before its
             // segments are read.
             var nodePath = winPathConverter.WinPathToNodePath(pathString);
+            if (nodePath == null)
+                return;
+
             var segments = nodePath.Segments;
 
             IJoinedNode foundNode = null;

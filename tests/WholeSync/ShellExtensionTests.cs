@@ -50,6 +50,10 @@ namespace Tests.WholeSync
                 Assert.StartsWith("https://share.example.com/", result.ShareUri);
                 Assert.EndsWith("?user=" + StandIn.UserName, result.ShareUri);
 
+                // A path outside the synced folder ends the action without a result.
+                account.Shell.ExecuteContextMenuActionThread("C:/Other/a.txt");
+                Assert.Single(account.ShareResults);
+
                 // Once the session ends, Explorer shows nothing synced.
                 account.Stop();
                 Assert.Empty(shell.GetDirectories());
