@@ -119,11 +119,27 @@ namespace SmartDriveSync.Models
                     while (!this.IsStop)
                     {
                         // read the request from the client. Once the client has written the byte stream, the read returns.
-                        int inCount = conn.Read(buffer, 0, 8192);
+                        int inCount = conn.Read(buffer, 0, buffer.Length);
                         if (inCount == 0 || this.IsStop)
                         {
                             // client has disconnected
                             break;
+                        }
+
+                        while (!conn.IsMessageComplete)
+                        {
+                            if (inCount == buffer.Length)
+                            {
+                                Array.Resize(ref buffer, buffer.Length * 2);
+                            }
+
+                            int moreCount = conn.Read(buffer, inCount, buffer.Length - inCount);
+                            if (moreCount == 0)
+                            {
+                                break;
+                            }
+
+                            inCount += moreCount;
                         }
 
                         byte[] outBuffer = this.HandleRequest(buffer, inCount, conn);
