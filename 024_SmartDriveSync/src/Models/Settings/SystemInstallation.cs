@@ -248,11 +248,14 @@ namespace SmartDriveSync.Models.Settings
 			// Archiv-Ordner
 			string archivPath = programConfiguration.SyncFolderPath.Replace(branding.GetBrandingValue<string>("ApplicationAlias"), branding.GetBrandingValue<string>("ApplicationAliasOld"));
 
-			// delete the old shortcut
-			fileSystemHelper.DeleteShortcuts(archivPath, linksPath);
+			if (!string.Equals(archivPath, programConfiguration.SyncFolderPath, StringComparison.OrdinalIgnoreCase))
+			{
+				// delete the old shortcut
+				fileSystemHelper.DeleteShortcuts(archivPath, linksPath);
 
-			// rename the old folder to preserve older files
-			fileSystemHelper.MoveDirectory(archivPath, archivPath + " (Archiv)");
+				// rename the old folder to preserve older files
+				fileSystemHelper.MoveDirectory(archivPath, archivPath + " (Archiv)");
+			}
 
 			Logger.Debug("creating Links Shortcut ...");
 			if (!string.IsNullOrEmpty(linksPath))
