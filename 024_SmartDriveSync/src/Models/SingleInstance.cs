@@ -97,7 +97,7 @@ namespace SmartDriveSync.Models
 
                     if (Application.Current.Dispatcher.HasShutdownStarted || Application.Current.Dispatcher.HasShutdownFinished)
                     {
-                        break;
+                        return;
                     }
 
                     // The empty Background-priority call lets queued higher-priority dispatcher
