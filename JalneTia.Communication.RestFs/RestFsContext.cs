@@ -60,7 +60,6 @@ namespace JalneTia.Communication.RestFs
 
         public string SessionId { get; private set; }
 
-        // WEB-60600
         private static string ConvertUserNameForWebdeHack(string origName)
         {
             // normalize

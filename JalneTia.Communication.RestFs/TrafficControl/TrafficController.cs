@@ -31,8 +31,6 @@ namespace JalneTia.Communication.RestFs.TrafficControl
 
         public void SetCurrentTrafficHint(string headerValue)
         {
-            // WEB-58237
-            // WEB-58460
             if (string.IsNullOrEmpty(headerValue))
             {
                 // A missing hint counts as a sign that the load is gone, so the delay shrinks.
@@ -52,11 +50,10 @@ namespace JalneTia.Communication.RestFs.TrafficControl
 
         public void DelayThisRequest(CancellationToken token)
         {
-            // WEB-58230
             int delayMillis = this.trafficInterval.GetRandomDelayMillis();
             if (delayMillis > 0)
             {
-                // WEB-71056 tracking zur erkennung von stau
+                // tracking zur erkennung von stau
                 string eventParameter = "ns_type=hidden";
                 eventParameter += "&interval=" + delayMillis;
                 this.trackingService.TrackEvent("event.tc.warning", eventParameter);

@@ -37,7 +37,6 @@ namespace JalneTia.Communication.RestFs.TrafficControl
 
         public int GetRandomDelayMillis()
         {
-            // WEB-58244
             if (this.step == 0) // first request -> no delay
             {
                 return 0;
@@ -67,7 +66,6 @@ namespace JalneTia.Communication.RestFs.TrafficControl
 
         public void DescendInterval()
         {
-            // WEB-58244
             if (this.step <= 2)
             {
                 this.step = 0; // initial value -> no delay
@@ -75,7 +73,7 @@ namespace JalneTia.Communication.RestFs.TrafficControl
             }
 
             // Each step down takes away two steps, and step two or below resets to zero.
-            this.step -= 2; // decrease by 2 because returning a request will count as 1 additional request; // see also WEB-60421
+            this.step -= 2; // decrease by 2 because returning a request will count as 1 additional request
         }
     }
 }
