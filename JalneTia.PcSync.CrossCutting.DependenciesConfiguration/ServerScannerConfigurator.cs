@@ -139,7 +139,7 @@ namespace JalneTia.PcSync.CrossCutting.DependenciesConfiguration
 
             var trafficController = new TrafficController(trafficInterval, this.trackingService);
 
-            var restFsOptions = RestFsConfigurator.Configure(
+            var restFs = RestFsConfigurator.Configure(
                 restFsContext,
                 restFsResponseParser,
                 trafficController);
@@ -147,7 +147,7 @@ namespace JalneTia.PcSync.CrossCutting.DependenciesConfiguration
             var serverExceptionMapper = new ServerExceptionMapper();
 
             var serverInspector = new ServerInspector(
-                restFsOptions,
+                restFs,
                 serverExceptionMapper,
                 abortForwarder,
                 restFsRequestCreation);
@@ -157,7 +157,7 @@ namespace JalneTia.PcSync.CrossCutting.DependenciesConfiguration
             var pathSelectorFactory = new ServerScanUnverifiedPathSelectorFactory();
             var pathUpdaterFactory = new ServerScanUnverifiedPathUpdaterFactory(serverInspector);
 
-            var treeUpdate = new DefaultTreeUpdaterFactory<IServerScanNode>(
+            var treeUpdaterFactory = new DefaultTreeUpdaterFactory<IServerScanNode>(
                 pathSelectorFactory,
                 pathUpdaterFactory);
 
@@ -180,7 +180,7 @@ namespace JalneTia.PcSync.CrossCutting.DependenciesConfiguration
 
             return new ServerScanner(
                 treeRepository,
-                treeUpdate,
+                treeUpdaterFactory,
                 exclusionMarker,
                 abortForwarder,
                 this.timeProvider,

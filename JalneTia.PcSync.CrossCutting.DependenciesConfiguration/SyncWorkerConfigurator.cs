@@ -258,15 +258,15 @@ namespace JalneTia.PcSync.CrossCutting.DependenciesConfiguration
 
             var restFsRequestCreation = new RestFsRequestCreation(jsonService, resourcePathValidator);
 
-            // Server inspection and server operations share these options, so all their RestFs
+            // Server inspection and server operations share this RestFs client, so all their RestFs
             // calls go through one traffic controller.
-            var restFsOptions = RestFsConfigurator.Configure(
+            var restFs = RestFsConfigurator.Configure(
                 restFsContext,
                 restFsResponseParser,
                 trafficController);
 
             var serverInspector = new ServerInspector(
-                restFsOptions,
+                restFs,
                 serverExceptionMapper,
                 syncProcessorStateController.AbortForwarder,
                 restFsRequestCreation);
@@ -278,7 +278,7 @@ namespace JalneTia.PcSync.CrossCutting.DependenciesConfiguration
 
 
             var serverOperations = new ServerOperations(
-                restFsOptions,
+                restFs,
                 restFsRequestCreation,
                 serverInspector,
                 serverExceptionMapper,
@@ -340,7 +340,7 @@ namespace JalneTia.PcSync.CrossCutting.DependenciesConfiguration
                 ShareGuestEmail,
                 sessionId);
 
-            var fileMd5Value = new FileMd5Computer();
+            var fileMd5Computer = new FileMd5Computer();
 
             var syncWorker = new SyncWorker(
                 syncWorkerData,

@@ -21,18 +21,18 @@ namespace JalneTia.PcSync.Logic.Sync.Common
             // a name like ".txt" the stem is empty.
             var index = oldName.LastIndexOf(".", System.StringComparison.OrdinalIgnoreCase);
 
-            string suffix1;
-            string suffix2;
+            string stem;
+            string extension;
 
             if (index == -1)
             {
-                suffix1 = oldName;
-                suffix2 = string.Empty;
+                stem = oldName;
+                extension = string.Empty;
             }
             else
             {
-                suffix1 = oldName.Substring(0, index);
-                suffix2 = oldName.Substring(index);
+                stem = oldName.Substring(0, index);
+                extension = oldName.Substring(index);
             }
 
             // (2).txt
@@ -41,14 +41,14 @@ namespace JalneTia.PcSync.Logic.Sync.Common
                 // Example: "report.txt" gives "report (1).txt", "report (2).txt" and so on. This
                 // stops at the first name that is too long, so it ends once i gains a digit that
                 // no longer fits.
-                var part2 = string.Format("({0}){1}", i, suffix2);
-                if (!suffix1.Equals(string.Empty))
+                var part2 = string.Format("({0}){1}", i, extension);
+                if (!stem.Equals(string.Empty))
                 {
                     // insert space before ( if left part is not empty => for folders
                     part2 = " " + part2;
                 }
 
-                var newName = suffix1 + part2;
+                var newName = stem + part2;
 
                 if (newName.Length > maxLength)
                 {
@@ -59,11 +59,11 @@ namespace JalneTia.PcSync.Logic.Sync.Common
             }
 
             // long1.txt
-            for (var i = 1; suffix1.Length > 0; )
+            for (var i = 1; stem.Length > 0; )
             {
-                var part2 = i + suffix2;
+                var part2 = i + extension;
 
-                var newName = suffix1 + part2;
+                var newName = stem + part2;
                 if (newName.Length <= maxLength)
                 {
                     yield return newName;
@@ -71,15 +71,15 @@ namespace JalneTia.PcSync.Logic.Sync.Common
                     continue;
                 }
 
-                suffix1 = suffix1.Substring(0, suffix1.Length - 1);
+                stem = stem.Substring(0, stem.Length - 1);
             }
 
             // longx10.txt
             for (var c = '0'; c <= '9'; ++c)
             {
-                var part2 = c + suffix2;
+                var part2 = c + extension;
 
-                var newName = suffix1 + part2;
+                var newName = stem + part2;
                 if (newName.Length > maxLength)
                 {
                     yield break;
@@ -91,9 +91,9 @@ namespace JalneTia.PcSync.Logic.Sync.Common
             // longxA0.txt
             for (var c = 'A'; c <= 'Z'; ++c)
             {
-                var part2 = c + suffix2;
+                var part2 = c + extension;
 
-                var newName = suffix1 + part2;
+                var newName = stem + part2;
                 if (newName.Length > maxLength)
                 {
                     // A too-long name ends the whole sequence; no candidate is returned once even

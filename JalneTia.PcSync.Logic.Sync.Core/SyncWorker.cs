@@ -246,7 +246,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core
 
             // snapshot type 2
             WaitForExpectedServerTreeSnapshot();
-            RefreshFromTempServerSnapshot();
+            RefreshFromLatestSuccessfulServerSnapshot();
         }
 
         private void WaitForExpectedClientTreeSnapshot()
@@ -314,7 +314,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core
         /// <summary>
         /// Same as the client refresh, but server changes are detected by the root MetaEtag.
         /// </summary>
-        private void RefreshFromTempServerSnapshot()
+        private void RefreshFromLatestSuccessfulServerSnapshot()
         {
             // read access to atomic reference
             TreeSnapshotEventArgs<IServerScanNode> latestSuccessfulSnapshot = serverScanner.LatestSuccessfulSnapshot;

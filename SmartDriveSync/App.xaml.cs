@@ -584,17 +584,17 @@ namespace SmartDriveSync
             // This builds a query-style string. With a verified shell extension it becomes
             // "ns_type=hidden&shellextensionversion=" followed by that version. Without one it
             // stays "ns_type=hidden".
-            var eventName = "ns_type=hidden";
+            var bereichslabels = "ns_type=hidden";
             if (null != shellExtensionVersion)
             {
                 // Append proposed ssext version ("shellextensionversion").
                 // Note: This value is not updated intentially even in case that ssext is updated during silent sync client update.
                 // But it will be updated when the ssext is installed in the next time.
-                eventName += "&shellextensionversion=" + shellExtensionVersion;
+                bereichslabels += "&shellextensionversion=" + shellExtensionVersion;
             }
 
             var trackingService = container.Resolve<ITrackingService>();
-            trackingService.TrackEvent("event.startup", eventName);
+            trackingService.TrackEvent("event.startup", bereichslabels);
         }
 
         private void AddEventsForContextMenu()

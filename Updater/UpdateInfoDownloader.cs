@@ -72,9 +72,9 @@ namespace Updater
         /// <exception cref="System.IO.InvalidDataException">failed to parse update info</exception>
         public UpdateInfo DownloadAndValidate(CancellationToken cancellationToken)
         {
-            string str = fileDownloader.DownloadToString(updateInfoUrl, Encoding.UTF8, cancellationToken);
+            string updateInfoJson = fileDownloader.DownloadToString(updateInfoUrl, Encoding.UTF8, cancellationToken);
 
-            UpdateInfo updateInfo = jsonService.ParseJson<UpdateInfo>(str);
+            UpdateInfo updateInfo = jsonService.ParseJson<UpdateInfo>(updateInfoJson);
 
             if (updateInfo == null)
             {

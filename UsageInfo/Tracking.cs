@@ -320,9 +320,8 @@ namespace UsageInfo
                 user = "r";
             }
 
-            // wa_mts holds Stopwatch ticks, not milliseconds since 1970, despite the variable
-            // name.
-            var currentMillis = ticks.ToString(CultureInfo.InvariantCulture);
+            // wa_mts holds Stopwatch ticks, not milliseconds since 1970.
+            var timestamp = ticks.ToString(CultureInfo.InvariantCulture);
             var os = Environment.OSVersion.VersionString;
             var prefix = "pcst";
             var version = Version; // e.g. 3.2.5.1
@@ -338,7 +337,7 @@ namespace UsageInfo
             userId = Uri.EscapeUriString(userId);
             user = Uri.EscapeUriString(user);
             brand = Uri.EscapeUriString(brand);
-            currentMillis = Uri.EscapeUriString(currentMillis);
+            timestamp = Uri.EscapeUriString(timestamp);
             version = Uri.EscapeUriString(version);
             os = Uri.EscapeUriString(os);
 
@@ -366,7 +365,7 @@ namespace UsageInfo
                 "&wa_brand=" +
                 brand +
                 "&wa_mts=" +
-                currentMillis;
+                timestamp;
 
             // add HID if provided
             if (!String.IsNullOrEmpty(hid))

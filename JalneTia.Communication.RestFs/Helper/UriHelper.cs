@@ -54,7 +54,7 @@ namespace JalneTia.Communication.RestFs.Helper
         /// <returns>Resource Id.</returns>
         public static string ExtractIdFromResourceUri(string resourceUriString)
         {
-            return ExtractStringAfterBackSlashSeparator(resourceUriString);
+            return ExtractStringAfterLastSlash(resourceUriString);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace JalneTia.Communication.RestFs.Helper
         /// <returns>Share token.</returns>
         public static string ExtractTokenFromShareUri(string shareUriString)
         {
-            return ExtractStringAfterBackSlashSeparator(shareUriString);
+            return ExtractStringAfterLastSlash(shareUriString);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace JalneTia.Communication.RestFs.Helper
             return string.Format(uri.IndexOf('?') == -1 ? "{0}?{1}={2}" : "{0}&{1}={2}", uri, name, value);
         }
 
-        private static string ExtractStringAfterBackSlashSeparator(string stringToExtract)
+        private static string ExtractStringAfterLastSlash(string stringToExtract)
         {
             if (string.IsNullOrEmpty(stringToExtract))
             {

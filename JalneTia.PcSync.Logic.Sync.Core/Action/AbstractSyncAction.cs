@@ -309,8 +309,8 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
 
 			// This is the file's own path, which the rename above has just vacated, so the
 			// missing-file load can write there.
-			NodePath parentClientNodePath = joinedTreePath.GetClientNodePath();
-			syncActionParams.ClientOperations.LoadFileFromDownloadAreaIfDestinationFileMissing(syncActionParams.Context, parentClientNodePath, serverScanNodeData.ContentEtag, serverScanNodeData.CreatedTime, serverScanNodeData.LastModifiedTime);
+			NodePath vacatedClientNodePath = joinedTreePath.GetClientNodePath();
+			syncActionParams.ClientOperations.LoadFileFromDownloadAreaIfDestinationFileMissing(syncActionParams.Context, vacatedClientNodePath, serverScanNodeData.ContentEtag, serverScanNodeData.CreatedTime, serverScanNodeData.LastModifiedTime);
 			// Both files now exist, so the node is POST_HANDLED and its record describes the
 			// downloaded content.
 			return new SyncActionResult(ArchiveData.GetFileInstance(serverScanNodeData.ContentEtag, newCdash64, serverScanNodeData.Size), WorkflowState.ImmediateRescanRequested);

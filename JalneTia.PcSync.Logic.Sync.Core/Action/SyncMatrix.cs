@@ -28,19 +28,19 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
         /// Passed unchanged to every action constructor, which names the parameter
         /// hasNestedAdditionsOrModifications.
         /// </summary>
-        private readonly bool keepAncestors;
+        private readonly bool hasNestedAdditionsOrModifications;
 
         #endregion
 
         #region --Constructors (public)--
 
         public SyncMatrix(IArchiveData archiveData, IClientScanNode clientScanNode,
-            IServerScanNode serverScanNode, bool keepAncestors)
+            IServerScanNode serverScanNode, bool hasNestedAdditionsOrModifications)
         {
             this.archiveData = archiveData;
             this.clientScanNode = clientScanNode;
             this.serverScanNode = serverScanNode;
-            this.keepAncestors = keepAncestors;
+            this.hasNestedAdditionsOrModifications = hasNestedAdditionsOrModifications;
         }
 
         #endregion
@@ -82,20 +82,20 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
         {
             if (archiveData != null)
             {
-                return new ExcludedAnotblankCwildSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new ExcludedAnotblankCwildSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (clientScanNode != null)
             {
                 if (clientScanNode.IsContainer)
                 {
-                    return new ExcludedAblankCdirSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                    return new ExcludedAblankCdirSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                 }
                 else
                 {
-                    return new ExcludedAblankCfile1Sdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                    return new ExcludedAblankCfile1Sdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                 }
             }
-            return new ExcludedAblankCblankSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+            return new ExcludedAblankCblankSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
         }
 
         #endregion
@@ -111,11 +111,11 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
             {
                 if (archiveData == null)
                 {
-                    return new PlaceholderAblankCblankSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                    return new PlaceholderAblankCblankSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                 }
                 else
                 {
-                    return new PlaceholderAnotblankCblankSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                    return new PlaceholderAnotblankCblankSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                 }
             }
             else
@@ -124,27 +124,27 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                 {
                     if (archiveData == null)
                     {
-                        return new PlaceholderAblankCfile1Sdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                        return new PlaceholderAblankCfile1Sdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                     }
                     else
                     {
                         return new PlaceholderAnotblankCfile1Sdir(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                 }
                 else
                 {
                     if (archiveData == null)
                     {
-                        return new PlaceholderAblankCdirSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                        return new PlaceholderAblankCdirSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                     }
                     if (archiveData.IsDir)
                     {
-                        return new PlaceholderAdirCdirSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                        return new PlaceholderAdirCdirSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                     }
                     else
                     {
-                        return new PlaceholderAfile1CdirSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                        return new PlaceholderAfile1CdirSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                     }
                 }
             }
@@ -205,37 +205,37 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
         {
             if (serverScanNode == null)
             {
-                return new NormalAblankCblankSblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAblankCblankSblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAblankCblankSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAblankCblankSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
-            return new NormalAblankCblankSfile1(archiveData, clientScanNode, serverScanNode, keepAncestors);
+            return new NormalAblankCblankSfile1(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
         }
 
         private ISyncAction CreateNormalAblankCdirSwild()
         {
             if (serverScanNode == null)
             {
-                return new NormalAblankCdirSblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAblankCdirSblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAblankCdirSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAblankCdirSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
-            return new NormalAblankCdirSfile1(archiveData, clientScanNode, serverScanNode, keepAncestors);
+            return new NormalAblankCdirSfile1(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
         }
 
         private ISyncAction CreateNormalAblankCfile1Swild()
         {
             if (serverScanNode == null)
             {
-                return new NormalAblankCfile1Sblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAblankCfile1Sblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAblankCfile1Sdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAblankCfile1Sdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             else
             {
@@ -250,18 +250,18 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                         StringComparison.Ordinal))
                     {
                         return new NormalAblankCfile1Sfile1Sh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                     else
                     {
                         return new NormalAblankCfile1Sfile2Sh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                 }
                 catch (ArgumentException)
                 {
                     return new NormalAblankCfile1Sfile12Nsh(archiveData, clientScanNode, serverScanNode,
-                        keepAncestors);
+                        hasNestedAdditionsOrModifications);
                 }
             }
         }
@@ -270,37 +270,37 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
         {
             if (serverScanNode == null)
             {
-                return new NormalAdirCblankSblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAdirCblankSblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAdirCblankSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAdirCblankSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
-            return new NormalAdirCblankSfile1(archiveData, clientScanNode, serverScanNode, keepAncestors);
+            return new NormalAdirCblankSfile1(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
         }
 
         private ISyncAction CreateNormalAdirCdirSwild()
         {
             if (serverScanNode == null)
             {
-                return new NormalAdirCdirSblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAdirCdirSblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAdirCdirSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAdirCdirSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
-            return new NormalAdirCdirSfile1(archiveData, clientScanNode, serverScanNode, keepAncestors);
+            return new NormalAdirCdirSfile1(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
         }
 
         private ISyncAction CreateNormalAdirCfile1Swild()
         {
             if (serverScanNode == null)
             {
-                return new NormalAdirCfile1Sblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAdirCfile1Sblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAdirCfile1Sdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAdirCfile1Sdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             else
             {
@@ -309,16 +309,16 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                     if (new Cdash(serverScanNode.Data.ContentEtag).Cdash64.Equals(clientScanNode.Data.Cdash64,
                         StringComparison.Ordinal))
                     {
-                        return new NormalAdirCfile1Sfile1Sh(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                        return new NormalAdirCfile1Sfile1Sh(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                     }
                     else
                     {
-                        return new NormalAdirCfile1Sfile2Sh(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                        return new NormalAdirCfile1Sfile2Sh(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                     }
                 }
                 catch (ArgumentException)
                 {
-                    return new NormalAdirCfile1Sfile12Nsh(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                    return new NormalAdirCfile1Sfile12Nsh(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                 }
             }
         }
@@ -327,11 +327,11 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
         {
             if (serverScanNode == null)
             {
-                return new NormalAfile1CblankSblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAfile1CblankSblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAfile1CblankSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAfile1CblankSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             else
             {
@@ -343,12 +343,12 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                         StringComparison.Ordinal))
                     {
                         return new NormalAfile1CblankSfile1Nshorsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                     else
                     {
                         return new NormalAfile1CblankSfile2Sh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                 }
                 catch (ArgumentException)
@@ -358,12 +358,12 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                     if (archiveData.ContentEtag.Equals(serverScanNode.Data.ContentEtag, StringComparison.Ordinal))
                     {
                         return new NormalAfile1CblankSfile1Nshorsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                     else
                     {
                         return new NormalAfile1CblankSfile12Nsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                 }
             }
@@ -373,11 +373,11 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
         {
             if (serverScanNode == null)
             {
-                return new NormalAfile1CdirSblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAfile1CdirSblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAfile1CdirSdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAfile1CdirSdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             else
             {
@@ -387,12 +387,12 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                         StringComparison.Ordinal))
                     {
                         return new NormalAfile1CdirSfile1Nshorsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                     else
                     {
                         return new NormalAfile1CdirSfile2Sh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                 }
                 catch (ArgumentException)
@@ -400,12 +400,12 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                     if (archiveData.ContentEtag.Equals(serverScanNode.Data.ContentEtag, StringComparison.Ordinal))
                     {
                         return new NormalAfile1CdirSfile1Nshorsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                     else
                     {
                         return new NormalAfile1CdirSfile12Nsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                 }
             }
@@ -415,11 +415,11 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
         {
             if (serverScanNode == null)
             {
-                return new NormalAfile1Cfile1Sblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAfile1Cfile1Sblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAfile1Cfile1Sdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAfile1Cfile1Sdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             else
             {
@@ -427,7 +427,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                 // when the ETags differ.
                 if (archiveData.ContentEtag.Equals(serverScanNode.Data.ContentEtag, StringComparison.Ordinal))
                 {
-                    return new NormalAfile1Cfile1Sfile1(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                    return new NormalAfile1Cfile1Sfile1(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
                 }
                 else
                 {
@@ -440,18 +440,18 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                             // the content is the same. The "ArchiveRework" action is chosen for
                             // this case.
                             return new NormalAfile1Cfile1Sfile1ShArchiveRework(archiveData, clientScanNode,
-                                serverScanNode, keepAncestors);
+                                serverScanNode, hasNestedAdditionsOrModifications);
                         }
                         else
                         {
                             return new NormalAfile1Cfile1Sfile2Sh(archiveData, clientScanNode, serverScanNode,
-                                keepAncestors);
+                                hasNestedAdditionsOrModifications);
                         }
                     }
                     catch (ArgumentException)
                     {
                         return new NormalAfile1Cfile1Sfile12Nsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                 }
             }
@@ -461,11 +461,11 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
         {
             if (serverScanNode == null)
             {
-                return new NormalAfile1Cfile2Sblank(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAfile1Cfile2Sblank(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             if (serverScanNode.IsContainer)
             {
-                return new NormalAfile1Cfile2Sdir(archiveData, clientScanNode, serverScanNode, keepAncestors);
+                return new NormalAfile1Cfile2Sdir(archiveData, clientScanNode, serverScanNode, hasNestedAdditionsOrModifications);
             }
             else
             {
@@ -479,17 +479,17 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                     if (cdash.Equals(archiveData.Cdash64, StringComparison.Ordinal))
                     {
                         return new NormalAfile1Cfile2Sfile1Nshorsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                     else if (cdash.Equals(clientScanNode.Data.Cdash64, StringComparison.Ordinal))
                     {
                         return new NormalAfile1Cfile2Sfile2Sh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                     else
                     {
                         return new NormalAfile1Cfile2Sfile3Sh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                 }
                 catch (ArgumentException)
@@ -499,12 +499,12 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
                     if (archiveData.ContentEtag.Equals(serverScanNode.Data.ContentEtag, StringComparison.Ordinal))
                     {
                         return new NormalAfile1Cfile2Sfile1Nshorsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                     else
                     {
                         return new NormalAfile1Cfile2Sfile123Nsh(archiveData, clientScanNode, serverScanNode,
-                            keepAncestors);
+                            hasNestedAdditionsOrModifications);
                     }
                 }
             }

@@ -99,10 +99,10 @@ namespace JalneTia.PcSync.Logic.Utilities.Setup
 
                 var overlayIdentifierKeyPath = baseKeySoftware + @"\Microsoft\Windows\CurrentVersion\Explorer\ShellIconOverlayIdentifiers\" + displayName;
                 // The identifier key's default value must be the handler's GUID.
-                var googleValue = this.registryService.GetStringValue(overlayIdentifierKeyPath, string.Empty);
-                if (!string.Equals(googleValue, guidString, StringComparison.OrdinalIgnoreCase))
+                var overlayIdentifierValue = this.registryService.GetStringValue(overlayIdentifierKeyPath, string.Empty);
+                if (!string.Equals(overlayIdentifierValue, guidString, StringComparison.OrdinalIgnoreCase))
                 {
-                    Logger.Debug("--- false; Identifier incorrect: " + googleValue);
+                    Logger.Debug("--- false; Identifier incorrect: " + overlayIdentifierValue);
                     return false;
                 }
 

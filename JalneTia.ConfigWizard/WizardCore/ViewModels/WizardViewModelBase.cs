@@ -13,7 +13,7 @@ namespace JalneTia.ConfigWizard.WizardCore.ViewModels
     using SharedCode.Interfaces;
 
     /// <summary>
-    /// The wizard view wizardModel.
+    /// The wizard view model.
     /// </summary>
     public abstract class WizardViewModelBase : ObservableObject, IWizardViewModel
     {

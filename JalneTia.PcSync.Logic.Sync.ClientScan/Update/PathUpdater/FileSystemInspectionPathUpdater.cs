@@ -126,7 +126,7 @@ namespace JalneTia.PcSync.Logic.Sync.ClientScan.Update.PathUpdater
             // Keeps only the old children whose key still appears in the fresh directory listing,
             // so children gone from disk are dropped while kept children retain their old subtrees
             // and state.
-            var updatedChildKeys = new List<IClientScanNode>();
+            var keptChildNodes = new List<IClientScanNode>();
             foreach (var oldChild in oldTarget.ChildNodesValues)
             {
                 var key = oldChild.Key;
@@ -134,11 +134,11 @@ namespace JalneTia.PcSync.Logic.Sync.ClientScan.Update.PathUpdater
 
                 if (updatedChild != null)
                 {
-                    updatedChildKeys.Add(oldChild);
+                    keptChildNodes.Add(oldChild);
                 }
             }
 
-            targetNode = targetNode.UpdateChildNodeCollection(updatedChildKeys);
+            targetNode = targetNode.UpdateChildNodeCollection(keptChildNodes);
 
             return targetNode;
         }

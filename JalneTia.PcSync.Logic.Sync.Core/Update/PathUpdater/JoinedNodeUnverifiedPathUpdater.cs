@@ -220,8 +220,8 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Update.PathUpdater
 		{
 			// The server path comes from the old nodes, because that is where the folder was
 			// before this update.
-			var sanitizedJoinedTree = new JoinedTreePath(this.OldNodes);
-			string oldServerDirPath = sanitizedJoinedTree.GetServerNodePath().ToString();
+			var oldJoinedTreePath = new JoinedTreePath(this.OldNodes);
+			string oldServerDirPath = oldJoinedTreePath.GetServerNodePath().ToString();
 			var dirContext = new Context(oldServerDirPath);
 			IServerScanNode dirNode = this.updatedTarget.Data.ServerScanNode;
 			IServerConflictsHelper helper = this.serverConflictsHelperFactory.Create(

@@ -112,12 +112,12 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Update.PathUpdater
 			int dirPathLength = this.dirContext.Path.Length;
 			// The remaining length is what the name may use; for a 40-character folder path it is
 			// 249 - 40 = 209.
-			int MaximumPathLength = 249 - dirPathLength;
+			int maxLength = 249 - dirPathLength;
 
 			// The rename is given the MetaEtag, so it applies only if the item has not changed
 			// since the scan.
 			this.serverOperations.AutoRenameFileIfNotChanged(
-				this.dirContext, resource, childNode.Data.MetaEtag, childNode.Key, existingChildNames, MaximumPathLength);
+				this.dirContext, resource, childNode.Data.MetaEtag, childNode.Key, existingChildNames, maxLength);
 		}
 	}
 }

@@ -62,8 +62,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Update.PathUpdater
             // when the value is unchanged, so an action that changes nothing yields an equal node.
             newTargetData = newTargetData.SetArchiveData(syncActionResult.ArchiveData);
             newTargetData = newTargetData.SetWorkflowState(syncActionResult.WorkflowState);
-            var newTargetNode = oldTarget.SetData(newTargetData);
-            return newTargetNode;
+            return oldTarget.SetData(newTargetData);
         }
 
         /// <summary>

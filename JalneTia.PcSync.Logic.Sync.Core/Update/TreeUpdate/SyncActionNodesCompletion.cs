@@ -53,10 +53,10 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Update.TreeUpdate
                 syncWorkerData.NotifyProgress();
                 syncWorkerData.NotifyStatus();
 
-                var syncActionPositionUpdater = syncActionTreeUpdaterFactory.Create(syncWorkerData.RootNode, getDistance);
+                var syncActionTreeUpdater = syncActionTreeUpdaterFactory.Create(syncWorkerData.RootNode, getDistance);
                 // A fresh updater is built from the current root, because the previous pass
                 // replaced it.
-                syncWorkerData.RootNode = syncActionPositionUpdater.Update();
+                syncWorkerData.RootNode = syncActionTreeUpdater.Update();
 
                 // Archive info is saved after every pass, before any early return for a rescan.
                 syncWorkerData.SaveArchiveInfo();
