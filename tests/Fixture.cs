@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The IProgramConfiguration and IApplication that 024 (ProgramConfiguration, SystemApplication,
+    /// The IProgramConfiguration and IApplication that SmartDriveSync (ProgramConfiguration, SystemApplication,
     /// which read Windows' known folders and registry, so don't run under Mono) hands the program's
     /// parts, for a program of version 1.8.0.0 whose Debug_ registry values point at the stand-in
     /// server: the same values, built the same way from the branding, with the folders below the
@@ -93,7 +93,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// The user settings kept in memory; 024's UserConfiguration keeps them in the registry, with
+    /// The user settings kept in memory; SmartDriveSync's UserConfiguration keeps them in the registry, with
     /// the password under a key made from Windows' volume serial and account SID.
     /// </summary>
     internal sealed class UserSettings : IUserConfiguration
@@ -105,7 +105,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// 024's services that run under Mono, built as App.xaml.cs registers them.
+    /// SmartDriveSync's services that run under Mono, built as App.xaml.cs registers them.
     /// </summary>
     internal static class Registered
     {

@@ -146,7 +146,7 @@ namespace Tests.ConfigWizard
         }
 
         /// <summary>
-        /// The user at the quit dialog: Continue, or Quit once Quit is set. (024's DialogService
+        /// The user at the quit dialog: Continue, or Quit once Quit is set. (SmartDriveSync's DialogService
         /// shows a WPF window.)
         /// </summary>
         private sealed class QuitDialog : IDialogService

@@ -80,7 +80,7 @@ namespace Tests.RestFs
     }
 
     /// <summary>
-    /// Records what is tracked. 023's Tracking keeps its wait handles in static fields, so one
+    /// Records what is tracked. UsageInfo's Tracking keeps its wait handles in static fields, so one
     /// process holds one (TrackingTests runs it against the stand-in); the other tests hand in this.
     /// </summary>
     internal sealed class RecordingTracking : ITrackingService
@@ -105,7 +105,7 @@ namespace Tests.RestFs
     }
 
     /// <summary>
-    /// Records the transfer progress; 024's FileHttpClientListener hands it to WPF's
+    /// Records the transfer progress; SmartDriveSync's FileHttpClientListener hands it to WPF's
     /// Application.Current, which Mono lacks.
     /// </summary>
     internal sealed class RecordingListener : IFileHttpClientListener

@@ -22,7 +22,7 @@ namespace Tests.ServerScan
     {
         /// <summary>
         /// The scanner that ServerScannerConfigurator builds for a session reads the stand-in
-        /// through 018's ServerInspector. Once the tree is verified it marks the exclusions (the
+        /// through ServerAccess's ServerInspector. Once the tree is verified it marks the exclusions (the
         /// special folder and the user's choice, whose case differs from the server's) and
         /// publishes it; the tree is saved, and the next session's scanner starts from it and
         /// asks the server only for the root (not modified): one step between its first and last

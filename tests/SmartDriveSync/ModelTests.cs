@@ -23,7 +23,7 @@ namespace Tests.SmartDriveSync
     using Xunit;
 
     /// <summary>
-    /// The tray program's models (024) against the stand-in, built as App.xaml.cs builds them, with
+    /// The tray program's models (SmartDriveSync) against the stand-in, built as App.xaml.cs builds them, with
     /// the settings it hands them (see ProgramSettings) and the user settings kept in memory.
     /// </summary>
     public class ModelTests
@@ -143,7 +143,7 @@ namespace Tests.SmartDriveSync
         }
 
         /// <summary>
-        /// The tray menu's view model (024's ContextMenuViewModel, WPF) shows the text.
+        /// The tray menu's view model (SmartDriveSync's ContextMenuViewModel, WPF) shows the text.
         /// </summary>
         private sealed class TextListener : IFileProgressDisplayTextListener
         {

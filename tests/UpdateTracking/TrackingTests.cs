@@ -13,9 +13,9 @@ using Xunit;
 namespace Tests.UpdateTracking
 {
     /// <summary>
-    /// Usage tracking against the stand-in tracking server, registered as App.xaml.cs (024)
+    /// Usage tracking against the stand-in tracking server, registered as App.xaml.cs (SmartDriveSync)
     /// registers it (TrackingSender, Tracking with a 60-minute error interval, TrackingService),
-    /// with 024's settings and user configuration handed in through the 006 interfaces.
+    /// with SmartDriveSync's settings and user configuration handed in through the SharedCode interfaces.
     /// </summary>
     public class TrackingTests
     {

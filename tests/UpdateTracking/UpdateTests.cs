@@ -19,9 +19,9 @@ using Xunit;
 namespace Tests.UpdateTracking
 {
     /// <summary>
-    /// The silent update against the stand-in update server, built as App.xaml.cs (024) builds it
+    /// The silent update against the stand-in update server, built as App.xaml.cs (SmartDriveSync) builds it
     /// in ConfigureAndStartSilentUpdateDownloaderThread and ExitIfSilentUpdateInstallationRequired,
-    /// with 024's settings handed in as ProgramSettings.
+    /// with SmartDriveSync's settings handed in as ProgramSettings.
     /// </summary>
     public class UpdateTests
     {

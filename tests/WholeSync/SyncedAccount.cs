@@ -32,13 +32,13 @@ namespace Tests.WholeSync
     using Xunit;
 
     /// <summary>
-    /// The sync engine put together as App.xaml.cs (024) registers it: SyncProcessor with its state
+    /// The sync engine put together as App.xaml.cs (SmartDriveSync) registers it: SyncProcessor with its state
     /// controller, session context (with RestFsQuotaProvider) and error controller (with
     /// HockeyAppExceptionReporter), the four configurators, a BalancedStateController per session,
     /// and ShellExtensionRequests (with ShellExtensionResourceConverter) as the shell extension's
     /// helper, in front of the stand-in server (ServerAccessSetup: the account with its storage,
     /// and a second session that plays another device of the same user), with the settings of
-    /// ProgramSettings and a sync folder the test fills. In place of 024's classes that need WPF
+    /// ProgramSettings and a sync folder the test fills. In place of SmartDriveSync's classes that need WPF
     /// or Windows it hands in recorders: for the tray's listeners (the tray menu's view model,
     /// the transfer text, the download and share balloons), for the Explorer notices
     /// (FileSystemNotifier calls shell32's SHChangeNotify) and for the shell extension's refresh
