@@ -134,15 +134,13 @@ namespace JalneTia.ConfigWizard
 
             // The selective-sync-only wizard takes neither the credentials validator nor the
             // hashed account id provider.
-            var userWizard = new UserWizardOnlySelectiveSyncViewModel(
+            return new UserWizardOnlySelectiveSyncViewModel(
                 wizardController,
                 this.branding,
                 this.programConfiguration,
                 this.userConfiguration,
                 this.dialogService,
                 this.trackingService);
-
-            return userWizard;
         }
     }
 }

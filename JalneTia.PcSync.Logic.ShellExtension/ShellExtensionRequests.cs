@@ -192,8 +192,7 @@ namespace JalneTia.PcSync.Logic.ShellExtension
             {
                 Name = "ExecuteContextMenuActionThread"
             };
-            var path = pathList[0];
-            thread.Start(path);
+            thread.Start(pathList[0]);
         }
 
         public void ExecuteContextMenuActionThread(object path)

@@ -24,8 +24,7 @@ namespace JalneTia.PcSync.Logic.ShellExtension
             winBasePath = winBasePath.Replace("/", @"\");
             winBasePath = winBasePath.ToLowerInvariant();
 
-            var regex = @"^[a-z]:\\";
-            if (!Regex.IsMatch(winBasePath, regex))
+            if (!Regex.IsMatch(winBasePath, @"^[a-z]:\\"))
                 throw new ArgumentException(@"base path must begin with X:/ or X:\");
 
             // The trailing backslash is removed so "c:\sync\" and "c:\sync" give the same base,

@@ -429,8 +429,7 @@ namespace JalneTia.PcSync.Logic.Sync.ClientAccess
                         continue;
                     }
 
-                    var destinationName = candidate;
-                    var destinationPath = destinationParentPath.AppendName(destinationName);
+                    var destinationPath = destinationParentPath.AppendName(candidate);
 
                     var destinationNativePath = this.GetNativePath(destinationPath);
 

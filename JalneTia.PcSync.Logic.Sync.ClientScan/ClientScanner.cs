@@ -300,8 +300,7 @@ namespace JalneTia.PcSync.Logic.Sync.ClientScan
 
         private bool HasUpdateViaNodeTask()
         {
-            var result = watcherAdapter.NodeTaskProvider.TaskCount > 0;
-            return result;
+            return watcherAdapter.NodeTaskProvider.TaskCount > 0;
         }
 
         private void UpdateViaNodeTask()
@@ -366,8 +365,7 @@ namespace JalneTia.PcSync.Logic.Sync.ClientScan
         {
             // A null OldestErrorRetryTime across the whole tree means no failed path is waiting
             // for a retry.
-            var result = rootNode.TotalDigest.OldestErrorRetryTime == null;
-            return result;
+            return rootNode.TotalDigest.OldestErrorRetryTime == null;
         }
 
         private bool HasDueUpdateViaFailedNode()
@@ -380,8 +378,7 @@ namespace JalneTia.PcSync.Logic.Sync.ClientScan
 
             var nowTime = new Utc(DateTime.UtcNow);
             // A retry is due once the current UTC time reaches or passes the oldest retry time.
-            var result = nowTime.CompareTo(dueTime) >= 0;
-            return result;
+            return nowTime.CompareTo(dueTime) >= 0;
         }
 
         private void UpdateViaFailedNode()
@@ -389,9 +386,9 @@ namespace JalneTia.PcSync.Logic.Sync.ClientScan
             Logger.Debug("+++");
             Logger.Debug("is dirty; snapshot version: {0}", successfulSnapshotVersion);
 
-            var nodeTaskTreeUpdater = failedPathTreeUpdaterFactory.Create(rootNode);
+            var failedPathTreeUpdater = failedPathTreeUpdaterFactory.Create(rootNode);
 
-            rootNode = nodeTaskTreeUpdater.Update();
+            rootNode = failedPathTreeUpdater.Update();
 
             Logger.Debug("---");
         }
@@ -404,8 +401,7 @@ namespace JalneTia.PcSync.Logic.Sync.ClientScan
         {
             // Has a value when some node in the tree is still undefined, meaning it has not been
             // scanned yet.
-            var result = rootNode.TotalDigest.DistanceToUndefinedNode.HasValue;
-            return result;
+            return rootNode.TotalDigest.DistanceToUndefinedNode.HasValue;
         }
 
         private void UpdateViaUndefinedNode()
@@ -413,9 +409,9 @@ namespace JalneTia.PcSync.Logic.Sync.ClientScan
             Logger.Debug("+++");
             Logger.Debug("is dirty; snapshot version: {0}", successfulSnapshotVersion);
 
-            var nodeTaskTreeUpdater = undefinedPathTreeUpdaterFactory.Create(rootNode);
+            var undefinedPathTreeUpdater = undefinedPathTreeUpdaterFactory.Create(rootNode);
 
-            rootNode = nodeTaskTreeUpdater.Update();
+            rootNode = undefinedPathTreeUpdater.Update();
 
             Logger.Debug("---");
         }

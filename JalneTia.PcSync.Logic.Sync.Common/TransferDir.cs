@@ -134,8 +134,7 @@ namespace JalneTia.PcSync.Logic.Sync.Common
 
             // The name is not checked; a rooted file name would make Path.Combine return it and
             // ignore the transfer folder.
-            var filePath = Path.Combine(this.transferDirPath, fileName);
-            return filePath;
+            return Path.Combine(this.transferDirPath, fileName);
         }
     }
 }

@@ -155,13 +155,11 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
                 throw new ArgumentNullException("downloadUri");
             }
 
-            var request = new RestFsDataRequest
+            return new RestFsDataRequest
             {
                 BlobId = blobId,
                 DownloadUri = downloadUri
             };
-
-            return request;
         }
 
         public RestFsRequest CreateRequestForResourceRename(string resourceId, string newName, bool addIfMatch, string resourceMetaETag)
@@ -235,8 +233,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
 
         public RestFsRequest CreateRequestForCreateUser()
         {
-            var request = new RestFsRequest { Body = "{}" };
-            return request;
+            return new RestFsRequest { Body = "{}" };
         }
 
         public RestFsRequest CreateRequestForFileProperties(Resource sourceResource, string sourceMetaEtag, Int64 creationTimeMiliseconds, Int64 lastModificationTimeMiliseconds)

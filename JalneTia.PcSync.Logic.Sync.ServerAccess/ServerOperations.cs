@@ -367,12 +367,10 @@ namespace JalneTia.PcSync.Logic.Sync.ServerAccess
 
                 if (!namesToSkip.Contains(proposedNewFileName))
                 {
-                    // assign modified closure variable
-                    string sendNewName = proposedNewFileName;
                     try
                     {
                         // send request
-                        this.RenameFileInternal(context, sourceResource, sourceMetaEtag, sendNewName);
+                        this.RenameFileInternal(context, sourceResource, sourceMetaEtag, proposedNewFileName);
 
                         // success
                         Logger.Debug("---");

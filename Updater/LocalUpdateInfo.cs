@@ -97,8 +97,7 @@ namespace Updater
             randomGenerator.GetBytes(bytes);
 
             double randomValue = BitConverter.ToUInt32(bytes, 0);
-            double result = randomValue / uint.MaxValue;
-            return result;
+            return randomValue / uint.MaxValue;
         }
     }
 }

@@ -53,8 +53,7 @@ namespace JalneTia.Communication.RestFs.Resources
             string token = UriHelper.ExtractQueryParamValue(new Uri(dataRequest.DownloadUri), "token");
             var uriForRequest = string.Format("{0}?token={1}", uri, token);
 
-            RestFsRequest requestForRequest = new RestFsRequest();
-            return this.HttpClient.Get<RestFsRequest, T>(uriForRequest, requestForRequest, cancellationToken);
+            return this.HttpClient.Get<RestFsRequest, T>(uriForRequest, new RestFsRequest(), cancellationToken);
         }
 
         public RestFsResponse<T> Patch<T>(RestFsRequest request, CancellationToken cancellationToken) where T : class

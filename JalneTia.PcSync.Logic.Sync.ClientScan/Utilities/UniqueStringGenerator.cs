@@ -9,8 +9,7 @@ namespace JalneTia.PcSync.Logic.Sync.ClientScan.Utilities
     {
         public string GetNext()
         {
-            var uuid = Guid.NewGuid().ToString();
-            return uuid;
+            return Guid.NewGuid().ToString();
         }
     }
 }

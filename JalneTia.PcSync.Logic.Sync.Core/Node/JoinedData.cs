@@ -121,8 +121,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Node
         {
             // A shallow copy is enough because all fields are immutable references, strings or
             // enum values.
-            var result = (JoinedData) MemberwiseClone();
-            return result;
+            return (JoinedData) MemberwiseClone();
         }
     }
 }

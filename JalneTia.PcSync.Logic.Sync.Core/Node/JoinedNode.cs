@@ -24,14 +24,12 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Node
 
         protected override IJoinedDigest CreateDigest(IJoinedData data, IJoinedDigest digestOverChildNodes)
         {
-            var result = new JoinedDigest(data, digestOverChildNodes);
-            return result;
+            return new JoinedDigest(data, digestOverChildNodes);
         }
 
         protected override IJoinedDigest CreateDigest(IEnumerable<IJoinedDigest> childNodeTotalDigestValues)
         {
-            var result = new JoinedDigest(childNodeTotalDigestValues);
-            return result;
+            return new JoinedDigest(childNodeTotalDigestValues);
         }
     }
 }

@@ -180,8 +180,7 @@ namespace SmartDriveSync.Models
                 // RelativeProgress as {1}.
                 string formatString = this.branding.GetBrandingValue<string>(translationIndex);
 
-                ulong totalBytes = newProgress.TotalBytes;
-                string size = this.byteUnitsFormatter.Format(totalBytes);
+                string size = this.byteUnitsFormatter.Format(newProgress.TotalBytes);
 
                 this.displayText = string.Format(formatString, size, newProgress.RelativeProgress);
             }

@@ -84,9 +84,7 @@ namespace SmartDriveSync.Models
 				// calls this on its own background thread.
 				string userdataResponse = httpClient.GetStringAsync(userdataAdress).Result;
 				AccountInformation accountInformation = this.jsonService.ParseJson<AccountInformation>(userdataResponse);
-				string userhash = accountInformation.Details.HashedUasAccountId;
-
-				return userhash;
+				return accountInformation.Details.HashedUasAccountId;
 			}
 			catch (Exception e)
 			{

@@ -145,7 +145,7 @@ namespace SmartDriveSync.Models
                     case 0:                 //stop event
                         stop = true;
                         break;
-                    case (int)WaitHandle.WaitTimeout: // 258
+                    case WaitHandle.WaitTimeout: // 258
                     case 1:            // check now event
                         TriggerPacs();
                         CheckQuotaNow();

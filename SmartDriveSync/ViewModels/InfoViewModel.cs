@@ -48,8 +48,7 @@ namespace SmartDriveSync.ViewModels
         {
             get
             {
-                string application = this.application.ProductVersion;
-                return "Version: " + application;
+                return "Version: " + this.application.ProductVersion;
             }
         }
 

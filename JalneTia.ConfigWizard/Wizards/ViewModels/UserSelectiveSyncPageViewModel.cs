@@ -160,12 +160,11 @@ namespace JalneTia.ConfigWizard.Wizards.ViewModels
             {
                 return true;
             }
-            ConfirmToQuitViewModel viewModel = new ConfirmToQuitViewModel(
+            return this.dialogService.ShowPopupDialog(new ConfirmToQuitViewModel(
                 this.Branding.GetBrandingValue<string>("ConfigUserWizardConfirmToQuitText"),
                 this.Branding.GetBrandingValue<string>("ConfigUserWizardContinueCommandContent"),
                 this.Branding.GetBrandingValue<string>("ConfigUserWizardQuitCommandContent"),
-                this.Branding);
-            return this.dialogService.ShowPopupDialog(viewModel);
+                this.Branding));
         }
 
         public override void OnWizardClosed(bool result)

@@ -39,8 +39,8 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
 
         public override long TransferFileBytes
         {
-            // The cast assumes the remote node carries data; for this case it is a file.
-            get { return ((IDataNode<IServerScanNode, IServerScanData>)OldServerScanNode).Data.Size; }
+            // This assumes the remote node carries data; for this case it is a file.
+            get { return OldServerScanNode.Data.Size; }
         }
 
         public override bool IsAdditionOrModification

@@ -39,7 +39,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         {
             // Counts the remote file size as the transfer size, because the renamed file is
             // counted as one transfer.
-            get { return ((IDataNode<IServerScanNode, IServerScanData>)OldServerScanNode).Data.Size; }
+            get { return OldServerScanNode.Data.Size; }
         }
 
         public override bool IsAdditionOrModification

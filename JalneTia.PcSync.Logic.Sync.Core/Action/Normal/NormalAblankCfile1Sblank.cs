@@ -38,7 +38,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         {
             // The transfer size is the local file size. For example, a 2048 byte local file adds
             // 2048 bytes.
-            get { return ((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Size; }
+            get { return OldClientScanNode.Data.Size; }
         }
 
         public override bool IsAdditionOrModification

@@ -38,7 +38,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         public override long TransferFileBytes
         {
             // The local file size is counted as the one transfer for this rename.
-            get { return ((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Size; }
+            get { return OldClientScanNode.Data.Size; }
         }
 
         public override bool IsAdditionOrModification

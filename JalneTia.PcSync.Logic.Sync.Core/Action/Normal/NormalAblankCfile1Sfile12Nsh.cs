@@ -31,7 +31,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         public override long TransferFileBytes
         {
             // Only the remote file is counted, since only the download moves data.
-            get { return ((IDataNode<IServerScanNode, IServerScanData>)OldServerScanNode).Data.Size; }
+            get { return OldServerScanNode.Data.Size; }
         }
 
         public override bool IsAdditionOrModification

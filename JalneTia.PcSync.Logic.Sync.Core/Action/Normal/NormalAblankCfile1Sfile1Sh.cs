@@ -34,8 +34,8 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             Logger.Debug("+++");
             // The local Cdash64 value is stored in both archive slots, because the matching
             // content means the local and remote values agree.
-            return new SyncActionResult(ArchiveData.GetFileInstance(((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Cdash64,
-                ((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Cdash64, ((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Size),
+            return new SyncActionResult(ArchiveData.GetFileInstance(OldClientScanNode.Data.Cdash64,
+                OldClientScanNode.Data.Cdash64, OldClientScanNode.Data.Size),
                 WorkflowState.UseSyncAction);
         }
     }

@@ -32,7 +32,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
 
         public override long TransferFileBytes
         {
-            get { return ((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Size + ((IDataNode<IServerScanNode, IServerScanData>)OldServerScanNode).Data.Size; }
+            get { return OldClientScanNode.Data.Size + OldServerScanNode.Data.Size; }
         }
 
         public override bool IsAdditionOrModification

@@ -57,10 +57,10 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
         {
             get
             {
-                // The cast assumes the server node carries data, as a server file does in this
+                // This assumes the server node carries data, as a server file does in this
                 // state; the size counts toward the transfer totals even on the branch that only
                 // trashes the directory.
-                return ((IDataNode<IServerScanNode, IServerScanData>)OldServerScanNode).Data.Size;
+                return OldServerScanNode.Data.Size;
             }
         }
 

@@ -58,8 +58,8 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action.Normal
             get
             {
                 // The count and size come from the client file, since it is that file that is
-                // transferred; the cast assumes the client node carries data.
-                return ((IDataNode<IClientScanNode, IClientScanData>)OldClientScanNode).Data.Size;
+                // transferred; this assumes the client node carries data.
+                return OldClientScanNode.Data.Size;
             }
         }
 

@@ -92,8 +92,7 @@ namespace JalneTia.PcSync.Logic.Sync.ServerScan.Update.PathUpdater
                 // verified.
                 IServerScanData dataWithIntactOldData = oldTarget.Data;
                 dataWithIntactOldData = dataWithIntactOldData.SetIsNodeInfoVerifiedHint(true);
-                IServerScanNode nodeWithHintUpdate = oldTarget.SetData(dataWithIntactOldData);
-                return nodeWithHintUpdate;
+                return oldTarget.SetData(dataWithIntactOldData);
             }
 
             IServerScanNode updatedNode = UpdateNodeUntilDepth1(newTarget, oldTarget);
