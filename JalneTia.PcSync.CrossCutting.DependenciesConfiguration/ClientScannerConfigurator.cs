@@ -25,7 +25,7 @@ namespace JalneTia.PcSync.CrossCutting.DependenciesConfiguration
     using JalneTia.PcSync.Logic.Utilities.FileSystem;
 
     /// <summary>
-    /// The cscn configurator.
+    /// The client scanner configurator.
     /// </summary>
     public class ClientScannerConfigurator : IClientScannerConfigurator
     {
