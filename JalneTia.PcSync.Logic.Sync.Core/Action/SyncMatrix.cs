@@ -25,8 +25,7 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Action
         private readonly IClientScanNode clientScanNode;
         private readonly IServerScanNode serverScanNode;
         /// <summary>
-        /// Passed unchanged to every action constructor, which names the parameter
-        /// hasNestedAdditionsOrModifications.
+        /// Passed unchanged to every action constructor.
         /// </summary>
         private readonly bool hasNestedAdditionsOrModifications;
 
