@@ -41,8 +41,8 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Archive
 
             // A null from the backing repository is cached too, and later loads return it without
             // asking again.
-            hasCacheData = true;
             cachedRootNode = backingTreeRepository.LoadTree();
+            hasCacheData = true;
             return cachedRootNode;
         }
 
@@ -58,11 +58,11 @@ namespace JalneTia.PcSync.Logic.Sync.Core.Archive
 
             Logger.Debug("saving to backing repository");
 
-            // The cache is updated before the backing save, so a failed save still leaves the new
-            // tree cached.
+            // The cache is updated only after the backing save, so a failed save is retried when
+            // the same tree is saved again.
+            backingTreeRepository.SaveTree(rootNode);
             hasCacheData = true;
             cachedRootNode = rootNode;
-            backingTreeRepository.SaveTree(rootNode);
         }
 
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

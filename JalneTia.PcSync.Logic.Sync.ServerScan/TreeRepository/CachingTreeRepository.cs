@@ -43,8 +43,8 @@ namespace JalneTia.PcSync.Logic.Sync.ServerScan.TreeRepository
 
             Logger.Debug("loading from backing repository");
 
-            this.hasCacheData = true;
             this.cachedRootNode = this.backingTreeRepository.LoadTree();
+            this.hasCacheData = true;
 
             return this.cachedRootNode;
         }
@@ -62,12 +62,12 @@ namespace JalneTia.PcSync.Logic.Sync.ServerScan.TreeRepository
 
             Logger.Debug("saving to backing repository");
 
-            // The cache is updated before the backing save. If that save throws, later loads still
-            // return this tree.
+            // The cache is updated only after the backing save. If that save throws, saving the
+            // same tree again retries it.
+            this.backingTreeRepository.SaveTree(rootNode);
+
             this.hasCacheData = true;
             this.cachedRootNode = rootNode;
-
-            this.backingTreeRepository.SaveTree(rootNode);
         }
     }
 }
