@@ -64,12 +64,9 @@ namespace SmartDriveSync.Models.Settings
 
             ShellExtGuidelineDisplayMaximum = 3;
 
-            // Tracking had its address before any value is stored, as the first install run
-            // needs, so only its override waits for the product key.
-            TrackingUrl = this.branding.GetBrandingValue<string>("TrackingUrl");
-            var registryKey = Registry.CurrentUser.OpenSubKey(regKeyName);
-            // When the product key does not exist yet, none of the endpoint or update values are
-            // set and they stay null, not the branding defaults.
+            // The product key is created when it does not exist yet, so a first run reads the
+            // branding defaults for the endpoint and update values.
+            var registryKey = Registry.CurrentUser.CreateSubKey(regKeyName);
             if (registryKey != null)
             {
                 UasUrl = SystemRegistry.GetStringValue(registryKey, RegnameDebugUasUrl, this.branding.GetBrandingValue<string>("UasUrl"));
@@ -88,7 +85,7 @@ namespace SmartDriveSync.Models.Settings
                 Logger.Debug("update base url: " + UpdateBaseUrl);
                 // Default is 3,600,000 ms, which is one hour.
                 UpdateCheckInterval = SystemRegistry.GetIntValue(registryKey, RegnameUpdateCheckInterval, 3600000);
-                TrackingUrl = SystemRegistry.GetStringValue(registryKey, RegnameDebugTrackingUrl, TrackingUrl);
+                TrackingUrl = SystemRegistry.GetStringValue(registryKey, RegnameDebugTrackingUrl, this.branding.GetBrandingValue<string>("TrackingUrl"));
                 registryKey.Close();
             }
 
